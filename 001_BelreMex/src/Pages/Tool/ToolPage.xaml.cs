@@ -1,0 +1,88 @@
+namespace BelreMex.Pages.Tool
+{
+    using System;
+    using System.Threading.Tasks;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using BelreMex.Pages.Components;
+    using BelreMex.Services;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ToolPage : BaseContentPage
+    {
+        IFile FileService = DependencyService.Get<IFile>();
+
+        public ToolPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override async Task<bool> LoadingAsync()
+        {
+            return true;
+        }
+
+        void Handle_Clicked_Buzzer(object sender, EventArgs e)
+        {
+            if (!App.Processing.RunPossible()) return;
+            // Wire these handlers only to CornerRoundButton; any other sender gives null here and
+            // fails on sendData.Text.
+            var sendData = sender as CornerRoundButton;
+            string fileName, label, iconName;
+            bool useBuzzerSound = false;
+            Color labelColor = Color.White;
+            fileName = "buzzer.mp3";
+            label = Localization.Translate.Get("OnToolBuzzerPlay");
+            iconName = "ic_tool_whistle";
+            Color buttonColor = Color.FromHex("#FFEE26");
+            useBuzzerSound = true;
+            var page = new SoundPlayPage(fileName, sendData.Text, label, iconName, labelColor, buttonColor, useBuzzerSound);
+            // The push is not awaited and not animated, so this handler returns before the page
+            // appears.
+            Application.Current.MainPage.Navigation.PushModalAsync(page, false);
+        }
+
+        void Handle_Clicked_Light(object sender, EventArgs e)
+        {
+            if (!App.Processing.RunPossible()) return;
+            var sendData = sender as CornerRoundButton;
+            var flashTypeId = ((Element)sendData).ClassId.ToString();
+            // ClassId must be a FlashType name, matched ignoring case. The XAML uses "Torch",
+            // "FlashLight" and "SosFlash". Any other name makes Enum.Parse throw.
+            var mode = (FlashType)Enum.Parse(typeof(FlashType), flashTypeId, true);
+            // The key is built from the enum's number, so renumbering FlashType changes which text
+            // is shown; for example, a mode of value 2 reads "OnToolLightPlay2".
+            var label = Localization.Translate.Get($"OnToolLightPlay{(int)mode}");
+            string iconName;
+            Color labelColor, buttonColor;
+            Color backColor = Color.White;
+            switch (mode)
+            {
+                case FlashType.Torch:
+                    iconName = "ic_tool_flashlight";
+                    labelColor = Color.Black;
+                    buttonColor = Color.FromHex("#FFEE26");
+                    break;
+                case FlashType.FlashLight:
+                    iconName = "ic_tool_flash";
+                    labelColor = Color.Black;
+                    buttonColor = Color.FromHex("#FFEE26");
+                    break;
+                case FlashType.SosFlash:
+                    iconName = "ic_tool_alarm";
+                    labelColor = Color.White;
+                    buttonColor = Color.FromHex("#E74424");
+                    break;
+                // Any other mode opens no page.
+                default:
+                    return;
+            }
+            var page = new TorchPlayPage(mode, sendData.Text, label, iconName, labelColor, buttonColor, backColor);
+            Application.Current.MainPage.Navigation.PushModalAsync(page, false);
+        }
+
+        void Handle_Clicked_Setting(object sender, EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using BelreMex.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace BelreMex.Droid.Services;
+
+public class OpenSettingsService : IOpenSettings
+{
+    public void OpenUrl(string url = "")
+    {
+        // Always opens the location source settings. The url argument is ignored.
+        Android.App.Application.Context.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));
+    }
+}
