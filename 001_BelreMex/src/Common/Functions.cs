@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+
+namespace BelreMex.Common
+{
+    /// <summary>
+    /// 共通処理
+    /// </summary>
+    public static class Functions
+    {
+        static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+
+        /// <summary>
+        /// JSONを読み込む。読めなければ例外を出さずFalse
+        /// </summary>
+        public static bool DeserializeObject<T>(string json, out T value)
+        {
+            value = default(T);
+            if (string.IsNullOrEmpty(json)) return false;
+            try
+            {
+                value = JsonConvert.DeserializeObject<T>(json);
+                return value != null;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// ZIPをダウンロードして dirName/zipFileName に保存し、extract なら dirName に展開する
+        /// </summary>
+        /// <returns>成功した場合True</returns>
+        public static async Task<bool> DownloadExtractZipFile(string url, string dirName, string zipFileName, CancellationToken token, bool extract = true)
+        {
+            var dir = App.FileService.CreatePathToFile(dirName);
+            var zipPath = Path.Combine(dir, zipFileName);
+            var tempPath = zipPath + ".download";
+            try
+            {
+                Directory.CreateDirectory(dir);
+                using (var response = await Client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, token))
+                {
+                    response.EnsureSuccessStatusCode();
+                    using (var file = File.Create(tempPath))
+                    {
+                        await response.Content.CopyToAsync(file);
+                    }
+                }
+                token.ThrowIfCancellationRequested();
+                if (File.Exists(zipPath)) File.Delete(zipPath);
+                File.Move(tempPath, zipPath);
+                if (extract)
+                {
+                    using (var archive = ZipFile.OpenRead(zipPath))
+                    {
+                        foreach (var entry in archive.Entries)
+                        {
+                            var path = Path.GetFullPath(Path.Combine(dir, entry.FullName));
+                            if (string.IsNullOrEmpty(entry.Name))
+                            {
+                                Directory.CreateDirectory(path);
+                                continue;
+                            }
+                            Directory.CreateDirectory(Path.GetDirectoryName(path));
+                            entry.ExtractToFile(path, true);
+                        }
+                    }
+                    File.Delete(zipPath);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                if (File.Exists(tempPath)) File.Delete(tempPath);
+                return false;
+            }
+        }
+    }
+}

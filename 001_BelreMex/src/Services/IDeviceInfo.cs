@@ -1,0 +1,9 @@
+using BelreMex.Configs;
+
+namespace BelreMex.Services
+{
+    public interface IDeviceInfo
+    {
+        DeviceInfo Get();
+    }
+}
