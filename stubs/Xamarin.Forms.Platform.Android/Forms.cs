@@ -19,7 +19,6 @@ namespace Xamarin.Forms
         {
             Context = activity;
             if (IsInitialized) return;
-            MainLoop.Start();
             Device.PlatformServices = new HeadlessPlatformServices();
             Device.Info = new HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);

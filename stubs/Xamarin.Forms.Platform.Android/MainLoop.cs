@@ -13,7 +13,12 @@ namespace Xamarin.Forms.Platform.Android
         static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
         static readonly HashSet<Timer> Timers = new HashSet<Timer>();
         static readonly MainLoop Context = new MainLoop();
-        static Thread thread;
+        static readonly Thread thread = new Thread(Run) { IsBackground = true, Name = "main" };
+
+        static MainLoop()
+        {
+            thread.Start();
+        }
 
         /// <summary>Exceptions that reached the loop (an unhandled one would end the app on a device).</summary>
         public static event Action<Exception> Unhandled;
@@ -22,13 +27,6 @@ namespace Xamarin.Forms.Platform.Android
         public static event Action Idle;
 
         public static bool IsMainThread => Thread.CurrentThread == thread;
-
-        internal static void Start()
-        {
-            if (thread != null) return;
-            thread = new Thread(Run) { IsBackground = true, Name = "main" };
-            thread.Start();
-        }
 
         static void Run()
         {

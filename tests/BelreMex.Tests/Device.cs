@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.IO;
 using System.Linq;
-using BelreMex.Configs;
-using BelreMex.Services;
+using Android.Runtime;
+using BelreMex.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -11,7 +11,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace BelreMex.Tests
 {
-    /// <summary>The headless platform with an empty store, and helpers to look at and touch the screen.</summary>
+    /// <summary>Starts the Android head as the device stand-in does, and looks at and touches the screen.</summary>
     public static class Device
     {
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
@@ -19,17 +19,27 @@ namespace BelreMex.Tests
         /// <summary>Exceptions that reached the main loop since the last start.</summary>
         static readonly List<Exception> Errors = new List<Exception>();
 
-        /// <summary>Starts a new App on an empty store.</summary>
-        public static App Start()
+        static Device()
         {
-            if (!Forms.IsInitialized) MainLoop.Unhandled += Errors.Add;
-            Forms.Init(null, null);
+            MainLoop.Unhandled += Errors.Add;
+            DeviceHost.Post = MainLoop.Post;
+        }
+
+        public static string NewFolder() => Directory.CreateTempSubdirectory("belremex-device").FullName;
+
+        /// <summary>Boots the device on a data folder (a new one: a fresh device) and launches MainActivity.</summary>
+        public static App Start(string folder = null)
+        {
             Errors.Clear();
-            DependencyService.RegisterSingleton<IDataStore>(new MemoryStore());
-            DependencyService.RegisterSingleton<IDeviceInfo>(new TestDeviceInfo());
-            var app = MainLoop.Invoke(() => new App());
+            DeviceHost.Boot(folder ?? NewFolder());
+            MainLoop.Invoke(() =>
+            {
+                var activity = new MainActivity();
+                activity.PerformCreate(null);
+                activity.PerformResume();
+            });
             MainLoop.Invoke(Screen.Update);
-            return app;
+            return (App)Application.Current;
         }
 
         public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
@@ -58,26 +68,6 @@ namespace BelreMex.Tests
         static void Assert(bool condition, string what)
         {
             if (!condition) throw new Xunit.Sdk.XunitException(what + string.Concat(Errors.Select(e => "\n" + e)));
-        }
-
-        class MemoryStore : IDataStore
-        {
-            readonly Dictionary<string, object> values = new Dictionary<string, object>();
-            T Get<T>(string key, T def) => values.TryGetValue(key, out var v) ? (T)v : def;
-            public string GetString(string key, string defValue) => Get(key, defValue) ?? "";
-            public double GetDouble(string key, float defValue) => Get(key, (double)defValue);
-            public int GetInt(string key, int defValue) => Get(key, defValue);
-            public bool GetBool(string key, bool defValue) => Get(key, defValue);
-            public bool SetString(string key, string value) { values[key] = value; return true; }
-            public bool SetDouble(string key, double value) { values[key] = value; return true; }
-            public bool SetInt(string key, int value) { values[key] = value; return true; }
-            public bool SetBool(string key, bool value) { values[key] = value; return true; }
-        }
-
-        class TestDeviceInfo : IDeviceInfo
-        {
-            public DeviceInfo Get() => new DeviceInfo(2, "Android13", "Test", "1.0", "1", "test", 2.625f, "drawable-xxhdpi",
-                411, 731, CultureInfo.InvariantCulture, true, true, false);
         }
     }
 }

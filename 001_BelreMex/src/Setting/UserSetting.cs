@@ -56,6 +56,15 @@ namespace BelreMex.Setting
         }
 
         /// <summary>
+        /// プッシュ通知のトークンを保存し、登録済みならサーバーへ送る
+        /// </summary>
+        public async Task ChangeDeviceToken(string token)
+        {
+            Store.SetString("DeviceToken", token);
+            await SendAsync();
+        }
+
+        /// <summary>
         /// 登録結果を保存する
         /// </summary>
         public void SignUp(UserSettingItems items)
@@ -80,6 +89,7 @@ namespace BelreMex.Setting
             if (string.IsNullOrEmpty(UserId)) return true;
             if (!Common.Functions.DeserializeObject(Store.GetString("UserSettings", ""), out UserSettingItems items)) return false;
             items.Lang = Lang;
+            items.DeviceToken = Store.GetString("DeviceToken", "");
             items.Push = IsRecivedBousaiMail || IsRecivedNotice;
             items.PushSettings = new PushSettings { BousaiMail = IsRecivedBousaiMail, Notice = IsRecivedNotice };
             var result = await App.WebRequest.PostJsonAsync(App.WebRequest.GetUrl("register/device"), JsonConvert.SerializeObject(items), 5);

@@ -7,6 +7,7 @@ using BelreMex.Views;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using CheckBox = Android.Widget.CheckBox;
 
 [assembly: ExportRenderer(typeof(CustomCheckbox), typeof(CustomCheckboxRenderer))]
 namespace BelreMex.Droid.Renderers

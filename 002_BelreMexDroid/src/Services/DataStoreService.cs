@@ -2,6 +2,8 @@ using Android.Content;
 using BelreMex.Services;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.DataStoreService))]
+
 namespace BelreMex.Droid.Services;
 
 /// <summary>

@@ -9,6 +9,8 @@ using BelreMex.Services;
 using System.Threading;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.DeviceInfoService))]
+
 namespace BelreMex.Droid.Services;
 
 /// <summary>

@@ -14,6 +14,8 @@ using System.Threading.Tasks;
 using BelreMex.FrontLog;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.FileService))]
+
 namespace BelreMex.Droid.Services;
 
 /// <summary>

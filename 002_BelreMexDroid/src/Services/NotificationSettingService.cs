@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.NotificationSettingService))]
+
 namespace BelreMex.Droid.Services;
 
 /// <summary>

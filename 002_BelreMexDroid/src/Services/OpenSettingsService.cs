@@ -5,6 +5,8 @@ using BelreMex.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.OpenSettingsService))]
+
 namespace BelreMex.Droid.Services;
 
 public class OpenSettingsService : IOpenSettings

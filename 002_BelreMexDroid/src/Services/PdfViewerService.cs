@@ -10,6 +10,8 @@ using Xamarin.Forms.Platform.Android;
 
 using File = Java.IO.File;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.PdfViewerService))]
+
 namespace BelreMex.Droid.Services;
 
 /// <summary>

@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelreMex.Droid.Services.SQLiteService))]
+
 namespace BelreMex.Droid.Services
 {
     /// <summary>

@@ -1,7 +1,8 @@
-// Stand-in: what a real device would do that can't be seen here (sound, torch, started intents,
-// toasts, speech) is reported as a line, which the device stand-in shows on its screen.
+// Stand-in for Android.Runtime of Mono.Android, plus the device host: DeviceEffects (device effects as lines) and DeviceHost (boot).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 
 namespace Android.Runtime
 {
@@ -29,6 +30,41 @@ namespace Android.Runtime
                 lines.Clear();
                 return taken;
             }
+        }
+    }
+
+    /// <summary>Starts the device on a data folder, which becomes its HOME.</summary>
+    public static class DeviceHost
+    {
+        static string dataFolder;
+
+        /// <summary>Runs broadcasts and alarm deliveries on the app's main thread; the platform sets it.</summary>
+        public static Action<Action> Post { get; set; } = action => ThreadPool.QueueUserWorkItem(_ =>
+        {
+            try { action(); }
+            catch (Exception e) { DeviceEffects.Report($"crash: {e.GetType().Name}: {e.Message}"); }
+        });
+
+        public static string DataFolder => dataFolder ?? Environment.GetEnvironmentVariable("HOME");
+
+        /// <summary>
+        /// Makes the folder the device's HOME (Personal = HOME/Documents, Templates = HOME/Templates,
+        /// external storage = HOME/storage) and forgets all in-memory state of an earlier boot.
+        /// </summary>
+        public static void Boot(string folder)
+        {
+            dataFolder = Path.GetFullPath(folder);
+            foreach (var sub in new[] { "Documents", "Templates", "storage/Download" })
+                Directory.CreateDirectory(Path.Combine(dataFolder, sub));
+            Environment.SetEnvironmentVariable("HOME", dataFolder);
+            // Personal follows these before HOME; the device has none of its own.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", null);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            Content.SharedPreferences.Reset();
+            App.AlarmManager.Reset();
+            Firebase.Iid.FirebaseInstanceId.Reset();
+            Plugin.CurrentActivity.CrossCurrentActivity.Reset();
+            DeviceEffects.Take();
         }
     }
 }

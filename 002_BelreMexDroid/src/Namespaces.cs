@@ -1,0 +1,3 @@
+// Namespaces that files import but that hold no type of their own.
+namespace BelreMex.FrontCommon { }
+namespace BelreMex.FrontLog { }

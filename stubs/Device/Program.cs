@@ -1,0 +1,53 @@
+// The device stand-in: boots the device on its data folder and launches the app's main activity as Android would.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Runtime;
+using Xamarin.Forms.Platform.Android;
+
+namespace Device;
+
+static class Program
+{
+    const string Usage = "usage: dotnet run --project stubs/Device [-- --data <folder>]";
+
+    static int Main(string[] args)
+    {
+        var data = "device-data";
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else
+            {
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+        }
+        Console.OutputEncoding = Console.InputEncoding = Encoding.UTF8;
+        DeviceHost.Boot(data);
+        DeviceHost.Post = MainLoop.Post;
+        var shell = new Shell();
+        // The launcher starts the activity the manifest marks as MAIN/LAUNCHER.
+        var main = Assembly.Load("BelreMex.Droid").GetTypes()
+            .Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+        Activity activity;
+        try
+        {
+            activity = MainLoop.Invoke(() =>
+            {
+                var a = (Activity)Activator.CreateInstance(main);
+                a.PerformCreate(null);
+                a.PerformResume();
+                return a;
+            });
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(Shell.Crash(e));
+            return 1;
+        }
+        return shell.Run(activity);
+    }
+}

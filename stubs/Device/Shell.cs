@@ -1,0 +1,193 @@
+// The device stand-in's console: prints the screen once the app settles and turns typed commands into touches.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.Runtime;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace Device;
+
+sealed class Shell
+{
+    // A command gets the rest of its line and says whether the screen should be printed after it.
+    readonly Dictionary<string, Func<string, bool>> commands;
+    readonly List<string> notes = new();
+    Activity activity;
+    DateTime lastActivity = DateTime.UtcNow;
+    bool finished;
+
+    public Shell()
+    {
+        commands = new()
+        {
+            ["tap"] = Tap,
+            ["type"] = Type,
+            ["back"] = Back,
+            ["wait"] = Wait,
+            ["quit"] = _ => Quit(),
+        };
+        MainLoop.Idle += Stir;
+        Screen.Changed += Stir;
+        MainLoop.Unhandled += e => Note(Crash(e));
+        DeviceEffects.Reported += line =>
+        {
+            finished |= line.StartsWith("finish:");
+            Note(line);
+        };
+    }
+
+    void Stir() => lastActivity = DateTime.UtcNow;
+
+    void Note(string line)
+    {
+        lock (notes) notes.Add(line);
+        Stir();
+    }
+
+    public static string Crash(Exception e)
+    {
+        while (e is TargetInvocationException or AggregateException && e.InnerException != null) e = e.InnerException;
+        var at = e.StackTrace?.Split('\n').FirstOrDefault(l => l.Contains(" BelreMex."))?.Trim();
+        return $"crash: {e.GetType().Name}: {e.Message}" + (at != null ? $" ({at})" : "");
+    }
+
+    public int Run(Activity started)
+    {
+        activity = started;
+        Show();
+        while (true)
+        {
+            Console.Write("> ");
+            var line = Console.ReadLine()?.Trim() ?? "quit";
+            if (Console.IsInputRedirected) Console.WriteLine(line);
+            if (line.Length == 0) continue;
+            int space = line.IndexOf(' ');
+            var name = space < 0 ? line : line[..space];
+            if (!commands.TryGetValue(name, out var command))
+                Console.WriteLine($"unknown command \"{name}\"; commands: {string.Join(", ", commands.Keys)}");
+            else if (command(space < 0 ? "" : line[(space + 1)..].Trim())) Show();
+        }
+    }
+
+    // Waits until the main loop and the screen have been quiet for a moment (at most a few seconds), then prints.
+    void Show()
+    {
+        var start = lastActivity = DateTime.UtcNow;
+        while (DateTime.UtcNow - lastActivity < TimeSpan.FromMilliseconds(300) && DateTime.UtcNow - start < TimeSpan.FromSeconds(3))
+            Thread.Sleep(25);
+        var screen = MainLoop.Invoke(() =>
+        {
+            Screen.Update();
+            return ScreenText.Read();
+        });
+        Console.WriteLine("┌" + new string('─', 47));
+        foreach (var line in screen.Lines) Console.WriteLine("│ " + line);
+        Console.WriteLine("└" + new string('─', 47));
+        DeviceEffects.Take();
+        lock (notes)
+        {
+            notes.ForEach(Console.WriteLine);
+            notes.Clear();
+        }
+    }
+
+    // Runs a touch on the main thread; what it throws there would end the app on a device.
+    void Touch(Action touch)
+    {
+        try { MainLoop.Invoke(touch); }
+        catch (Exception e) { Note(Crash(e)); }
+    }
+
+    bool Tap(string text)
+    {
+        text = Unquote(text);
+        Target target = null;
+        Touch(() =>
+        {
+            target = Find(ScreenText.Read().Targets.OrderBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
+            target?.Touch?.Invoke();
+        });
+        if (target == null) Console.WriteLine($"no \"{text}\" on screen");
+        else if (target.Touch == null) Console.WriteLine($"\"{text}\" is disabled");
+        return target?.Touch != null;
+    }
+
+    bool Type(string args)
+    {
+        // The field is the first word, or a "quoted phrase"; the rest of the line is the text.
+        int end = args.StartsWith('"') ? args.IndexOf('"', 1) : args.IndexOf(' ');
+        if (end < 0) end = args.Length;
+        var field = args.StartsWith('"') ? args[1..end] : args[..end];
+        var text = Unquote(args[Math.Min(args.Length, end + 1)..]);
+        Field found = null;
+        Touch(() =>
+        {
+            found = Find(ScreenText.Read().Fields, f => f.Names, field);
+            switch (found?.View)
+            {
+                case Picker picker:
+                    picker.SelectedIndex = picker.Items.IndexOf(Find(picker.Items, i => new[] { i }, text));
+                    break;
+                case InputView input:
+                    input.Text = text;
+                    if (input is Entry entry) entry.SendCompleted();
+                    if (input is SearchBar search) search.OnSearchButtonPressed();
+                    break;
+            }
+        });
+        if (found == null) Console.WriteLine($"no field \"{field}\" on screen");
+        return found != null;
+    }
+
+    bool Back(string _)
+    {
+        Touch(activity.OnBackPressed);
+        Show();
+        if (finished || MainLoop.Invoke(() => Xamarin.Forms.Application.Current?.MainPage == null))
+        {
+            Console.WriteLine("the app has closed; the device stops");
+            Quit();
+        }
+        return false;
+    }
+
+    bool Wait(string seconds)
+    {
+        if (!double.TryParse(seconds, out var s) || s < 0)
+        {
+            Console.WriteLine("usage: wait <seconds>");
+            return false;
+        }
+        Thread.Sleep(TimeSpan.FromSeconds(s));
+        return true;
+    }
+
+    bool Quit()
+    {
+        Touch(activity.PerformPause);
+        lock (notes) notes.ForEach(Console.WriteLine);
+        Environment.Exit(0);
+        return false;
+    }
+
+    static string Unquote(string s)
+    {
+        s = s.Trim();
+        return s.Length > 1 && s[0] == '"' && s[^1] == '"' ? s[1..^1] : s;
+    }
+
+    static bool Matches(string shown, string wanted, bool exact) => shown != null &&
+        (exact ? shown.Trim() == wanted : shown.Contains(wanted, StringComparison.OrdinalIgnoreCase));
+
+    // The first thing showing exactly the text, else the first whose text contains it (ignoring case).
+    static T Find<T>(IEnumerable<T> things, Func<T, IEnumerable<string>> texts, string wanted) where T : class
+    {
+        var list = things.ToList();
+        return list.FirstOrDefault(t => texts(t).Any(s => Matches(s, wanted, true)))
+            ?? list.FirstOrDefault(t => texts(t).Any(s => Matches(s, wanted, false)));
+    }
+}

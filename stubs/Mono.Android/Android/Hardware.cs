@@ -1,0 +1,75 @@
+// Stand-in for Android.Hardware.Camera2 of Mono.Android: a device with no camera; compile-level.
+using System;
+using System.Collections.Generic;
+using Android.OS;
+using Android.Views;
+
+namespace Android.Hardware.Camera2
+{
+    public class CameraManager : Java.Lang.Object
+    {
+        public string[] GetCameraIdList() => new string[0];
+
+        public CameraCharacteristics GetCameraCharacteristics(string cameraId) =>
+            throw new ArgumentException($"No camera with id {cameraId}");
+
+        public void OpenCamera(string cameraId, CameraDevice.StateCallback callback, Handler handler) { }
+    }
+
+    public class CameraCharacteristics : Java.Lang.Object
+    {
+        CameraCharacteristics() { }
+
+        public static Key LensFacing { get; } = new Key();
+
+        public object Get(Key key) => null;
+
+        public sealed class Key : Java.Lang.Object { }
+    }
+
+    public enum LensFacing { Front = 0, Back = 1 }
+    public enum CameraError { CameraInUse = 1 }
+    public enum CameraTemplate { Preview = 1 }
+
+    public abstract class CameraDevice : Java.Lang.Object
+    {
+        public abstract void Close();
+        public abstract CaptureRequest.Builder CreateCaptureRequest(CameraTemplate templateType);
+        public abstract void CreateCaptureSession(IList<Surface> outputs, CameraCaptureSession.StateCallback callback, Handler handler);
+
+        public abstract class StateCallback : Java.Lang.Object
+        {
+            public abstract void OnOpened(CameraDevice camera);
+            public abstract void OnDisconnected(CameraDevice camera);
+            public abstract void OnError(CameraDevice camera, CameraError error);
+            public virtual void OnClosed(CameraDevice camera) { }
+        }
+    }
+
+    public abstract class CameraCaptureSession : Java.Lang.Object
+    {
+        public abstract void Close();
+        public abstract int SetRepeatingRequest(CaptureRequest request, CaptureCallback listener, Handler handler);
+
+        public abstract class StateCallback : Java.Lang.Object
+        {
+            public abstract void OnConfigured(CameraCaptureSession session);
+            public abstract void OnConfigureFailed(CameraCaptureSession session);
+        }
+
+        public abstract class CaptureCallback : Java.Lang.Object { }
+    }
+
+    public sealed class CaptureRequest : Java.Lang.Object
+    {
+        CaptureRequest() { }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            Builder() { }
+
+            public void AddTarget(Surface outputTarget) { }
+            public CaptureRequest Build() => new CaptureRequest();
+        }
+    }
+}
