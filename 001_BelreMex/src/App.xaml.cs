@@ -2,6 +2,9 @@ using System;
 using BelreMex.Common;
 using BelreMex.Configs;
 using BelreMex.Http;
+using BelreMex.Items;
+using BelreMex.Pages;
+using BelreMex.Pages.SetUp;
 using BelreMex.Pages.Welcomes;
 using BelreMex.Services;
 using BelreMex.Setting;
@@ -51,24 +54,48 @@ namespace BelreMex
                     BarTextColor = Constants.ThemeTitleColor
                 };
             }
+            else
+            {
+                // 2回目以降: 更新を確認してからメイン画面へ
+                MainPage = new SetUpPage();
+                SetMainPage(true);
+            }
         }
 
         /// <summary>
         /// メイン画面を表示する
         /// </summary>
-        public static void SetMainPage(bool isCheckUpdate)
+        /// <param name="isCheckUpdate">先にサービスの終了とリソースの更新を確認する</param>
+        public static async void SetMainPage(bool isCheckUpdate)
         {
-            // TODO: the main screen (MainPage with its tabs) joins the build with the server issue.
-            throw new NotImplementedException();
+            if (isCheckUpdate)
+            {
+                var json = await WebRequest.GetAsync(WebRequest.GetUrl("data/app.json"), null, 5);
+                // 取得できなければ、端末にあるリソースのまま表示する
+                if (Functions.DeserializeObject(json, out AppItems appinfo))
+                {
+                    var isRefreshed = await SetUpFunc.RefreshResources(appinfo);
+                    // サービス終了: 案内を表示したまま止まる
+                    if (!isRefreshed && appinfo.EndOfServiceDate?.Date <= DateTime.Now.Date) return;
+                }
+            }
+            Current.MainPage = new MainPage();
         }
 
         /// <summary>
         /// 表示言語を変える
         /// </summary>
-        public static void ChangeLanguage(string lang)
+        public static async void ChangeLanguage(string lang)
         {
-            // TODO: rebuilds the main screen, which joins the build with the server issue.
-            throw new NotImplementedException();
+            if (await User.ChangePushSetting(lang, User.IsRecivedBousaiMail, User.IsRecivedNotice, true))
+            {
+                // 表示中の文言は作り直さないと変わらない
+                SetMainPage(false);
+            }
+            else
+            {
+                Functions.ModalErrorMessage(Current.MainPage, Localization.Translate.Get("NetworkError"), Localization.Translate.Get("LoadingNetworkError"), false);
+            }
         }
 
         protected override void OnSleep()

@@ -110,17 +110,20 @@ namespace Xamarin.Forms.Platform.Android
         static double Bound(double constraint, double fallback) => double.IsInfinity(constraint) ? fallback : constraint;
     }
 
-    /// <summary>Animations finish at once: there is no screen to animate on.</summary>
+    /// <summary>Animations run in real time, ticking on the main thread about 60 times a second.</summary>
     class HeadlessTicker : Ticker
     {
-        public override bool SystemEnabled => false;
+        Timer timer;
 
         protected override void DisableTimer()
         {
+            timer?.Dispose();
+            timer = null;
         }
 
         protected override void EnableTimer()
         {
+            timer = new Timer(_ => MainLoop.Post(() => SendSignals()), null, 16, 16);
         }
     }
 

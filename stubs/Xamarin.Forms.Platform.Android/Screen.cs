@@ -47,6 +47,8 @@ namespace Xamarin.Forms.Platform.Android
             Changed?.Invoke();
         }
 
+        internal static void OnChanged() => Changed?.Invoke();
+
         /// <summary>Brings the pages on screen up to date with the application's page tree.</summary>
         public static void Update()
         {
@@ -101,6 +103,7 @@ namespace Xamarin.Forms.Platform.Android
         static void EnablePlatform(Element element)
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
+            if (element is WebView web) WebViews.Show(web);
             foreach (var child in ((IElementController)element).LogicalChildren.ToList()) EnablePlatform(child);
         }
     }

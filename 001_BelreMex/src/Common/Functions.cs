@@ -1,10 +1,14 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using BelreMex.Localization;
+using BelreMex.Services;
 using Newtonsoft.Json;
+using Xamarin.Forms;
 
 namespace BelreMex.Common
 {
@@ -81,6 +85,36 @@ namespace BelreMex.Common
                 if (File.Exists(tempPath)) File.Delete(tempPath);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// メッセージを表示する。isNextPage なら閉じた後に端末の位置情報の設定を開く
+        /// </summary>
+        public static async void ModalErrorMessage(Page page, string title, string message, bool isNextPage)
+        {
+            await page.DisplayAlert(title, message, Translate.Get("OK"));
+            if (isNextPage)
+            {
+                DependencyService.Get<IOpenSettings>().OpenUrl();
+            }
+        }
+
+        /// <summary>
+        /// 現在のUNIX時間 (秒)
+        /// </summary>
+        public static long GetNowUnixTime()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        /// <summary>
+        /// 通信できない時にWebViewに表示するページ
+        /// </summary>
+        public static string GetNetworkPageErrorHtml()
+        {
+            return "<html><head><meta charset=\"utf-8\"><meta name=\"viewport\" content=\"width=device-width\"><title>"
+                + WebUtility.HtmlEncode(Translate.Get("NetworkError")) + "</title></head><body style=\"text-align:center;padding-top:40px\"><p>"
+                + WebUtility.HtmlEncode(Translate.Get("LoadingNetworkError")) + "</p></body></html>";
         }
     }
 }

@@ -20,7 +20,6 @@ namespace BelreMex.Pages
             Detail = new RootPage();
             Master = new MenuPage();
             IsGestureEnabled = Device.RuntimePlatform.Equals(Device.Android);
-            DependencyService.Get<INotificationSetting>().Register();
         }
     }
 }

@@ -55,6 +55,29 @@ namespace BelreMex.Setting
             return false;
         }
 
+        /// <summary>防災情報のプッシュ通知の設定を変えてサーバーへ送る</summary>
+        /// <returns>送れなかった場合は元に戻してFalse</returns>
+        public Task<bool> ChangeRecivedBousaiMail(bool isRecived)
+        {
+            return ChangePushSetting(Lang, isRecived, IsRecivedNotice, true);
+        }
+
+        /// <summary>お知らせのプッシュ通知の設定を変えてサーバーへ送る</summary>
+        /// <returns>送れなかった場合は元に戻してFalse</returns>
+        public Task<bool> ChangeRecivedNotice(bool isRecived)
+        {
+            return ChangePushSetting(Lang, IsRecivedBousaiMail, isRecived, true);
+        }
+
+        /// <summary>
+        /// プッシュ通知のトークンを保存し、登録済みならサーバーへ送る
+        /// </summary>
+        public async Task ChangeDeviceToken(string token)
+        {
+            Store.SetString("DeviceToken", token);
+            await SendAsync();
+        }
+
         /// <summary>
         /// 登録結果を保存する
         /// </summary>
@@ -80,6 +103,7 @@ namespace BelreMex.Setting
             if (string.IsNullOrEmpty(UserId)) return true;
             if (!Common.Functions.DeserializeObject(Store.GetString("UserSettings", ""), out UserSettingItems items)) return false;
             items.Lang = Lang;
+            items.DeviceToken = Store.GetString("DeviceToken", "");
             items.Push = IsRecivedBousaiMail || IsRecivedNotice;
             items.PushSettings = new PushSettings { BousaiMail = IsRecivedBousaiMail, Notice = IsRecivedNotice };
             var result = await App.WebRequest.PostJsonAsync(App.WebRequest.GetUrl("register/device"), JsonConvert.SerializeObject(items), 5);

@@ -88,7 +88,7 @@ namespace BelreMex.Pages.Tutorial
                 Order = ToolbarItemOrder.Primary
             });
             // Wrapping in a NavigationPage gives the modal a bar to hold the close item.
-            var nv = new NavigationPage(tutorial)
+            var nv = new Xamarin.Forms.NavigationPage(tutorial)
             {
                 BarTextColor = Color.White
             };
