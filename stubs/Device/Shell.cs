@@ -30,7 +30,6 @@ sealed class Shell
             ["wait"] = Wait,
             ["quit"] = _ => Quit(),
         };
-        MainLoop.Idle += Stir;
         Screen.Changed += Stir;
         MainLoop.Unhandled += e => Note(Crash(e));
         DeviceEffects.Reported += line =>
@@ -73,17 +72,32 @@ sealed class Shell
         }
     }
 
-    // Waits until the main loop and the screen have been quiet for a moment (at most a few seconds), then prints.
+    // Waits until the screen has stayed the same for a moment (at most a few seconds), then prints.
     void Show()
     {
-        var start = lastActivity = DateTime.UtcNow;
-        while (DateTime.UtcNow - lastActivity < TimeSpan.FromMilliseconds(300) && DateTime.UtcNow - start < TimeSpan.FromSeconds(3))
-            Thread.Sleep(25);
-        var screen = MainLoop.Invoke(() =>
+        var start = DateTime.UtcNow;
+        string last = null;
+        ScreenText screen;
+        while (true)
         {
-            Screen.Update();
-            return ScreenText.Read();
-        });
+            Thread.Sleep(300);
+            try
+            {
+                screen = MainLoop.Invoke(() =>
+                {
+                    Screen.Update();
+                    return ScreenText.Read();
+                });
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(Crash(e));
+                return;
+            }
+            var text = string.Join("\n", screen.Lines);
+            if ((text == last && DateTime.UtcNow - lastActivity > TimeSpan.FromMilliseconds(300)) || DateTime.UtcNow - start > TimeSpan.FromSeconds(3)) break;
+            last = text;
+        }
         Console.WriteLine("┌" + new string('─', 47));
         foreach (var line in screen.Lines) Console.WriteLine("│ " + line);
         Console.WriteLine("└" + new string('─', 47));

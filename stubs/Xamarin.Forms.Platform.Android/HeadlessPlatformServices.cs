@@ -66,7 +66,7 @@ namespace Xamarin.Forms.Platform.Android
             return await response.Content.ReadAsStreamAsync();
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
         public void OpenUriAction(Uri uri) => DeviceEffects.Report($"open {uri}");
 
@@ -110,17 +110,38 @@ namespace Xamarin.Forms.Platform.Android
         static double Bound(double constraint, double fallback) => double.IsInfinity(constraint) ? fallback : constraint;
     }
 
-    /// <summary>Animations finish at once: there is no screen to animate on.</summary>
+    /// <summary>The app's isolated storage (Xamarin.Forms keeps downloaded images there), in the app's files.</summary>
+    class IsolatedStorage : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".isolated-storage", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+    }
+
+    /// <summary>Animations run in real time, ticking on the main thread about 60 times a second.</summary>
     class HeadlessTicker : Ticker
     {
-        public override bool SystemEnabled => false;
+        Timer timer;
 
         protected override void DisableTimer()
         {
+            timer?.Dispose();
+            timer = null;
         }
 
         protected override void EnableTimer()
         {
+            timer = new Timer(_ => MainLoop.Post(() => SendSignals()), null, 16, 16);
         }
     }
 

@@ -15,6 +15,8 @@ namespace Xamarin.Forms.Platform.Android
 
         static readonly List<Page> shown = new List<Page>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
+        static Page lastMain;
+        static Application lastApp;
 
         /// <summary>The pages on screen, the one in front last.</summary>
         public static IReadOnlyList<Page> Shown => shown;
@@ -47,11 +49,25 @@ namespace Xamarin.Forms.Platform.Android
             Changed?.Invoke();
         }
 
+        internal static void OnChanged() => Changed?.Invoke();
+
         /// <summary>Brings the pages on screen up to date with the application's page tree.</summary>
         public static void Update()
         {
             var now = new List<Page>();
+            if (Application.Current != lastApp)
+            {
+                // A new start of the app: what the one before had open is gone.
+                lastApp = Application.Current;
+                dialogs.Clear();
+            }
             var main = Application.Current?.MainPage;
+            if (main != lastMain)
+            {
+                // A new main page replaces everything on screen, the modal pages too.
+                lastMain = main;
+                while (main != null && main.Navigation.ModalStack.Count > 0) main.Navigation.PopModalAsync(false);
+            }
             if (main != null)
             {
                 var layers = new List<Page> { main };
@@ -101,6 +117,7 @@ namespace Xamarin.Forms.Platform.Android
         static void EnablePlatform(Element element)
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
+            if (element is WebView web) WebViews.Show(web);
             foreach (var child in ((IElementController)element).LogicalChildren.ToList()) EnablePlatform(child);
         }
     }

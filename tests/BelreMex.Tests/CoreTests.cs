@@ -18,7 +18,7 @@ namespace BelreMex.Tests
             var welcome = MainLoop.Invoke(() => (app.MainPage as NavigationPage)?.CurrentPage as WelcomePage);
             Assert.NotNull(welcome);
             Assert.IsType<WelcomeView1>(welcome.Content);
-            Assert.Contains(welcome, Screen.Shown);
+            Assert.True(MainLoop.Invoke(() => Screen.Shown.Contains(welcome)));
         }
 
         [Fact]

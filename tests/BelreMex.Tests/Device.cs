@@ -54,6 +54,17 @@ namespace BelreMex.Tests
                 foreach (var e in All(child)) yield return e;
         }
 
+        /// <summary>
+        /// Taps the button until what it does has happened (App.Processing refuses a tap within
+        /// 0.3 s of the one before, as it would a user's).
+        /// </summary>
+        public static void Tap(Button button, Func<bool> happened)
+        {
+            var end = DateTime.UtcNow + Timeout;
+            do MainLoop.Invoke(() => ((IButtonController)button).SendClicked());
+            while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
+        }
+
         public static Dialog WaitDialog()
         {
             Assert(MainLoop.WaitFor(() => Screen.Dialogs.Count > 0, Timeout), "no dialog opened");
@@ -67,7 +78,8 @@ namespace BelreMex.Tests
 
         static void Assert(bool condition, string what)
         {
-            if (!condition) throw new Xunit.Sdk.XunitException(what + string.Concat(Errors.Select(e => "\n" + e)));
+            if (!condition) throw new Xunit.Sdk.XunitException(what + MainLoop.Invoke(() => $" (on {Screen.Shown.LastOrDefault()}"
+                + string.Concat(Screen.Dialogs.Select(d => $", alert {d.Title}: {d.Message}")) + ")") + string.Concat(Errors.Select(e => "\n" + e)));
         }
     }
 }

@@ -55,6 +55,20 @@ namespace BelreMex.Setting
             return false;
         }
 
+        /// <summary>防災情報のプッシュ通知の設定を変えてサーバーへ送る</summary>
+        /// <returns>送れなかった場合は元に戻してFalse</returns>
+        public Task<bool> ChangeRecivedBousaiMail(bool isRecived)
+        {
+            return ChangePushSetting(Lang, isRecived, IsRecivedNotice, true);
+        }
+
+        /// <summary>お知らせのプッシュ通知の設定を変えてサーバーへ送る</summary>
+        /// <returns>送れなかった場合は元に戻してFalse</returns>
+        public Task<bool> ChangeRecivedNotice(bool isRecived)
+        {
+            return ChangePushSetting(Lang, IsRecivedBousaiMail, isRecived, true);
+        }
+
         /// <summary>
         /// プッシュ通知のトークンを保存し、登録済みならサーバーへ送る
         /// </summary>
