@@ -74,7 +74,7 @@ namespace Xamarin.Forms.Platform.Android
                 layers.AddRange(main.Navigation.ModalStack);
                 // A modal with a see-through background leaves the pages under it on screen.
                 int first = layers.Count - 1;
-                while (first > 0 && layers[first].BackgroundColor.A < 1) first--;
+                while (first > 0 && !layers[first].BackgroundColor.IsDefault && layers[first].BackgroundColor.A < 1) first--;
                 foreach (var layer in layers.Skip(first)) AddChain(layer, now);
             }
             var gone = shown.Where(p => !now.Contains(p)).Reverse().ToList();
