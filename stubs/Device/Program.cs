@@ -11,7 +11,7 @@ namespace Device;
 
 static class Program
 {
-    const string Usage = "usage: dotnet run --project stubs/Device [-- --data <folder>]";
+    const string Usage = "usage: dotnet run --project stubs/Device [-- --data <folder>] [--server <url>]";
 
     static int Main(string[] args)
     {
@@ -19,6 +19,12 @@ static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--server" && i + 1 < args.Length)
+            {
+                // The app's server settings, for a server stand-in started with other --urls.
+                BelreMex.Common.Constants.ApiUrl = args[++i].TrimEnd('/') + "/";
+                BelreMex.Common.Constants.CdnUrl = BelreMex.Common.Constants.ApiUrl + "cdn/";
+            }
             else
             {
                 Console.Error.WriteLine(Usage);
