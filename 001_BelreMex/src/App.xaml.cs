@@ -11,6 +11,9 @@ using BelreMex.Setting;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+// XAML is compiled (XamlC) in the whole library.
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
+
 namespace BelreMex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

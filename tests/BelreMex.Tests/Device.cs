@@ -50,7 +50,13 @@ namespace BelreMex.Tests
         static IEnumerable<Element> All(Element root)
         {
             yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren)
+            var children = ((IElementController)root).LogicalChildren.AsEnumerable();
+            if (root is ListView list)
+            {
+                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                children = children.Concat(list.IsGroupingEnabled ? Enumerable.Range(0, rows.Count).SelectMany(g => rows.GetGroup(g)) : rows);
+            }
+            foreach (var child in children.ToList())
                 foreach (var e in All(child)) yield return e;
         }
 
@@ -63,6 +69,27 @@ namespace BelreMex.Tests
             var end = DateTime.UtcNow + Timeout;
             do MainLoop.Invoke(() => ((IButtonController)button).SendClicked());
             while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
+        }
+
+        /// <summary>Taps the list's row whose item matches, as a touch on it does.</summary>
+        public static void TapRow(ListView list, Func<object, bool> match)
+        {
+            MainLoop.Invoke(() =>
+            {
+                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                for (int g = 0; g < (list.IsGroupingEnabled ? rows.Count : 1); g++)
+                {
+                    var group = list.IsGroupingEnabled ? rows.GetGroup(g) : rows;
+                    for (int i = 0; i < group.Count; i++)
+                    {
+                        if (!match(group[i].BindingContext)) continue;
+                        if (list.IsGroupingEnabled) list.NotifyRowTapped(g, i, group[i]);
+                        else list.NotifyRowTapped(i, group[i]);
+                        return;
+                    }
+                }
+                throw new Xunit.Sdk.XunitException("no such row");
+            });
         }
 
         public static Dialog WaitDialog()

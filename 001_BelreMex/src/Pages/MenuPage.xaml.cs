@@ -32,6 +32,7 @@ namespace BelreMex.Pages
                 new ViewModel { GroupId=2, GroupName=Translate.Get("Useful"), Id=21, Title=Translate.Get("Tool") },
                 new ViewModel { GroupId=2, GroupName=Translate.Get("Useful"), Id=23, Title=Translate.Get("Link") },
                 new ViewModel { GroupId=4, GroupName=Translate.Get("HelpSupport"), Id=41, Title=Translate.Get("Help") },
+                new ViewModel { GroupId=4, GroupName=Translate.Get("HelpSupport"), Id=42, Title=Translate.Get("Tutorial") },
                 new ViewModel { GroupId=4, GroupName=Translate.Get("HelpSupport"), Id=43, Title=Translate.Get("Contact") },
                 new ViewModel { GroupId=5, GroupName=Translate.Get("SettingLanguage"), Id=45, Title=Languages[App.User.Lang]},
                 new ViewModel { GroupId=5, GroupName=Translate.Get("PushNofitication"), Id=46, Title=Translate.Get("RecivedDisasterInfo"), ArrowVisible=false, SwitchVisible=true, SwitchToggled=App.User.IsRecivedBousaiMail },

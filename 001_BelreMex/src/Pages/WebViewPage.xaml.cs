@@ -158,10 +158,11 @@ namespace BelreMex.Pages
             Uri uri = new Uri(e.Url);
 
             // メールが含まれているものは、本体で開くのをやめる
-            if (uri.ToString().Contains("@") || IsNavigate)
+            if (uri.ToString().Contains("@") || (IsNavigate && !LoadedUrl.Equals(e.Url)))
             {
-                // When IsNavigate is set, every navigation is cancelled here, including the page's
-                // own later link clicks, so each one opens as a new modal page instead.
+                // When IsNavigate is set, every navigation but the load of the current page is
+                // cancelled here, including the page's own later link clicks, so each one opens as
+                // a new modal page instead.
                 e.Cancel = true;
                 Navigate(new Uri(e.Url));
             }
