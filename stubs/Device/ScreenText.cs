@@ -144,6 +144,10 @@ sealed class ScreenText
             case WebView web:
                 Line("web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source == null ? "(blank)" : "(html)"));
                 return;
+            case Image image when image.Source is FileImageSource file && System.IO.Path.IsPathRooted(file.File):
+                // A picture from the app's downloaded files (icons are left out).
+                Line("image: " + System.IO.Path.GetFileName(file.File));
+                break;
             case ActivityIndicator busy:
                 if (busy.IsRunning) Line("(busy)");
                 return;

@@ -71,6 +71,13 @@ namespace BelreMex.Tests
             while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
         }
 
+        /// <summary>Taps a view that has a tap gesture (App.Processing's 0.3 s is waited out first).</summary>
+        public static void TapView(View view)
+        {
+            System.Threading.Thread.Sleep(350);
+            MainLoop.Invoke(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+        }
+
         /// <summary>Taps the list's row whose item matches, as a touch on it does.</summary>
         public static void TapRow(ListView list, Func<object, bool> match)
         {

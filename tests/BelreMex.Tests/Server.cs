@@ -32,8 +32,8 @@ namespace BelreMex.Tests
             Constants.CdnUrl = $"http://127.0.0.1:{port}/cdn/";
         }
 
-        /// <summary>A copy of the fixture, with app.json changed by the function.</summary>
-        public static string FixtureWith(Func<string, string> changeAppJson)
+        /// <summary>A copy of the fixture, with one file (a path under data/data) changed by the function.</summary>
+        public static string FixtureWith(string path, Func<string, string> change)
         {
             var copy = Device.NewFolder();
             foreach (var file in Directory.GetFiles(Fixture, "*", SearchOption.AllDirectories))
@@ -42,8 +42,8 @@ namespace BelreMex.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            var appJson = Path.Combine(copy, "data", "app.json");
-            File.WriteAllText(appJson, changeAppJson(File.ReadAllText(appJson)));
+            var changed = Path.Combine(copy, "data", path);
+            File.WriteAllText(changed, change(File.ReadAllText(changed)));
             return copy;
         }
 

@@ -26,6 +26,14 @@ namespace BelreMex.Tests
             return app;
         }
 
+        /// <summary>A later launch on a registered device, up to its main screen.</summary>
+        public static App LaterLaunch(string folder)
+        {
+            var app = Device.Start(folder);
+            Device.WaitFor(() => app.MainPage is MainPage, "the main page did not open");
+            return app;
+        }
+
         [Fact]
         public void FirstLaunchDownloadsRegistersAndShowsTheMainPage()
         {
@@ -71,7 +79,7 @@ namespace BelreMex.Tests
             File.Delete(help);
             File.Delete(polygon);
 
-            using var server = new Server(Server.FixtureWith(json => json.Replace("\"Contents\": \"1\"", "\"Contents\": \"2\"")));
+            using var server = new Server(Server.FixtureWith("app.json", json => json.Replace("\"Contents\": \"1\"", "\"Contents\": \"2\"")));
             var app = Device.Start(folder);
             Device.WaitFor(() => app.MainPage is MainPage, "the main page did not open");
             Assert.True(File.Exists(help));
@@ -85,7 +93,7 @@ namespace BelreMex.Tests
             var folder = Device.NewFolder();
             using (new Server()) FirstLaunch(folder);
 
-            using var server = new Server(Server.FixtureWith(json => json.Replace("\"EndOfServiceDate\": null", "\"EndOfServiceDate\": \"2026-01-01\"")));
+            using var server = new Server(Server.FixtureWith("app.json", json => json.Replace("\"EndOfServiceDate\": null", "\"EndOfServiceDate\": \"2026-01-01\"")));
             var app = Device.Start(folder);
             Assert.Equal(Localization.Translate.Get("AppServiceEnd"), Device.WaitDialog().Message);
             System.Threading.Thread.Sleep(500);

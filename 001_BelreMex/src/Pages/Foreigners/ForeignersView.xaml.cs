@@ -47,7 +47,7 @@ namespace BelreMex.Pages.Foreigners
 			//通信結果チェック
 			if (Common.Functions.DeserializeObject(
 				result,
-				out ObservableCollection<ForeignersItems> linkCollection) == false)
+				out ObservableCollection<LinkItems> linkCollection) == false)
 			{
 				return false;
 			}
@@ -55,14 +55,15 @@ namespace BelreMex.Pages.Foreigners
 			// ItemsSource drives the list view, so it is replaced on the UI thread.
 			Device.BeginInvokeOnMainThread(() =>
 			{
-				// The second OrderBy re-sorts by SortOrder; being stable, it leaves Type only as a
-				// tie-breaker. GroupBy keeps groups in order of each TypeName's first item.
+				// Sorted by Type, then SortOrder within it. GroupBy keeps groups in order of each
+				// TypeName's first item.
 				this.ItemsSource = linkCollection
 					.OrderBy(p => p.Type)
-					.OrderBy(p => p.SortOrder)
+					.ThenBy(p => p.SortOrder)
 					.GroupBy(p => p.TypeName)
-					.Select(p => new ObservableGroupCollection<string, ForeignersItems>(p))
+					.Select(p => new ObservableGroupCollection<string, LinkItems>(p))
 					.ToList();
+				this.ListFooter.IsVisible = linkCollection.Count == 0;
 			});
 
 			this.IsRefreshing = false;
@@ -74,7 +75,7 @@ namespace BelreMex.Pages.Foreigners
 		{
 			// Clearing the selection lets the same row be tapped again.
 			this.SelectedItem = null;
-			Browser.OpenAsync(new Uri((e.Item as ForeignersItems).Link));
+			Browser.OpenAsync(new Uri((e.Item as LinkItems).Link));
 		}
 	}
 }

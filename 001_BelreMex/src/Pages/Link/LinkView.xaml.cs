@@ -64,6 +64,7 @@ namespace BelreMex.Pages.Link
 				ItemsSource = linkCollection
 				.OrderBy(p => p.Type).ThenBy(p => p.SortOrder).GroupBy(p => p.TypeName)
 				 .Select(p => new ObservableGroupCollection<string, LinkItems>(p)).ToList();
+				ListFooter.IsVisible = linkCollection.Count == 0;
 			});
 
 			IsRefreshing = false;

@@ -48,14 +48,15 @@ namespace BelreMex.Pages.SocialNetwork
             // ItemsSource is bound to the UI, so it must be replaced on the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {
-                // OrderBy is stable, so the list ends up sorted by SortOrder with Type breaking
-                // ties. GroupBy keeps headers in the order each TypeName first appears.
+                // Sorted by Type, then SortOrder within it. GroupBy keeps headers in the order each
+                // TypeName first appears.
                 ItemsSource = linkCollection
                                                 .OrderBy(p => p.Type)
-                                                .OrderBy(p => p.SortOrder)
+                                                .ThenBy(p => p.SortOrder)
                                                 .GroupBy(p => p.TypeName)
                                                 .Select(p => new ObservableGroupCollection<string, LinkItems>(p))
                                                 .ToList();
+                ListFooter.IsVisible = linkCollection.Count == 0;
             });
 
             IsRefreshing = false;
