@@ -28,6 +28,7 @@ sealed class Shell
             ["type"] = Type,
             ["back"] = Back,
             ["wait"] = Wait,
+            ["push"] = Push,
             ["quit"] = _ => Quit(),
         };
         Screen.Changed += Stir;
@@ -167,6 +168,31 @@ sealed class Shell
             Quit();
         }
         return false;
+    }
+
+    // Delivers a push message with these data keys to the app's messaging service, as Firebase does
+    // (on a worker thread): "push id=12 type=bousai_mail message=Heavy rain warning".
+    bool Push(string keys)
+    {
+        var data = new Dictionary<string, string>();
+        string last = null;
+        foreach (var word in keys.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        {
+            int eq = word.IndexOf('=');
+            if (eq > 0) data[last = word[..eq]] = word[(eq + 1)..];
+            else if (last != null) data[last] += " " + word;
+        }
+        var service = Assembly.Load("BelreMex.Droid").GetTypes().Single(t => t.IsSubclassOf(typeof(Firebase.Messaging.FirebaseMessagingService)));
+        try
+        {
+            System.Threading.Tasks.Task.Run(() => ((Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(service))
+                .OnMessageReceived(new Firebase.Messaging.RemoteMessage(data))).Wait();
+        }
+        catch (Exception e)
+        {
+            Note(Crash(e));
+        }
+        return true;
     }
 
     bool Wait(string seconds)
