@@ -28,6 +28,9 @@ sealed class Shell
             ["type"] = Type,
             ["back"] = Back,
             ["wait"] = Wait,
+            // The app goes to the background, and comes back to the foreground.
+            ["home"] = _ => { Touch(activity.PerformPause); return true; },
+            ["open"] = _ => { Touch(activity.PerformResume); return true; },
             ["quit"] = _ => Quit(),
         };
         Screen.Changed += Stir;

@@ -20,6 +20,7 @@ namespace Android.App
     public class Activity : Context
     {
         public IWindowManager WindowManager { get; } = new DeviceWindowManager();
+        public Window Window { get; } = new Window();
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
@@ -28,10 +29,13 @@ namespace Android.App
         // Not handled by the app: Android closes the activity.
         public virtual void OnBackPressed() => DeviceEffects.Report($"finish: {GetType().Name}");
 
-        // Host entry points: the device stand-in drives the activity's life cycle through these.
+        bool resumed;
+
+        // Host entry points: the device stand-in drives the activity's life cycle through these
+        // (like Android, resume and pause only when the activity is not already in that state).
         public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
-        public void PerformResume() => OnResume();
-        public void PerformPause() => OnPause();
+        public void PerformResume() { if (!resumed) { resumed = true; OnResume(); } }
+        public void PerformPause() { if (resumed) { resumed = false; OnPause(); } }
     }
 
     public class Service : Context { }

@@ -314,6 +314,20 @@ namespace Android.Content.Res
 
         /// <summary>Assets/NAME next to the running assembly.</summary>
         public Stream Open(string fileName) => System.IO.File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", fileName));
+
+        public AssetFileDescriptor OpenFd(string fileName)
+        {
+            using var stream = Open(fileName);
+            return new AssetFileDescriptor(fileName, stream.Length);
+        }
+    }
+
+    public class AssetFileDescriptor : Java.Lang.Object
+    {
+        internal AssetFileDescriptor(string name, long length) { Name = name; Length = length; }
+
+        internal string Name { get; }
+        public long Length { get; }
     }
 
     public class ColorStateList : Java.Lang.Object

@@ -1,28 +1,46 @@
-// Stand-in for Android.Hardware.Camera2 of Mono.Android: a device with no camera; compile-level.
+// Stand-in for Android.Hardware.Camera2 of Mono.Android: one back camera with a flash, whose torch mode is shown as a device effect; capture is compile-level.
 using System;
 using System.Collections.Generic;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 
 namespace Android.Hardware.Camera2
 {
     public class CameraManager : Java.Lang.Object
     {
-        public string[] GetCameraIdList() => new string[0];
+        // The device's cameras by id.
+        static readonly Dictionary<string, CameraCharacteristics> cameras = new Dictionary<string, CameraCharacteristics>
+        {
+            ["0"] = new CameraCharacteristics(LensFacing.Back, true),
+        };
+
+        public string[] GetCameraIdList() => new List<string>(cameras.Keys).ToArray();
 
         public CameraCharacteristics GetCameraCharacteristics(string cameraId) =>
-            throw new ArgumentException($"No camera with id {cameraId}");
+            cameras.TryGetValue(cameraId, out var camera) ? camera : throw new ArgumentException($"No camera with id {cameraId}");
+
+        public void SetTorchMode(string cameraId, bool enabled)
+        {
+            if (!(bool)GetCameraCharacteristics(cameraId).Get(CameraCharacteristics.FlashInfoAvailable))
+                throw new ArgumentException($"Camera {cameraId} has no flash unit");
+            DeviceEffects.Report(enabled ? "torch: on" : "torch: off");
+        }
 
         public void OpenCamera(string cameraId, CameraDevice.StateCallback callback, Handler handler) { }
     }
 
     public class CameraCharacteristics : Java.Lang.Object
     {
-        CameraCharacteristics() { }
+        readonly Dictionary<Key, object> values;
+
+        internal CameraCharacteristics(LensFacing facing, bool flash) =>
+            values = new Dictionary<Key, object> { [LensFacing] = (int)facing, [FlashInfoAvailable] = flash };
 
         public static Key LensFacing { get; } = new Key();
+        public static Key FlashInfoAvailable { get; } = new Key();
 
-        public object Get(Key key) => null;
+        public object Get(Key key) => values.TryGetValue(key, out var value) ? value : null;
 
         public sealed class Key : Java.Lang.Object { }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Views of Mono.Android: views keep their state and children; nothing reaches a screen.
+// Stand-in for Android.Views of Mono.Android: views keep their state and children; nothing reaches a screen but the window's brightness.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -181,6 +181,32 @@ namespace Android.Views
         internal Display() { }
 
         public void GetMetrics(DisplayMetrics outMetrics) => DisplayMetrics.Fill(outMetrics);
+    }
+
+    /// <summary>An activity's window; applying attributes with a screen brightness shows it as a device effect.</summary>
+    public class Window : Java.Lang.Object
+    {
+        WindowManagerLayoutParams attributes = new WindowManagerLayoutParams();
+
+        public WindowManagerLayoutParams Attributes
+        {
+            get => attributes;
+            set
+            {
+                attributes = value;
+                Runtime.DeviceEffects.Report("brightness: " + (value.ScreenBrightness < 0 ? "system setting"
+                    : value.ScreenBrightness.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)));
+            }
+        }
+    }
+
+    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    {
+        public const float BrightnessOverrideNone = -1f;
+
+        public WindowManagerLayoutParams() : base(-1, -1) { }
+
+        public float ScreenBrightness { get; set; } = BrightnessOverrideNone;
     }
 
     class DeviceWindowManager : Java.Lang.Object, IWindowManager

@@ -1,4 +1,4 @@
-// Stand-in for the Java base types of Mono.Android: every Android class derives from Object.
+// Stand-in for the Java base types of Mono.Android: every Android class derives from Object; IllegalStateException.
 using System;
 
 namespace Java.Lang
@@ -15,4 +15,6 @@ namespace Java.Lang
         {
         }
     }
+
+    public class IllegalStateException : Exception { }
 }
