@@ -291,7 +291,7 @@ sealed class ScreenText
 
     static string ImageName(ImageSource source) => source switch
     {
-        FileImageSource file => file.File,
+        FileImageSource file => System.IO.Path.GetFileNameWithoutExtension(file.File),
         UriImageSource uri => uri.Uri?.Segments.LastOrDefault(),
         _ => null,
     };

@@ -29,6 +29,9 @@ sealed class Shell
             ["back"] = Back,
             ["wait"] = Wait,
             ["push"] = Push,
+            // The app goes to the background, and comes back to the foreground.
+            ["home"] = _ => { Touch(activity.PerformPause); return true; },
+            ["open"] = _ => { Touch(activity.PerformResume); return true; },
             ["quit"] = _ => Quit(),
         };
         Screen.Changed += Stir;
