@@ -61,7 +61,7 @@ namespace BelreMex.Pages
             // page.
             if (App.WebRequest.CheckResponse(html) == false || html == WebRequest.RESPONSE_404)
             {
-                html = Functions.GetNetworkErrorHtml();
+                html = Functions.GetNetworkPageErrorHtml();
             }
 
             var source = new HtmlWebViewSource

@@ -12,6 +12,7 @@ using Android.OS;
 using TextureView = Android.Views.TextureView;
 using Size = Xamarin.Forms.Size;
 
+[assembly: ExportRenderer(typeof(CameraPreview), typeof(CameraPreviewRenderer))]
 namespace BelreMex.Droid.Renderers;
 
 /// <summary>

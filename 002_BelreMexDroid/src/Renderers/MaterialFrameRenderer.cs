@@ -4,6 +4,7 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Frame = Xamarin.Forms.Frame;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BelreMex.Views.MaterialFrame), typeof(BelreMex.Droid.Renderers.MaterialFrameRenderer))]
 namespace BelreMex.Droid.Renderers;
 
 /// <summary>
