@@ -13,19 +13,20 @@ namespace BelreMex.Views
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(LinkerLabel), null);
 
+        /// <summary>Label の Text は FormattedText と両立しないので、文はこちらで受けて FormattedText にする</summary>
+        public static new readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(LinkerLabel), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((LinkerLabel)bindable).FormattedText = newValue == null ? null : ((LinkerLabel)bindable).Linked((string)newValue));
+
         public ICommand Command
         {
             get { return (ICommand)GetValue(CommandProperty); }
             set { SetValue(CommandProperty, value); }
         }
 
-        protected override void OnPropertyChanged(string propertyName = null)
+        public new string Text
         {
-            base.OnPropertyChanged(propertyName);
-            if (propertyName == TextProperty.PropertyName && Text != null)
-            {
-                FormattedText = Linked(Text);
-            }
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
         }
 
         FormattedString Linked(string text)

@@ -73,8 +73,8 @@ namespace BelreMex.Pages.DisasterInfo
             // method can return true before this block runs.
             Device.BeginInvokeOnMainThread(() =>
             {
-                // Newest first by Updated. An empty list shows the NoData footer instead of rows.
-                var data = message.OrderByDescending(x => x.Updated).ToArray();
+                // Newest first by UpdatedAt. An empty list shows the NoData footer instead of rows.
+                var data = message.OrderByDescending(x => x.UpdatedAt).ToArray();
                 ItemsSource = data;
                 FooterMessage.IsVisible = data.Length == 0;
             });
