@@ -87,6 +87,7 @@ namespace BelreMex.LocalStorage
 
         public void Dispose()
         {
+            _db.Dispose();
             GC.SuppressFinalize(this);
         }
 

@@ -68,12 +68,13 @@ namespace BelreMex.Pages.Home
         var url = App.WebRequest.GetUrl($"data/html/notice/{noticeItems.Language}/{noticeItems.Id}.html?tm={Functions.GetNowUnixTime()}");
         Navigation.PushAsync(new WebViewPage(Translate.Get("Notice"), url, false, false, false, (obj, args) =>
         {
+          NoticeItems oldItem;
           using (var db = new DbNotice())
           {
             var items = db.GetItems().ToList();
-            var oldItem = items.Where(x => x.Id == noticeItems.Id).FirstOrDefault();
-            // A notice counts as unread only when its id is not yet stored locally.
-            noticeItems.IsUnread = (oldItem == null);
+            oldItem = items.Where(x => x.Id == noticeItems.Id).FirstOrDefault();
+            // A notice counts as unread until its stored row is marked read.
+            noticeItems.IsUnread = (oldItem == null || oldItem.IsUnread);
           }
 
           if (noticeItems.IsUnread)
@@ -81,7 +82,7 @@ namespace BelreMex.Pages.Home
             using (var db = new DbNotice())
             {
               noticeItems.IsUnread = false;
-              db.SaveItem(noticeItems, true);
+              db.SaveItem(noticeItems, oldItem == null);
             }
           }
         }), App.Animation);

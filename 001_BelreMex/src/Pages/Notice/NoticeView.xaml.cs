@@ -63,23 +63,24 @@ namespace BelreMex.Pages.Notice
                 Navigation.PushAsync(new WebViewPage(Translate.Get("Notice"), url, false, false, false, (obj, args) =>
                 {
                     // 未読なら既読になったか確認してみる
+                    NoticeItems localItem;
                     using (var dbNotice = new DbNotice())
                     {
                         // Read state is re-checked against local storage because the item may
                         // already have been recorded elsewhere.
-                        var localItem = dbNotice.GetItems().ToList().Where(x => x.Id == item.Id).FirstOrDefault();
-                        item.IsUnread = (localItem == null);
+                        localItem = dbNotice.GetItems().ToList().Where(x => x.Id == item.Id).FirstOrDefault();
+                        item.IsUnread = (localItem == null || localItem.IsUnread);
                     }
 
-                    // Only a first read saves and notifies; a notice already in storage is left
-                    // alone.
+                    // Only a first read saves and notifies; a notice already stored as read is
+                    // left alone.
                     if (item.IsUnread)
                     {
                         // ローカルストレージに保存して未読解除
                         using (var dbNotice = new DbNotice())
                         {
                             item.IsUnread = false;
-                            dbNotice.SaveItem(item, true);
+                            dbNotice.SaveItem(item, localItem == null);
                         }
 
                         Handler?.Invoke(ItemsSource, null);
@@ -99,9 +100,12 @@ namespace BelreMex.Pages.Notice
             // jsonをデシリアライズ
             if (!Functions.DeserializeObject(json, out List<NoticeItems> noticeList))
             {
-                // A failed deserialization leaves the current list untouched and lets the caller
-                // report the error.
-                return false;
+                // 通信できない時は保存した一覧を表示 (無ければエラー)
+                using (var dbNotice = new DbNotice())
+                {
+                    noticeList = dbNotice.GetItems().Where(x => x.Language == App.User.Lang).ToList();
+                }
+                if (noticeList.Count == 0) return false;
             }
 
             // ItemsSource and the footer are UI state, so the update runs on the main thread; true
@@ -111,16 +115,18 @@ namespace BelreMex.Pages.Notice
                 // 表示可能件数のみ抽出、更新日でソート
                 var noticeItems = noticeList.Where(x => x.PublishStart.Date <= DateTime.Now.Date && x.PublishEnd.Date >= DateTime.Now.Date).Select(x => x).OrderByDescending(x => x.UpdatedAt).ToList();
 
-                // 未読件数を取得
+                // 未読件数を取得し、一覧を既読状態と共に保存
                 using (var dbNotice = new DbNotice())
                 {
                     var localItems = dbNotice.GetItems().ToList();
-                    foreach (var item in noticeItems)
+                    foreach (var item in noticeList)
                     {
                         var localItem = localItems.Where(x => x.Id == item.Id).FirstOrDefault();
-                        // A notice counts as unread exactly when no stored row has its Id.
-                        item.IsUnread = (localItem == null);
+                        // A notice counts as unread until its stored row is marked read.
+                        item.IsUnread = (localItem == null || localItem.IsUnread);
                     }
+                    dbNotice.Delete();
+                    dbNotice.InsertAll(noticeList);
                 }
 
                 // Setting null first forces the list to rebind even if the new list equals the old
