@@ -115,7 +115,15 @@ sealed class ScreenText
         switch (e)
         {
             case Label label:
-                Line(controlOf.TryGetValue(label, out var control) ? Mark(control) + " " + Text(label) : Text(label));
+                // Spans with a tap (links) are touched by their text and shown as {text}.
+                var links = label.FormattedText?.Spans.Where(sp => sp.GestureRecognizers.OfType<TapGestureRecognizer>().Any()).ToList() ?? new();
+                foreach (var link in links)
+                    Target(GestureRank, new[] { link.Text }, () => link.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(label));
+                var line = links.Count == 0 ? Text(label) : string.Concat(label.FormattedText.Spans.Select(sp => links.Contains(sp) ? "{" + sp.Text + "}" : sp.Text));
+                Line(controlOf.TryGetValue(label, out var control) ? Mark(control) + " " + line : line);
+                return;
+            case BoxView dot when dot.WidthRequest > 0 && dot.WidthRequest <= 16 && dot.HeightRequest == dot.WidthRequest:
+                Line("●");
                 return;
             case Button button:
                 var caption = string.IsNullOrEmpty(button.Text) ? ImageName(button.ImageSource) : button.Text;
@@ -143,6 +151,10 @@ sealed class ScreenText
                 return;
             case WebView web:
                 Line("web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source == null ? "(blank)" : "(html)"));
+                // The loaded page: its title, then the start of its text.
+                var page = WebViews.Text(web);
+                if (!string.IsNullOrEmpty(WebViews.Title(web))) Line("  " + WebViews.Title(web));
+                if (!string.IsNullOrEmpty(page)) Line("  " + (page.Length > 200 ? page[..200] + "…" : page));
                 return;
             case ActivityIndicator busy:
                 if (busy.IsRunning) Line("(busy)");
