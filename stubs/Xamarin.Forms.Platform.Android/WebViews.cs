@@ -38,7 +38,8 @@ namespace Xamarin.Forms.Platform.Android
             var source = view.Source;
             var url = (source as UrlWebViewSource)?.Url;
             var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
-            view.SendNavigating(navigating);
+            // Android raises none for HTML, which it loads with its asset base URL.
+            if (url != null) view.SendNavigating(navigating);
             if (navigating.Cancel) return;
             string html = null;
             try
