@@ -28,6 +28,8 @@ namespace BelreMex.Pages
             {
                 if (Content == LoadingError) Content = Loading;
                 IsLoaded = await LoadingAsync();
+                // タブのページは表示時 (Enter) に読み込む
+                Enter();
             };
             LoadingError = error;
         }
