@@ -24,6 +24,7 @@ static class Program
                 // The app's server settings, for a server stand-in started with other --urls.
                 BelreMex.Common.Constants.ApiUrl = args[++i].TrimEnd('/') + "/";
                 BelreMex.Common.Constants.CdnUrl = BelreMex.Common.Constants.ApiUrl + "cdn/";
+                BelreMex.Common.Constants.PersonFinderUrl = BelreMex.Common.Constants.ApiUrl + "personfinder/japan/";
             }
             else
             {

@@ -1,5 +1,6 @@
 // Stand-in for the app's backend and CDN (not reachable here): serves the files under data/, zips
-// the resource folders there on request and keeps the registered devices in a JSON file.
+// the resource folders there on request and keeps the registered devices in a JSON file; Person
+// Finder's search and write (PersonFinder.cs).
 using System.IO.Compression;
 using System.Reflection;
 using System.Text.Json;
@@ -23,7 +24,10 @@ public static class ServerApp
         b.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         var root = b.Environment.ContentRootPath;
         var data = Path.TrimEndingDirectorySeparator(Path.GetFullPath(b.Configuration["data"] ?? Path.Combine(root, "data")));
-        var users = new Users(Path.GetFullPath(b.Configuration["store"] ?? Path.Combine(root, "store", "users.json")));
+        var store = Path.GetFullPath(b.Configuration["store"] ?? Path.Combine(root, "store", "users.json"));
+        var users = new Users(store);
+        // Person Finder's records go next to the store: users.json → users.pfif.xml
+        var finder = new PersonFinder(Path.ChangeExtension(store, ".pfif.xml"));
         var app = b.Build();
         app.MapGet("/data/{**path}", (string path) => Serve(Path.Combine(data, "data"), path));
         app.MapGet("/cdn/{**path}", (string path) => Serve(Path.Combine(data, "cdn"), path));
@@ -33,10 +37,13 @@ public static class ServerApp
             try { d = await JsonSerializer.DeserializeAsync<Device>(r.Body, Users.Read); } catch (JsonException) { d = null; }
             return d == null ? Results.BadRequest() : Results.Text(JsonSerializer.Serialize(users.Save(d)), Json);
         });
+        app.MapGet("/personfinder/{repo}/api/search", (string q) => Results.Text(finder.Search(q), Xml));
+        app.MapPost("/personfinder/{repo}/api/write", async (HttpRequest r) =>
+            finder.Write(await new StreamReader(r.Body).ReadToEndAsync()) is string status ? Results.Text(status, Xml) : Results.BadRequest());
         return app;
     }
 
-    const string Json = "application/json; charset=utf-8";
+    const string Json = "application/json; charset=utf-8", Xml = "application/xml; charset=utf-8";
 
     /// <summary>The file at path under root, or for "x.zip" with a folder "x" there, that folder zipped.</summary>
     static IResult Serve(string root, string path)

@@ -9,7 +9,10 @@ class Users(string file)
     static readonly JsonSerializerOptions Write = new() { WriteIndented = true };
     static readonly object Gate = new();
 
-    /// <summary>Stores d: a new record with a fresh UserId unless d.UserId is registered, whose record it replaces.</summary>
+    /// <summary>
+    /// Stores d: a new record with a fresh UserId (and a PersonId, the device's id on Person Finder, if it
+    /// has none) unless d.UserId is registered, whose record it replaces.
+    /// </summary>
     public Device Save(Device d)
     {
         lock (Gate)
@@ -17,6 +20,7 @@ class Users(string file)
             var list = File.Exists(file) ? JsonSerializer.Deserialize<List<Device>>(File.ReadAllText(file)) ?? [] : [];
             var i = string.IsNullOrEmpty(d.UserId) ? -1 : list.FindIndex(u => u.UserId == d.UserId);
             if (i < 0) { d.UserId = Guid.NewGuid().ToString("N"); list.Add(d); } else list[i] = d;
+            if (string.IsNullOrEmpty(d.PersonId)) d.PersonId = Guid.NewGuid().ToString("N");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, JsonSerializer.Serialize(list, Write));
             return d;

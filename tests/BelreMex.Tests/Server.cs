@@ -30,6 +30,7 @@ namespace BelreMex.Tests
             app.StartAsync().Wait();
             Constants.ApiUrl = $"http://127.0.0.1:{port}/";
             Constants.CdnUrl = $"http://127.0.0.1:{port}/cdn/";
+            Constants.PersonFinderUrl = $"http://127.0.0.1:{port}/personfinder/japan/";
         }
 
         /// <summary>A copy of the fixture, with app.json changed by the function.</summary>

@@ -19,5 +19,7 @@ namespace BelreMex.Common
         public static string ApiUrl = "http://localhost:5080/";
         /// <summary>CDNのベースURL</summary>
         public static string CdnUrl = "http://localhost:5080/cdn/";
+        /// <summary>Person Finder (安否情報) のベースURL</summary>
+        public static string PersonFinderUrl = "http://localhost:5080/personfinder/japan/";
     }
 }

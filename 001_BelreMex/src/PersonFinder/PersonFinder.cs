@@ -10,10 +10,10 @@ namespace BelreMex.PersonFinder
     public class PersonFinder
     {
         /// <summary>
-        /// Contains one format slot, {0}, for the search query.
+        /// Contains one format slot, {0}, for the search query. Both are built from Constants.PersonFinderUrl.
         /// </summary>
-        public const string READ_URL = "https://google.org/personfinder/japan/api/search?key=YOUR_API_KEY&q={0}";
-        public const string WRITE_URL = "https://google.org/personfinder/japan/api/write?key=YOUR_API_KEY";
+        public static string READ_URL => Common.Constants.PersonFinderUrl + "api/search?key=YOUR_API_KEY&q={0}";
+        public static string WRITE_URL => Common.Constants.PersonFinderUrl + "api/write?key=YOUR_API_KEY";
 
         public PfifSearch Search(string xml)
         {
@@ -21,12 +21,19 @@ namespace BelreMex.PersonFinder
 
             // Removing "pfif:" leaves unprefixed, namespace-less element names that match the
             // XmlRoot and XmlElement names; the same text inside data values is removed too. A
-            // null xml throws here.
-            using (StringReader s_reader = new StringReader(xml.Replace("pfif:", "")))
-            using (XmlReader x_reader = XmlReader.Create(s_reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+            // null xml throws here; a reply that is not PFIF gives null.
+            try
             {
-                XmlSerializer xs = new XmlSerializer(typeof(PfifSearch));
-                result = xs.Deserialize(x_reader) as PfifSearch;
+                using (StringReader s_reader = new StringReader(xml.Replace("pfif:", "")))
+                using (XmlReader x_reader = XmlReader.Create(s_reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                {
+                    XmlSerializer xs = new XmlSerializer(typeof(PfifSearch));
+                    result = xs.Deserialize(x_reader) as PfifSearch;
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
             }
 
             return result;
@@ -42,18 +49,18 @@ namespace BelreMex.PersonFinder
             // Only 1, 2 and 3 map to a label; any other value leaves the sex element empty.
             switch (sex)
             {
-                case 1: sex_string = "男性"; break;
-                case 2: sex_string = "女性"; break;
-                case 3: sex_string = "その他"; break;
+                case 1: sex_string = "male"; break;
+                case 2: sex_string = "female"; break;
+                case 3: sex_string = "other"; break;
             }
 
             string entry_date, expiry_date, xml;
             // The "u" format gives "yyyy-MM-dd HH:mm:ssZ"; replacing the space yields the
             // "yyyy-MM-ddTHH:mm:ssZ" form.
-            entry_date = DateTime.Now.ToString("u").Replace(" ", "T");
+            entry_date = DateTime.UtcNow.ToString("u").Replace(" ", "T");
             // Expires one month after entry; AddMonths moves a day past the target month's end to
             // its last day.
-            expiry_date = DateTime.Now.AddMonths(1).ToString("u").Replace(" ", "T");
+            expiry_date = DateTime.UtcNow.AddMonths(1).ToString("u").Replace(" ", "T");
 
             xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
             xml += "<pfif:pfif xmlns:pfif=\"http://zesty.ca/pfif/1.4\">";

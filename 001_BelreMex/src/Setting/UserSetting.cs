@@ -33,6 +33,13 @@ namespace BelreMex.Setting
 
         public string PersonId => Store.GetString("PersonId", "");
 
+        /// <summary>安否情報の名前・性別 (0:未選択 1:男性 2:女性 3:その他)・電話・位置情報を送るか・メモ</summary>
+        public string SendName => Store.GetString("SendName", "");
+        public int Sex => Store.GetInt("Sex", 0);
+        public string Tel => Store.GetString("Tel", "");
+        public bool IsLocationSend => Store.GetBool("IsLocationSend", false);
+        public string Memo => Store.GetString("Memo", "");
+
         /// <summary>防災情報のプッシュ通知を受け取るか</summary>
         public bool IsRecivedBousaiMail => Store.GetBool("IsRecivedBousaiMail", true);
 
@@ -86,6 +93,16 @@ namespace BelreMex.Setting
             Store.SetString("UserSettings", JsonConvert.SerializeObject(items));
             Store.SetString("UserId", items.UserId);
             Store.SetString("PersonId", items.PersonId);
+        }
+
+        /// <summary>安否情報のプロフィールを保存する</summary>
+        public void ChangeInfo(string name, int sex, string tel, bool isLocationSend, string memo)
+        {
+            Store.SetString("SendName", name);
+            Store.SetInt("Sex", sex);
+            Store.SetString("Tel", tel);
+            Store.SetBool("IsLocationSend", isLocationSend);
+            Store.SetString("Memo", memo);
         }
 
         void Save(string lang, bool bousaiMail, bool notice)

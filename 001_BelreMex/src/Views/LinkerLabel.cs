@@ -12,20 +12,20 @@ namespace BelreMex.Views
         static readonly Regex UrlPattern = new Regex(@"https?://[^\s<>""]+");
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(LinkerLabel), null);
+        // Label's own Text and FormattedText clear each other, so the text is kept here and shown as FormattedText.
+        public static new readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(LinkerLabel), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((LinkerLabel)bindable).FormattedText = newValue == null ? null : ((LinkerLabel)bindable).Linked((string)newValue));
+
+        public new string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
 
         public ICommand Command
         {
             get { return (ICommand)GetValue(CommandProperty); }
             set { SetValue(CommandProperty, value); }
-        }
-
-        protected override void OnPropertyChanged(string propertyName = null)
-        {
-            base.OnPropertyChanged(propertyName);
-            if (propertyName == TextProperty.PropertyName && Text != null)
-            {
-                FormattedText = Linked(Text);
-            }
         }
 
         FormattedString Linked(string text)

@@ -33,7 +33,7 @@ namespace Android.Content
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Get(name);
 
-        public void StartActivity(Intent intent) => DeviceEffects.Report("intent: " + intent.Describe());
+        public void StartActivity(Intent intent) => DeviceEffects.Report("intent: " + intent.Describe(true));
 
         public void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) =>
             DeviceEffects.Report($"grant: {toPackage} {uri}");
@@ -55,13 +55,16 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
-        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionView = "android.intent.action.VIEW", ActionSendto = "android.intent.action.SENDTO";
+        public const string ExtraEmail = "android.intent.extra.EMAIL", ExtraSubject = "android.intent.extra.SUBJECT", ExtraText = "android.intent.extra.TEXT";
 
         readonly Bundle extras = new Bundle();
 
         public Intent(Context packageContext, Type type) { ComponentType = type; }
 
         public Intent(string action) { Action = action; }
+
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
 
         public string Action { get; }
         /// <summary>The component the intent is for (the class given to the constructor).</summary>
@@ -72,6 +75,8 @@ namespace Android.Content
         public ActivityFlags Flags { get; private set; }
 
         public Intent PutExtras(Bundle bundle) { extras.PutAll(bundle); return this; }
+        public Intent PutExtra(string name, string value) { extras.PutString(name, value); return this; }
+        public Intent PutExtra(string name, string[] value) { extras.PutStringArray(name, value); return this; }
         public string GetStringExtra(string name) => extras.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => extras.GetInt(name, defaultValue);
         public double GetDoubleExtra(string name, double defaultValue) => extras.GetDouble(name, defaultValue);
@@ -80,7 +85,10 @@ namespace Android.Content
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 
-        internal string Describe() => string.Join(" ", new[] { Action ?? ComponentType?.FullName, Data?.ToString(), Type }.Where(s => !string.IsNullOrEmpty(s)));
+        // The action, data and type, and with extras their name=value (extra.SUBJECT=...), on one line.
+        internal string Describe(bool withExtras = false) => string.Join(" ", new[] { Action ?? ComponentType?.FullName, Data?.ToString(), Type }
+            .Concat(withExtras ? extras.Describe().Select(e => e.Replace("android.intent.", "").Replace("\n", "⏎")) : new string[0])
+            .Where(s => !string.IsNullOrEmpty(s)));
 
         // Android's filterEquals: what makes two PendingIntents the same.
         internal string Identity => $"{Action}|{ComponentType?.AssemblyQualifiedName}|{Data}|{Type}";

@@ -1,5 +1,7 @@
 // Stand-in for Android.OS of Mono.Android: the device is Android 13 (API 33).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Android.OS
 {
@@ -10,11 +12,15 @@ namespace Android.OS
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
         public void PutDouble(string key, double value) => values[key] = value;
+        public void PutStringArray(string key, string[] value) => values[key] = value;
 
         // Like Android, a missing key or a value of another type gives the default.
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
         public int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public double GetDouble(string key, double defaultValue = 0) => values.TryGetValue(key, out var v) && v is double d ? d : defaultValue;
+
+        internal IEnumerable<string> Describe() =>
+            values.Select(p => p.Key + "=" + (p.Value is string[] a ? string.Join(",", a) : Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture)));
 
         internal void PutAll(Bundle other)
         {

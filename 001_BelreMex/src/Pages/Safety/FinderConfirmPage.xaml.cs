@@ -66,7 +66,7 @@ namespace BelreMex.Pages.Safety
                 string xml = pf.WriteBuffer(App.User.PersonId, this.Model.Name, this.Model.Sex, this.Model.Tel, this.Model.Memo, this.Model.Position);
 
                 // 書き込み
-                string result = await App.WebRequest.PostStringContentAsync("https://google.org/personfinder/japan/api/write?key=YOUR_API_KEY", xml, 60);
+                string result = await App.WebRequest.PostStringContentAsync(BelreMex.PersonFinder.PersonFinder.WRITE_URL, xml, 60);
 
                 if(App.WebRequest.CheckResponse(result)) { Common.Functions.ModalErrorMessage(Application.Current.MainPage, BelreMex.Localization.Translate.Get("AppName"), BelreMex.Localization.Translate.Get("PersonRegistrered"), false); }
                 else { Common.Functions.ModalErrorMessage(Application.Current.MainPage, BelreMex.Localization.Translate.Get("AppName"), BelreMex.Localization.Translate.Get("PersonNotRegistrered"), false); }

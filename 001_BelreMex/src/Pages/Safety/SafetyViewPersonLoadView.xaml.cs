@@ -38,7 +38,7 @@ namespace BelreMex.Pages.Safety
             await Navigation.PushPopupAsync(new LoadingPage(Localization.Translate.Get("Searching")), false);
 
             ObservableCollection<Person> list = new ObservableCollection<Person>();
-            string xml = await App.WebRequest.GetAsync("https://google.org/personfinder/japan/api/search?key=YOUR_PERSON_FINDER_API_KEY&q=" + WebUtility.UrlEncode(Words.Text.Trim()), null, 60);
+            string xml = await App.WebRequest.GetAsync(string.Format(PersonFinder.PersonFinder.READ_URL, WebUtility.UrlEncode(Words.Text.Trim())), null, 60);
             if (App.WebRequest.CheckResponse(xml))
             {
                 PersonFinder.PersonFinder pf = new PersonFinder.PersonFinder();

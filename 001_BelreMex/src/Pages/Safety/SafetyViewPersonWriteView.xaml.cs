@@ -95,9 +95,9 @@ namespace BelreMex.Pages.Safety
 			// 現在の緯度経度取得
 			Position location = await GetCurrentLocation();
 
-			// The scheme prefix is passed as the title, so the message text follows it directly.
-			var message = BuildBodyMessage("line://msg/text/", location);
-			DependencyService.Get<IExternalLink>().SendUrl(message);
+			// The message text follows the scheme prefix, URL-encoded because it goes into a URI.
+			var message = BuildBodyMessage("", location);
+			DependencyService.Get<IExternalLink>().SendUrl("line://msg/text/" + Uri.EscapeDataString(message));
 		}
 
 		async void Handle_Clicked_Twitter(object sender, EventArgs e)
