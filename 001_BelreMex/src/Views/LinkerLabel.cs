@@ -12,6 +12,13 @@ namespace BelreMex.Views
         static readonly Regex UrlPattern = new Regex(@"https?://[^\s<>""]+");
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(LinkerLabel), null);
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
         // Label's own Text and FormattedText clear each other, so the text is kept here and shown as FormattedText.
         public static new readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(LinkerLabel), null,
             propertyChanged: (bindable, oldValue, newValue) => ((LinkerLabel)bindable).FormattedText = newValue == null ? null : ((LinkerLabel)bindable).Linked((string)newValue));
@@ -20,12 +27,6 @@ namespace BelreMex.Views
         {
             get { return (string)GetValue(TextProperty); }
             set { SetValue(TextProperty, value); }
-        }
-
-        public ICommand Command
-        {
-            get { return (ICommand)GetValue(CommandProperty); }
-            set { SetValue(CommandProperty, value); }
         }
 
         FormattedString Linked(string text)
