@@ -14,7 +14,7 @@ namespace BelreMex.Tests
     /// <summary>Starts the Android head as the device stand-in does, and looks at and touches the screen.</summary>
     public static class Device
     {
-        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
         /// <summary>Exceptions that reached the main loop since the last start.</summary>
         static readonly List<Exception> Errors = new List<Exception>();

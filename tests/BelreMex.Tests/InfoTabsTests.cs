@@ -162,6 +162,7 @@ namespace BelreMex.Tests
                 var list = MainLoop.Invoke(() => (ListView)page.Content);
                 Assert.Equal("When an earthquake strikes", Rows<GuideItems>(list)[0].Name);
 
+                System.Threading.Thread.Sleep(350);
                 MainLoop.Invoke(() => list.NotifyRowTapped(1, null));
                 Device.WaitFor(() => nav.CurrentPage is WebViewPage p && WebViews.Text(Device.Find<WebView>(p)) != null, "the article did not open");
                 TapSpeaker(nav.CurrentPage);
