@@ -20,6 +20,7 @@ namespace BelreMex.Droid
 
             Rg.Plugins.Popup.Popup.Init(this);
             Forms.Init(this, savedInstanceState);
+            Xamarin.FormsGoogleMaps.Init(this, savedInstanceState);
             CachedImageRenderer.Init(true);
             AiForms.Effects.Droid.Effects.Init();
             CrossCurrentActivity.Current.Init(this, savedInstanceState);

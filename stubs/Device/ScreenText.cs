@@ -6,7 +6,9 @@ using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Platform.Android;
+using GMap = Xamarin.Forms.GoogleMaps.Map;
 
 namespace Device;
 
@@ -18,11 +20,14 @@ sealed record Field(Element View, string[] Names);
 sealed class ScreenText
 {
     const int DialogRank = 0, ToolbarRank = 1, TabRank = 2, MenuRank = 3, ButtonRank = 4, RowRank = 5, GestureRank = 6,
-        SwitchRank = 7, CheckRank = 8;
+        SwitchRank = 7, CheckRank = 8, PinRank = 9;
 
     public readonly List<string> Lines = new();
     public readonly List<Target> Targets = new();
     public readonly List<Field> Fields = new();
+    // The maps on screen (the front one last) and the areas shown on them, numbered as printed.
+    public readonly List<GMap> Maps = new();
+    public readonly List<Polygon> Areas = new();
     // A switch or checkbox is shown on the line of the label nearest to it.
     readonly Dictionary<Element, Element> controlOf = new();
     string indent = "";
@@ -144,6 +149,9 @@ sealed class ScreenText
             case WebView web:
                 Line("web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source == null ? "(blank)" : "(html)"));
                 return;
+            case GMap map:
+                Map(map);
+                return;
             case ActivityIndicator busy:
                 if (busy.IsRunning) Line("(busy)");
                 return;
@@ -154,6 +162,26 @@ sealed class ScreenText
             return;
         }
         foreach (var child in ((IElementController)e).LogicalChildren) Walk(child);
+    }
+
+    // A map: its camera, the pins on it (tapped by label), its areas (tapped by number), lines and tile layers (tiles loaded/asked for).
+    void Map(GMap map)
+    {
+        Maps.Add(map);
+        var camera = map.CameraPosition;
+        Line(camera == null ? "map: (blank)" : $"map: {camera.Target} zoom {camera.Zoom:0.0} {map.MapType}");
+        if (camera == null) return;
+        var pins = map.Pins.Where(p => p.IsVisible).ToList();
+        foreach (var pin in pins) Target(PinRank, new[] { pin.Label }, () => map.SendPinClicked(pin));
+        if (pins.Count > 0) Line("pins: " + string.Join(" | ", pins.Select(p => p.Label)));
+        if (map.Polygons.Count > 0)
+        {
+            int from = Areas.Count;
+            Areas.AddRange(map.Polygons);
+            Line($"areas: {map.Polygons.Count} (" + string.Join("; ", map.Polygons.Select((a, i) => $"{from + i + 1} @{a.Center}")) + ")");
+        }
+        if (map.Polylines.Count > 0) Line("lines: " + string.Join(", ", map.Polylines.Select(l => $"{l.Positions.Count} points")));
+        if (map.TileLayers.Count > 0) Line("tiles: " + string.Join(" | ", map.TileLayers.Select(t => $"{t.Tag} {t.Loaded}/{t.Requested}")));
     }
 
     void Press(VisualElement button, string text, Action click)

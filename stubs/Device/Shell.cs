@@ -1,12 +1,14 @@
 // The device stand-in's console: prints the screen once the app settles and turns typed commands into touches.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Runtime;
 using Xamarin.Forms;
+using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Platform.Android;
 
 namespace Device;
@@ -28,6 +30,8 @@ sealed class Shell
             ["type"] = Type,
             ["back"] = Back,
             ["wait"] = Wait,
+            ["map"] = MoveMap,
+            ["area"] = Area,
             ["quit"] = _ => Quit(),
         };
         Screen.Changed += Stir;
@@ -155,6 +159,40 @@ sealed class Shell
         });
         if (found == null) Console.WriteLine($"no field \"{field}\" on screen");
         return found != null;
+    }
+
+    // Moves the front map's camera as a user's pinch and drag would.
+    bool MoveMap(string args)
+    {
+        var p = args.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(a => double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : double.NaN).ToArray();
+        if (p.Length != 3 || p.Any(double.IsNaN))
+        {
+            Console.WriteLine("usage: map <lat> <lng> <zoom>");
+            return false;
+        }
+        bool found = false;
+        Touch(() =>
+        {
+            var map = ScreenText.Read().Maps.LastOrDefault();
+            found = map != null;
+            map?.MoveCamera(CameraUpdateFactory.NewPositionZoom(new Position(p[0], p[1]), p[2]));
+        });
+        if (!found) Console.WriteLine("no map on screen");
+        return found;
+    }
+
+    // Touches an area of a map, by its number on screen.
+    bool Area(string number)
+    {
+        bool found = false;
+        Touch(() =>
+        {
+            var areas = ScreenText.Read().Areas;
+            found = int.TryParse(number, out var n) && n >= 1 && n <= areas.Count;
+            if (found) areas[n - 1].SendTap();
+        });
+        if (!found) Console.WriteLine($"no area {number} on screen");
+        return found;
     }
 
     bool Back(string _)

@@ -1,5 +1,5 @@
 // Stand-in for the app's backend and CDN (not reachable here): serves the files under data/, zips
-// the resource folders there on request and keeps the registered devices in a JSON file.
+// the resource folders there on request, keeps the registered devices in a JSON file and answers directions.
 using System.IO.Compression;
 using System.Reflection;
 using System.Text.Json;
@@ -27,6 +27,7 @@ public static class ServerApp
         var app = b.Build();
         app.MapGet("/data/{**path}", (string path) => Serve(Path.Combine(data, "data"), path));
         app.MapGet("/cdn/{**path}", (string path) => Serve(Path.Combine(data, "cdn"), path));
+        app.MapGet("/maps/api/directions/json", (HttpRequest r) => Directions.Route(r.Query, data));
         app.MapPost("/register/device", async (HttpRequest r) =>
         {
             Device d;

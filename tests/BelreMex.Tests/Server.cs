@@ -30,6 +30,7 @@ namespace BelreMex.Tests
             app.StartAsync().Wait();
             Constants.ApiUrl = $"http://127.0.0.1:{port}/";
             Constants.CdnUrl = $"http://127.0.0.1:{port}/cdn/";
+            Constants.DirectionsUrl = $"http://127.0.0.1:{port}/maps/api/directions/json";
         }
 
         /// <summary>A copy of the fixture, with app.json changed by the function.</summary>

@@ -19,5 +19,12 @@ namespace BelreMex.Common
         public static string ApiUrl = "http://localhost:5080/";
         /// <summary>CDNのベースURL</summary>
         public static string CdnUrl = "http://localhost:5080/cdn/";
+        /// <summary>経路検索 (Directions API) のURL</summary>
+        public static string DirectionsUrl = "http://localhost:5080/maps/api/directions/json";
+
+        /// <summary>市域の範囲 (左下 LLX,LLY と右上 URX,URY。x は経度、y は緯度)</summary>
+        public const double LLX = 139.600, LLY = 35.400, URX = 139.690, URY = 35.480;
+        /// <summary>現在地を表示する地図の拡大率 (市域全体を表示する時は余白)</summary>
+        public const int Zoom = 13;
     }
 }

@@ -38,6 +38,30 @@ namespace BelreMex.Common
         }
 
         /// <summary>
+        /// アプリに埋め込んだリソース (BelreMex.Resources.*) の文字列。無ければnull
+        /// </summary>
+        public static string GetResourceFile(string manifestName)
+        {
+            using (var stream = typeof(Functions).Assembly.GetManifestResourceStream(manifestName))
+            {
+                if (stream == null) return null;
+                using (var reader = new StreamReader(stream))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
+        /// <summary>
+        /// ダウンロードしたファイル (Personal/dirName/fileName) の文字列。無ければnull
+        /// </summary>
+        public static string GetDownloadFile(string dirName, string fileName)
+        {
+            var path = App.FileService.CreatePathToFile(dirName, fileName);
+            return File.Exists(path) ? File.ReadAllText(path) : null;
+        }
+
+        /// <summary>
         /// ZIPをダウンロードして dirName/zipFileName に保存し、extract なら dirName に展開する
         /// </summary>
         /// <returns>成功した場合True</returns>

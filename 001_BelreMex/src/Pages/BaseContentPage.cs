@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BelreMex.Views;
@@ -59,6 +60,23 @@ namespace BelreMex.Pages
         {
             get => NavigationPage.GetTitleView(this);
             set => NavigationPage.SetTitleView(this, value);
+        }
+
+        /// <summary>シートを画面下に表示する (表示中なら何もしない)</summary>
+        protected void ShowSheetView(RelativeLayout layout, BottomSheetView sheet)
+        {
+            if (layout.Children.Contains(sheet)) return;
+            layout.Children.Add(sheet, Constraint.Constant(0), Constraint.Constant(sheet.TopMargin),
+                Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => parent.Height - sheet.TopMargin));
+        }
+
+        /// <summary>表示中のシートを外す</summary>
+        protected void RemoveSheetView(RelativeLayout layout)
+        {
+            foreach (var sheet in layout.Children.OfType<BottomSheetView>().ToList())
+            {
+                layout.Children.Remove(sheet);
+            }
         }
 
         /// <summary>閉じるボタン</summary>

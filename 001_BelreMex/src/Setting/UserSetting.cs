@@ -39,6 +39,15 @@ namespace BelreMex.Setting
         /// <summary>お知らせのプッシュ通知を受け取るか</summary>
         public bool IsRecivedNotice => Store.GetBool("IsRecivedNotice", true);
 
+        /// <summary>防災マップの地図の種類 (MapType の値)</summary>
+        public int MapTypeBousai => Store.GetInt("MapTypeBousai", 0);
+
+        /// <summary>防災マップの地図の種類を保存する</summary>
+        public void ChangeMapTypeBousai(int mapType)
+        {
+            Store.SetInt("MapTypeBousai", mapType);
+        }
+
         /// <summary>
         /// 言語とプッシュ通知の設定を保存する。sendToServer なら登録済みの利用者情報をサーバーへ送る
         /// </summary>

@@ -16,7 +16,7 @@ namespace Android.Content
 {
     public abstract class Context : Java.Lang.Object
     {
-        public const string AlarmService = "alarm", CameraService = "camera";
+        public const string AlarmService = "alarm", CameraService = "camera", SensorService = "sensor";
 
         public Context ApplicationContext => Application.Context;
         public string PackageName => PackageManager.Attribute("package");
@@ -28,6 +28,7 @@ namespace Android.Content
         {
             AlarmService => AlarmManager.Instance,
             CameraService => new Android.Hardware.Camera2.CameraManager(),
+            SensorService => Android.Hardware.SensorManager.Instance,
             _ => null,
         };
 
@@ -238,7 +239,7 @@ namespace Android.Content.PM
             return new PackageInfo { VersionName = Attribute("versionName", android), VersionCode = code, LongVersionCode = code };
         }
 
-        public bool HasSystemFeature(string name) => name == FeatureSensorCompass || name == FeatureSensorAccelerometer;
+        public bool HasSystemFeature(string name) => name == FeatureSensorCompass ? DeviceHost.Heading != null : name == FeatureSensorAccelerometer;
 
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
     }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Hardware.Camera2 of Mono.Android: a device with no camera; compile-level.
+// Stand-in for Android.Hardware(.Camera2) of Mono.Android: a device with no camera (compile-level), and a compass when the device host gives it a heading.
 using System;
 using System.Collections.Generic;
 using Android.OS;
@@ -71,5 +71,45 @@ namespace Android.Hardware.Camera2
             public void AddTarget(Surface outputTarget) { }
             public CaptureRequest Build() => new CaptureRequest();
         }
+    }
+}
+
+namespace Android.Hardware
+{
+    public enum SensorType { Orientation = 3 }
+    public enum SensorDelay { Ui = 2 }
+    public enum SensorStatus { AccuracyHigh = 3 }
+
+    public sealed class Sensor : Java.Lang.Object { internal Sensor() { } }
+
+    public sealed class SensorEvent : Java.Lang.Object
+    {
+        internal SensorEvent(float[] values) { Values = values; }
+
+        public IList<float> Values { get; }
+    }
+
+    public interface ISensorEventListener
+    {
+        void OnAccuracyChanged(Sensor sensor, SensorStatus accuracy);
+        void OnSensorChanged(SensorEvent e);
+    }
+
+    /// <summary>The orientation sensor exists while DeviceHost.Heading is set; a new listener gets the heading (azimuth, Values[0]) on the main thread.</summary>
+    public class SensorManager : Java.Lang.Object
+    {
+        internal static readonly SensorManager Instance = new SensorManager();
+        static readonly Sensor Orientation = new Sensor();
+
+        public Sensor GetDefaultSensor(SensorType type) => Android.Runtime.DeviceHost.Heading == null ? null : Orientation;
+
+        public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rate)
+        {
+            if (sensor == null || !(Android.Runtime.DeviceHost.Heading is double heading)) return false;
+            Android.Runtime.DeviceHost.Post(() => listener.OnSensorChanged(new SensorEvent(new[] { (float)heading, 0f, 0f })));
+            return true;
+        }
+
+        public void UnregisterListener(ISensorEventListener listener) { }
     }
 }

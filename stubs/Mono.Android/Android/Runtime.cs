@@ -47,6 +47,16 @@ namespace Android.Runtime
 
         public static string DataFolder => dataFolder ?? Environment.GetEnvironmentVariable("HOME");
 
+        /// <summary>Where the device is (latitude, longitude; null: no fix); Boot puts it in the fixture's city.</summary>
+        public static (double Latitude, double Longitude)? Location
+        {
+            get => Dawn.Geolocator.CrossLocator.Fix is { } p ? (p.Latitude, p.Longitude) : null;
+            set => Dawn.Geolocator.CrossLocator.Fix = value is { } v ? new Dawn.Geolocator.Position(v.Latitude, v.Longitude) : null;
+        }
+
+        /// <summary>The compass heading in degrees; null (after Boot): the device has no compass.</summary>
+        public static double? Heading { get; set; }
+
         /// <summary>
         /// Makes the folder the device's HOME (Personal = HOME/Documents, Templates = HOME/Templates,
         /// external storage = HOME/storage) and forgets all in-memory state of an earlier boot.
@@ -65,6 +75,8 @@ namespace Android.Runtime
             Firebase.Iid.FirebaseInstanceId.Reset();
             Plugin.CurrentActivity.CrossCurrentActivity.Reset();
             DeviceEffects.Take();
+            Location = (35.445, 139.645);
+            Heading = null;
         }
     }
 }

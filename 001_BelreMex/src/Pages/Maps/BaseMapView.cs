@@ -1,4 +1,4 @@
-using Dawn.Geolocator;
+using CrossLocator = Dawn.Geolocator.CrossLocator;
 using BelreMex.Common;
 using BelreMex.Items;
 using System;

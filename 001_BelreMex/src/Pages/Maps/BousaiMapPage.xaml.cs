@@ -233,7 +233,7 @@ namespace BelreMex.Pages.Maps
             // Taps on anything that is not a MapSearchItems leave the modal open.
             if (item != null) {
                 Map.Navigation.PopModalAsync(false);
-                Map.MapPinMove (item.Latitude, item.Longitude);
+                Map.MapPinMove (item.Latitude, item.Longitude, 15);
             }
         }
 
