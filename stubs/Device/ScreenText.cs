@@ -58,13 +58,16 @@ sealed class ScreenText
         switch (page)
         {
             case NavigationPage nav when nav.CurrentPage is Page current && NavigationPage.GetHasNavigationBar(current):
-                var title = NavigationPage.GetTitleView(current) is View tv && tv.IsVisible ? string.Join(" ", Texts(tv)) : current.Title;
+                var tv = NavigationPage.GetTitleView(current) is View { IsVisible: true } v ? v : null;
+                var title = tv != null ? string.Join(" ", Texts(tv)) : current.Title;
                 var items = new[] { nav, current }.Concat(CurrentChildren(current)).SelectMany(p => p.ToolbarItems).ToList();
                 foreach (var item in items)
                     Target(ToolbarRank, new[] { Name(item) }, item.IsEnabled ? ((IMenuItemController)item).Activate : null);
                 bool back = nav.Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(current);
                 if (back || items.Count > 0 || !string.IsNullOrEmpty(title))
                     Line((back ? "< " : "") + "title: " + title + string.Concat(items.Select(i => $"  [{Name(i)}]")));
+                // A title view with a field in it (a search bar) shows the field too.
+                if (tv != null && Descendants(tv).Prepend(tv).Any(e => e is InputView)) Walk(tv);
                 break;
             case TabbedPage tabs:
                 foreach (var tab in tabs.Children) Target(TabRank, new[] { Name(tab) }, () => tabs.CurrentPage = tab);

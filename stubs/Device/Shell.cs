@@ -126,7 +126,7 @@ sealed class Shell
         Target target = null;
         Touch(() =>
         {
-            target = Find(ScreenText.Read().Targets.OrderBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
+            target = Find(ScreenText.Read().Targets.OrderBy(t => t.Touch == null).ThenBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
             target?.Touch?.Invoke();
         });
         if (target == null) Console.WriteLine($"no \"{text}\" on screen");

@@ -76,6 +76,8 @@ namespace BelreMex.Pages.Maps
                     // and the tap forwarded the same way.
                     mapSearchView.ItemTapped += TextSearchView_Tapped;
                 }
+                // 選択中 (最初) のタブの一覧を表示する
+                Handle_ValueChanged(SegControl, new SegmentSelectEventArgs { NewValue = SegControl.SelectedSegment });
             }
         }
 
