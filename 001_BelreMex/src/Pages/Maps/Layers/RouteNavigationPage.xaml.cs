@@ -179,6 +179,7 @@ namespace BelreMex.Pages.Maps.Layers
             if (!CrossLocator.Core.IsGeolocationAvailable || !CrossLocator.Core.IsGeolocationEnabled) { return null; }
             // The position request is given three seconds.
             Dawn.Geolocator.Position current = await CrossLocator.Core.GetPositionAsync(TimeSpan.FromMilliseconds(3000));
+            if (current == null) { return null; }
 
             DirectionItems route = await Directions.Core.Route(mode, current.Latitude, current.Longitude, item.Latitude, item.Longitude);
             // With no usable route, a straight two-point line from the current position to the
@@ -227,8 +228,8 @@ namespace BelreMex.Pages.Maps.Layers
             foreach (Position pos in routes.Positions) { polyline.Positions.Add(pos); }
             Device.BeginInvokeOnMainThread(() =>
             {
-                // Clearing first keeps only one route line on the map after each refresh.
-                Map.Polylines.Clear();
+                // Removing the untagged (route) lines first keeps the city lines and only one route line.
+                foreach (var line in Map.Polylines.Where(x => x.Tag == null).ToList()) { Map.Polylines.Remove(line); }
                 Map.Polylines.Add(polyline);
                 // The compass is pointed from the current position toward the goal each time a
                 // route is drawn.
