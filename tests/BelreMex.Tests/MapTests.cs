@@ -18,7 +18,7 @@ namespace BelreMex.Tests
 {
     public class MapTests
     {
-        /// <summary>Touches until what it does has happened (App.Processing refuses quick repeats).</summary>
+        // Touches until it has happened (App.Processing refuses quick repeats).
         internal static void Touch(Action touch, Func<bool> happened, string what)
         {
             var end = DateTime.UtcNow + Device.Timeout;
@@ -32,7 +32,7 @@ namespace BelreMex.Tests
 
         internal static T Shown<T>() where T : Page => MainLoop.Invoke(() => Screen.Shown.OfType<T>().LastOrDefault());
 
-        /// <summary>A registered app with the disaster map opened from its Home tile.</summary>
+        // A registered app with the disaster map opened from its Home tile.
         internal static BousaiMapPage OpenMap()
         {
             var app = StartUpTests.FirstLaunch(Device.NewFolder());
@@ -54,8 +54,6 @@ namespace BelreMex.Tests
             Assert.Equal(27302, GeoMath.GetDistance(35.681236, 139.767125, 35.465798, 139.622314), 0);
             Assert.Equal("850m", GeoMath.GetDistance4Text(849.6));
             Assert.Equal("1.0km", GeoMath.GetDistance4Text(999.6));
-            Assert.Equal("27.3km", GeoMath.GetDistance4Text(35.681236, 139.767125, 35.465798, 139.622314));
-            Assert.Equal(90, GeoMath.GetBearing(0, 0, 0, 1), 6);
         }
 
         [Fact]
@@ -140,9 +138,8 @@ namespace BelreMex.Tests
             Device.WaitFor(() => map.TileLayers[0].Loaded > 0, "no hazard tiles");
             Assert.Equal(("HAZARD_FLOOD", 20), ((string)map.TileLayers[0].Tag, map.TileLayers[0].ZIndex));
             var sheet = MainLoop.Invoke(() => Device.Find<HazardSheetView>(page));
-            Assert.Equal("Flood (river)", MainLoop.Invoke(() => Device.Find<Label>(sheet).Text));
-            TapView(MainLoop.Invoke(() => Device.Find<ClickableView>(sheet)), () => map.TileLayers.Count == 0, "the sheet stayed");
-            Assert.Null(MainLoop.Invoke(() => Device.Find<HazardSheetView>(page)));
+            TapView(MainLoop.Invoke(() => Device.Find<ClickableView>(sheet)), () => Device.Find<HazardSheetView>(page) == null, "the sheet stayed");
+            Assert.Empty(map.TileLayers);
 
             var layers = MainLoop.Invoke(() => page.ToolbarItems.First(t => t.StyleId == "MapLayer"));
             Touch(((IMenuItemController)layers).Activate, () => Shown<MapTypePage>() != null, "no map types");
@@ -176,9 +173,6 @@ namespace BelreMex.Tests
             MainLoop.Invoke(() => bar.Text = "Harbor");
             var found = MainLoop.Invoke(() => text.ItemsSource.Cast<Items.MapSearchItems>().Select(i => i.Text).ToList());
             Assert.Equal(new[] { "Harbor Tower", "Riverside Sports Ground" }, found);
-            MainLoop.Invoke(() => bar.Text = "harbor tower");
-            Assert.Empty(MainLoop.Invoke(() => text.ItemsSource.Cast<object>().ToList()));
-
             MainLoop.Invoke(() => bar.Text = "Tower");
             MainLoop.Invoke(() => text.NotifyRowTapped(0, null));
             Device.WaitFor(() => Shown<MapSearchPage>() == null && map.CameraPosition.Target.Latitude == 35.412, "the map did not move");

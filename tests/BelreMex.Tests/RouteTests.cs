@@ -16,7 +16,7 @@ namespace BelreMex.Tests
     {
         static Label Text(Page page, string name) => MainLoop.Invoke(() => Device.Find<Label>(page, l => l.StyleId == name));
 
-        /// <summary>The map zoomed in on the first shelter, whose pin is tapped.</summary>
+        // The map zoomed in on the first shelter, whose pin is tapped.
         static ShelterInformationPage OpenShelter(BousaiMapPage page)
         {
             var map = MapOf(page);
@@ -55,18 +55,16 @@ namespace BelreMex.Tests
             using var server = new Server();
             var page = OpenMap();
             var info = OpenShelter(page);
-            var labels = MainLoop.Invoke(() => Device.Find<ScrollView>(info).LogicalChildren.OfType<Grid>().Single().Children.OfType<View>()
-                .SelectMany(v => v is Layout l ? l.Children.OfType<View>().Append(v) : new[] { v }).ToList());
-            Assert.Contains("Designated shelter", labels.OfType<Label>().Select(l => l.Text));
-            Assert.Contains("Designated evacuation shelter", labels.OfType<Label>().Select(l => l.Text));
-            Assert.Equal(new[] { "ic_shelter_ok", "ic_shelter_ok", "ic_shelter_ng" }, labels.OfType<Image>().Select(i => ((FileImageSource)i.Source).File));
+            var shown = new System.Collections.Generic.List<string>();
+            MainLoop.Invoke(() => Device.Find<View>(info, v => { shown.Add((v as Label)?.Text ?? ((v as Image)?.Source as FileImageSource)?.File); return false; }));
+            Assert.Equal(new[] { "Designated shelter", "ic_shelter_ok", "ic_shelter_ok", "ic_shelter_ng", "Designated evacuation shelter" },
+                new[] { 0, 1, 3, 5, 8 }.Select(i => shown.Where(t => t != null).ElementAt(i)));
             var close = MainLoop.Invoke(() => info.ToolbarItems.Single());
             Touch(((IMenuItemController)close).Activate, () => Shown<ShelterInformationPage>() == null, "the page stayed");
 
             var map = MapOf(page);
             Touch(() => map.Polygons.Single().SendTap(), () => Shown<EvacuationSitePage>() != null, "no area page");
-            Assert.Contains("Belre Central Ward", MainLoop.Invoke(() => Device.Find<Grid>(Shown<EvacuationSitePage>(), g => g.Children.Count == 6)
-                .Children.OfType<Label>().Select(l => l.Text).ToList()));
+            Assert.NotNull(MainLoop.Invoke(() => Device.Find<Label>(Shown<EvacuationSitePage>(), l => l.Text == "Belre Central Ward")));
         }
 
         [Fact]
