@@ -1,6 +1,5 @@
-// Stand-in for the geolocator plugin (Dawn.Geolocator, not served here): the device's location from its DEVICE_LOCATION setting ("lat,lng").
+// Stand-in for the geolocator plugin (Dawn.Geolocator, not served here): the device's location service as the device host sets it.
 using System;
-using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -22,6 +21,7 @@ namespace Dawn.Geolocator
     {
         bool IsGeolocationAvailable { get; }
         bool IsGeolocationEnabled { get; }
+        Task<Position> GetLastKnownLocationAsync();
         Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false);
     }
 
@@ -29,18 +29,20 @@ namespace Dawn.Geolocator
     {
         public static IGeolocator Core { get; } = new Locator();
 
+        /// <summary>The device's location service: on or off, and its fix (null: none). The device host sets them.</summary>
+        public static bool Enabled { get; set; } = true;
+        public static Position Fix { get; set; }
+
         class Locator : IGeolocator
         {
             public bool IsGeolocationAvailable => true;
-            public bool IsGeolocationEnabled => true;
+            public bool IsGeolocationEnabled => Enabled;
 
-            // No fix (no or unreadable setting) gives null, never a throw.
-            public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
-            {
-                var p = (Environment.GetEnvironmentVariable("DEVICE_LOCATION") ?? "").Split(',');
-                return Task.FromResult(p.Length == 2 && double.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
-                    && double.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lng) ? new Position(lat, lng) : null);
-            }
+            public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(Enabled ? Fix : null);
+
+            // No fix within the timeout gives null here, never a throw.
+            public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false) =>
+                Task.FromResult(Enabled ? Fix : null);
         }
     }
 }

@@ -6,7 +6,9 @@ using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Platform.Android;
+using GMap = Xamarin.Forms.GoogleMaps.Map;
 
 namespace Device;
 
@@ -18,11 +20,14 @@ sealed record Field(Element View, string[] Names);
 sealed class ScreenText
 {
     const int DialogRank = 0, ToolbarRank = 1, TabRank = 2, MenuRank = 3, ButtonRank = 4, RowRank = 5, GestureRank = 6,
-        SwitchRank = 7, CheckRank = 8;
+        SwitchRank = 7, CheckRank = 8, PinRank = 9;
 
     public readonly List<string> Lines = new();
     public readonly List<Target> Targets = new();
     public readonly List<Field> Fields = new();
+    // The maps on screen (the front one last) and the areas shown on them, numbered as printed.
+    public readonly List<GMap> Maps = new();
+    public readonly List<Polygon> Areas = new();
     // A switch or checkbox is shown on the line of the label nearest to it.
     readonly Dictionary<Element, Element> controlOf = new();
     string indent = "";
@@ -53,13 +58,16 @@ sealed class ScreenText
         switch (page)
         {
             case NavigationPage nav when nav.CurrentPage is Page current && NavigationPage.GetHasNavigationBar(current):
-                var title = NavigationPage.GetTitleView(current) is View tv && tv.IsVisible ? string.Join(" ", Texts(tv)) : current.Title;
+                var tv = NavigationPage.GetTitleView(current) is View { IsVisible: true } v ? v : null;
+                var title = tv != null ? string.Join(" ", Texts(tv)) : current.Title;
                 var items = new[] { nav, current }.Concat(CurrentChildren(current)).SelectMany(p => p.ToolbarItems).ToList();
                 foreach (var item in items)
                     Target(ToolbarRank, new[] { Name(item) }, item.IsEnabled ? ((IMenuItemController)item).Activate : null);
                 bool back = nav.Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(current);
                 if (back || items.Count > 0 || !string.IsNullOrEmpty(title))
                     Line((back ? "< " : "") + "title: " + title + string.Concat(items.Select(i => $"  [{Name(i)}]")));
+                // A title view with a field in it (a search bar) shows the field too.
+                if (tv != null && Descendants(tv).Prepend(tv).Any(e => e is InputView)) Walk(tv);
                 break;
             case TabbedPage tabs:
                 foreach (var tab in tabs.Children) Target(TabRank, new[] { Name(tab) }, () => tabs.CurrentPage = tab);
@@ -160,6 +168,9 @@ sealed class ScreenText
                 // A picture from the app's downloaded files (icons are left out).
                 Line("image: " + System.IO.Path.GetFileName(file.File));
                 break;
+            case GMap map:
+                Map(map);
+                return;
             case ActivityIndicator busy:
                 if (busy.IsRunning) Line("(busy)");
                 return;
@@ -170,6 +181,26 @@ sealed class ScreenText
             return;
         }
         foreach (var child in ((IElementController)e).LogicalChildren) Walk(child);
+    }
+
+    // A map: its camera, the pins on it (tapped by label), its areas (tapped by number), lines and tile layers (tiles loaded/asked for).
+    void Map(GMap map)
+    {
+        Maps.Add(map);
+        var camera = map.CameraPosition;
+        Line(camera == null ? "map: (blank)" : $"map: {camera.Target} zoom {camera.Zoom:0.0} {map.MapType}");
+        if (camera == null) return;
+        var pins = map.Pins.Where(p => p.IsVisible).ToList();
+        foreach (var pin in pins) Target(PinRank, new[] { pin.Label }, () => map.SendPinClicked(pin));
+        if (pins.Count > 0) Line("pins: " + string.Join(" | ", pins.Select(p => p.Label)));
+        if (map.Polygons.Count > 0)
+        {
+            int from = Areas.Count;
+            Areas.AddRange(map.Polygons);
+            Line($"areas: {map.Polygons.Count} (" + string.Join("; ", map.Polygons.Select((a, i) => $"{from + i + 1} @{a.Center}")) + ")");
+        }
+        if (map.Polylines.Count > 0) Line("lines: " + string.Join(", ", map.Polylines.Select(l => $"{l.Positions.Count} points")));
+        if (map.TileLayers.Count > 0) Line("tiles: " + string.Join(" | ", map.TileLayers.Select(t => $"{t.Tag} {t.Loaded}/{t.Requested}")));
     }
 
     void Press(VisualElement button, string text, Action click)

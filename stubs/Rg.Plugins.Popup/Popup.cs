@@ -40,25 +40,22 @@ namespace Rg.Plugins.Popup.Services
     {
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
-        readonly List<PopupPage> stack = new List<PopupPage>();
+        static INavigation Navigation => Application.Current.MainPage.Navigation;
 
-        public IReadOnlyList<PopupPage> PopupStack => stack;
+        /// <summary>The popups shown, the front one last.</summary>
+        public IReadOnlyList<PopupPage> PopupStack => Navigation.ModalStack.OfType<PopupPage>().ToList();
 
-        public async Task PushAsync(PopupPage page, bool animate = true)
+        public Task PushAsync(PopupPage page, bool animate = true)
         {
-            stack.Add(page);
-            await Application.Current.MainPage.Navigation.PushModalAsync(page, animate);
+            return Navigation.PushModalAsync(page, animate);
         }
 
+        /// <summary>Closes the front popup.</summary>
         public async Task PopAsync(bool animate = true)
         {
-            var page = stack.LastOrDefault();
-            if (page == null) return;
-            stack.Remove(page);
-            var modals = Application.Current.MainPage.Navigation.ModalStack;
-            if (modals.Count > 0 && modals[modals.Count - 1] == page)
+            if (Navigation.ModalStack.LastOrDefault() is PopupPage)
             {
-                await Application.Current.MainPage.Navigation.PopModalAsync(animate);
+                await Navigation.PopModalAsync(animate);
             }
         }
     }

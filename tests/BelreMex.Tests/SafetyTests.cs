@@ -118,13 +118,12 @@ namespace BelreMex.Tests
             using var server = new Server();
             var app = StartUpTests.FirstLaunch(Device.NewFolder());
             App.User.ChangeInfo("Taro", 1, "", true, "");
-            Environment.SetEnvironmentVariable("DEVICE_LOCATION", "34.7,135.5");
+            Android.Runtime.DeviceHost.Location = (34.7, 135.5);
             var safety = OpenSafety(app, "SafetyPageNotify");
             DeviceEffects.Take();
             var lines = new List<string>();
             foreach (var (key, n) in new[] { ("SafetyViewyMail", 1), ("SafetyViewyLine", 2), ("SafetyViewyTwitter", 3) })
                 Touch(Send(safety, key), () => { lines.AddRange(DeviceEffects.Take()); return lines.Count >= n; });
-            Environment.SetEnvironmentVariable("DEVICE_LOCATION", null);
             var text = string.Format(Get("SafetySend"), "Taro") + "\n\n\n" + string.Format(Get("FormatSafetyNotification"), 34.7, 135.5) + "\n";
             Assert.Equal(new[]
             {
