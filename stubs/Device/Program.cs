@@ -12,7 +12,7 @@ namespace Device;
 
 static class Program
 {
-    const string Usage = "usage: dotnet run --project stubs/Device [-- --data <folder>] [--server <url>] [--location <lat>,<lng>|none] [--compass [<degrees>]]";
+    const string Usage = "usage: dotnet run --project stubs/Device [-- --data <folder>] [--server <url>] [--location <lat>,<lng>|none|off] [--compass [<degrees>]]";
 
     static int Main(string[] args)
     {
@@ -47,6 +47,7 @@ static class Program
         DeviceHost.Boot(data);
         DeviceHost.Heading = heading;
         if (location == "none") DeviceHost.Location = null;
+        else if (location == "off") DeviceHost.LocationEnabled = false;
         else if (location != null)
         {
             var p = location.Split(',');

@@ -104,6 +104,20 @@ namespace BelreMex.Tests
         }
 
         [Fact]
+        public void WithTheLocationServiceOffGotoAsksForItAndOpensItsSettings()
+        {
+            using var server = new Server();
+            var info = OpenShelter(OpenMap());
+            DeviceHost.LocationEnabled = false;
+            DeviceEffects.Take();
+            Goto(info);
+            var alert = Device.WaitDialog();
+            Assert.Equal(Translate.Get("LocationPermission"), alert.Message);
+            MainLoop.Invoke(() => alert.Answer(alert.Buttons[0]));
+            Device.WaitFor(() => DeviceEffects.Take().Contains("intent: android.settings.LOCATION_SOURCE_SETTINGS"), "the location settings did not open");
+        }
+
+        [Fact]
         public void TheCompassPointsAtTheTargetOnlyOnADeviceWithOne()
         {
             Device.Start();

@@ -54,6 +54,13 @@ namespace Android.Runtime
             set => Dawn.Geolocator.CrossLocator.Fix = value is { } v ? new Dawn.Geolocator.Position(v.Latitude, v.Longitude) : null;
         }
 
+        /// <summary>Whether the device's location service is on (Boot turns it on).</summary>
+        public static bool LocationEnabled
+        {
+            get => Dawn.Geolocator.CrossLocator.Enabled;
+            set => Dawn.Geolocator.CrossLocator.Enabled = value;
+        }
+
         /// <summary>The compass heading in degrees; null (after Boot): the device has no compass.</summary>
         public static double? Heading { get; set; }
 
@@ -76,6 +83,7 @@ namespace Android.Runtime
             Plugin.CurrentActivity.CrossCurrentActivity.Reset();
             DeviceEffects.Take();
             Location = (35.445, 139.645);
+            LocationEnabled = true;
             Heading = null;
         }
     }
