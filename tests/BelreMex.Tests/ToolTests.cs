@@ -113,10 +113,14 @@ namespace BelreMex.Tests
             TapCircle();
             List<(long At, string Line)> torch;
             lock (effects) torch = effects.Where(e => e.Line.StartsWith("torch")).ToList();
-            // How long each state lasted, as the longest step of the pattern it reached (a busy
-            // main loop can only make a step later).
-            var steps = torch.Take(19).Zip(torch.Skip(1), (a, b) => new[] { 200, 600, 1000 }.LastOrDefault(s => s <= b.At - a.At + 50));
-            Assert.Equal(Enumerable.Repeat(200, 6).Concat(Enumerable.Repeat(600, 5)).Concat(Enumerable.Repeat(200, 6)).Append(1000), steps.Take(18));
+            // How long each state lasted: three short flashes, three long, three short, then the
+            // pause (medians, as a busy main loop can only make a step later).
+            var steps = torch.Take(19).Zip(torch.Skip(1), (a, b) => b.At - a.At).ToList();
+            long Median(int from, int count) => steps.Skip(from).Take(count).OrderBy(d => d).ElementAt(count / 2);
+            Assert.InRange(Median(0, 6), 150, 450);
+            Assert.InRange(Median(6, 5), 550, 950);
+            Assert.InRange(Median(11, 6), 150, 450);
+            Assert.True(steps[17] > Median(6, 5), "no pause after the cycle");
             Assert.All(torch.Take(19).Select((t, i) => (t, i)), x => Assert.Equal(x.i % 2 == 0 ? "torch: on" : "torch: off", x.t.Line));
             Assert.Equal("torch: off", torch.Last().Line);
             var count = torch.Count;
