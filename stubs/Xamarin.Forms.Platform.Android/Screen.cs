@@ -15,7 +15,6 @@ namespace Xamarin.Forms.Platform.Android
 
         static readonly List<Page> shown = new List<Page>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
-        static Page lastMain;
         static Application lastApp;
 
         /// <summary>The pages on screen, the one in front last.</summary>
@@ -60,14 +59,15 @@ namespace Xamarin.Forms.Platform.Android
                 // A new start of the app: what the one before had open is gone.
                 lastApp = Application.Current;
                 dialogs.Clear();
+                if (lastApp != null) lastApp.PropertyChanged += (sender, e) =>
+                {
+                    // A new main page replaces everything on screen, the modal pages too.
+                    var page = ((Application)sender).MainPage;
+                    if (e.PropertyName == "MainPage" && page != null)
+                        while (page.Navigation.ModalStack.Count > 0) page.Navigation.PopModalAsync(false);
+                };
             }
             var main = Application.Current?.MainPage;
-            if (main != lastMain)
-            {
-                // A new main page replaces everything on screen, the modal pages too.
-                lastMain = main;
-                while (main != null && main.Navigation.ModalStack.Count > 0) main.Navigation.PopModalAsync(false);
-            }
             if (main != null)
             {
                 var layers = new List<Page> { main };
