@@ -17,6 +17,16 @@ namespace FFImageLoading.Forms
             get { return (bool)GetValue(DownsampleToViewSizeProperty); }
             set { SetValue(DownsampleToViewSizeProperty, value); }
         }
+
+        // Stored only: the real one keeps the image's load from invalidating the layout.
+        public static readonly BindableProperty DisableLayoutProperty =
+            BindableProperty.Create(nameof(DisableLayout), typeof(bool), typeof(CachedImage), false);
+
+        public bool DisableLayout
+        {
+            get { return (bool)GetValue(DisableLayoutProperty); }
+            set { SetValue(DisableLayoutProperty, value); }
+        }
     }
 }
 

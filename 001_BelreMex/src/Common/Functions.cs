@@ -108,6 +108,14 @@ namespace BelreMex.Common
         }
 
         /// <summary>
+        /// 画面回転などで大きさが変わったビューの子要素を配置し直す
+        /// </summary>
+        public static void ViewSizeChanged(object sender, EventArgs e)
+        {
+            (sender as Layout)?.ForceLayout();
+        }
+
+        /// <summary>
         /// 通信できない時にWebViewに表示するページ
         /// </summary>
         public static string GetNetworkPageErrorHtml()

@@ -96,7 +96,7 @@ namespace BelreMex.FormsPuzzle
         /// <summary>
         /// List of all order parts
         /// </summary>
-        private List<PuzzlePart> puzzleParts;
+        private List<ImagePart> puzzleParts;
         /// <summary>
         /// Keep the track of parts touched while move
         /// </summary>
@@ -201,7 +201,7 @@ namespace BelreMex.FormsPuzzle
             // Startup values in order to avoid NullException on everytime user starts touching part
             actualImage = null;
 
-            puzzleParts = new List<PuzzlePart>();
+            puzzleParts = new List<ImagePart>();
             
             //Timer puzzle
             timerService = new TimerService();
@@ -375,9 +375,10 @@ namespace BelreMex.FormsPuzzle
 
             partsLayout.GestureRecognizers.Add(swipeLeft);
             partsLayout.GestureRecognizers.Add(swipeRight);
-            // scrollHeight is the tray height without padding. A tray drag sets HeightRequest back
-            // to it once the first piece leaves.
-            scrollHeight = partsLayout.Height - (partsLayout.Padding.Top + partsLayout.Padding.Bottom);
+            // scrollHeight is the tray height without padding: one thumbnail (the tray is not laid out
+            // with its thumbnails yet, so its Height would be the padding alone). A tray drag sets
+            // HeightRequest back to it once the first piece leaves.
+            scrollHeight = partSize;
             // The tray sits 15 below the board. The -15 applied to a piece taken from the tray
             // undoes this gap.
             partsLayout.TranslationY = puzzleBackground.TranslationY + downsamplingSize + 15;

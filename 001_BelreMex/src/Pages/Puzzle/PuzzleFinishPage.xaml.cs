@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using Xamarin.Forms.GoogleMaps;
 namespace BelreMex.Pages.Puzzle
 {
     public partial class PuzzleFinishPage : PopupPage

@@ -100,8 +100,6 @@ namespace BelreMex.Pages.Puzzle
 		{
 			isFinish = true;
 
-			RefreshHandler?.Invoke(null, null);
-
 			timerLabel.Text = string.Format(Translate.Get("PuzzleComplete"), puzzleService.ElapsedTime());
 
 			// The image starts hidden and is moved above the pieces before fading in, so the full
@@ -111,7 +109,7 @@ namespace BelreMex.Pages.Puzzle
 			PuzzleBackgroundImage.FadeTo(1, 1000);
 
 			// Points and the save run off the UI thread. A Parts value other than 2, 4 or 8 awards
-			// nothing but still saves.
+			// nothing but still saves. The list is refreshed after the save, so it shows the new star.
 			Task.Run (() => {
 				switch(Parts)
 				{
@@ -132,6 +130,7 @@ namespace BelreMex.Pages.Puzzle
 				using (DbPuzzle db = new DbPuzzle()) {
 					db.SaveItem (PuzzleItems, false);
 				}
+				RefreshHandler?.Invoke(null, null);
 			});
 
 
