@@ -23,6 +23,10 @@ sealed class ScreenText
     public readonly List<string> Lines = new();
     public readonly List<Target> Targets = new();
     public readonly List<Field> Fields = new();
+    // What "drag <id>" moves: views with a pan gesture, by id.
+    public readonly Dictionary<string, View> Draggables = new();
+    // A draggable's id is its ClassId, or that of the view with the same tap parameter (the same thing shown elsewhere).
+    readonly Dictionary<object, string> dragIds = new();
     // A switch or checkbox is shown on the line of the label nearest to it.
     readonly Dictionary<Element, Element> controlOf = new();
     string indent = "";
@@ -71,6 +75,8 @@ sealed class ScreenText
                 break;
             case ContentPage content:
                 Pair(content);
+                foreach (var v in All(content).OfType<View>().Where(v => v.ClassId != null && Pan(v) != null))
+                    dragIds[TapParameter(v) ?? v] = v.ClassId;
                 Walk(content.Content);
                 break;
         }
@@ -100,15 +106,30 @@ sealed class ScreenText
     void Walk(Element e)
     {
         if (e == null || e is VisualElement { IsVisible: false }) return;
+        if (e is View dragged && Pan(dragged) != null && (dragged.ClassId ?? dragIds.GetValueOrDefault(TapParameter(dragged) ?? dragged)) is string id)
+        {
+            Draggables[id] = dragged;
+            var at = At(dragged);
+            Line($"≡ {id} at ({at.X + dragged.Width / 2:0},{at.Y + dragged.Height / 2:0})");
+            return;
+        }
+        if (e is BoxView area && area.Parent is Layout<View> layout && layout.Children.Any(c => Pan(c) != null))
+        {
+            var at = At(area);
+            Line($"▭ {area.Width:0}×{area.Height:0} at ({at.X:0},{at.Y:0})");
+            return;
+        }
         var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
         if (e is View view && view is not Button && tap != null)
         {
             var texts = Texts(view).DefaultIfEmpty(ImageName(view)).Where(t => t != null).ToArray();
             Target(GestureRank, texts, view.IsEnabled ? () => tap.SendTapped(view) : null);
-            // A tappable view with nothing else to touch inside is one line: {its texts}.
+            // A tappable view with nothing else to touch inside is one line: {its texts}, and its tinted images (a colour marks them).
             if (!Descendants(view).Any(Touchable))
             {
-                Line("{" + (texts.Length > 0 ? string.Join(" | ", texts) : "tap") + "}");
+                var tinted = Descendants(view).OfType<Image>().Select(i => (i, c: i.GetType().GetProperty("ImageColor")?.GetValue(i)))
+                    .Where(t => t.c is Color { IsDefault: false }).Select(t => $"{ImageName(t.i.Source)} #{((Color)t.c).ToHex()[3..]}");
+                Line("{" + (texts.Length > 0 ? string.Join(" | ", texts.Concat(tinted)) : "tap") + "}");
                 return;
             }
         }
@@ -248,6 +269,24 @@ sealed class ScreenText
 
     static bool Touchable(Element e) => e is Button || e is ImageButton || e is InputView || e is Picker || e is Switch || e is ListView
         || Checked(e) != null || e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+
+    static PanGestureRecognizer Pan(View v) => v.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
+
+    static object TapParameter(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault()?.CommandParameter;
+
+    // Where the view is drawn on its page: the layout positions and translations of it and its parents.
+    public static Point At(VisualElement v)
+    {
+        double x = 0, y = 0;
+        for (; v != null && v is not Xamarin.Forms.Page; v = v.Parent as VisualElement)
+        {
+            x += v.X + v.TranslationX;
+            y += v.Y + v.TranslationY;
+        }
+        return new Point(x, y);
+    }
+
+    static IEnumerable<Element> All(Element e) => ((IElementController)e).LogicalChildren.SelectMany(All).Prepend(e);
 
     static ITemplatedItemsList<Cell> Rows(ListView list) => ((ITemplatedItemsView<Cell>)list).TemplatedItems;
 

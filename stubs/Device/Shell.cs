@@ -28,6 +28,7 @@ sealed class Shell
             ["type"] = Type,
             ["back"] = Back,
             ["wait"] = Wait,
+            ["drag"] = Drag,
             ["push"] = Push,
             // The app goes to the background, and comes back to the foreground.
             ["home"] = _ => { Touch(activity.PerformPause); return true; },
@@ -195,6 +196,40 @@ sealed class Shell
         {
             Note(Crash(e));
         }
+        return true;
+    }
+
+    // Drags a draggable view (≡ on screen) by dx, dy with the pan gesture, in steps as a finger does. As on Android,
+    // each update's total is the finger's way so far less how far the touched view itself has moved under it.
+    bool Drag(string args)
+    {
+        var a = args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (a.Length != 3 || !double.TryParse(a[1], out var dx) || !double.TryParse(a[2], out var dy))
+        {
+            Console.WriteLine("usage: drag <id> <dx> <dy>");
+            return false;
+        }
+        View view = null;
+        Touch(() => view = ScreenText.Read().Draggables.GetValueOrDefault(a[0]));
+        if (view == null)
+        {
+            Console.WriteLine($"no \"{a[0]}\" to drag on screen");
+            return false;
+        }
+        var pan = view.GestureRecognizers.OfType<PanGestureRecognizer>().First();
+        var start = MainLoop.Invoke(() => ScreenText.At(view));
+        Touch(() => pan.SendPanStarted(view, 1));
+        for (int step = 1; step <= 10; step++)
+        {
+            Thread.Sleep(20);
+            Touch(() =>
+            {
+                var moved = ScreenText.At(view);
+                pan.SendPan(view, dx * step / 10 - (moved.X - start.X), dy * step / 10 - (moved.Y - start.Y), 1);
+            });
+        }
+        Thread.Sleep(100);
+        Touch(() => pan.SendPanCompleted(view, 1));
         return true;
     }
 
