@@ -25,13 +25,6 @@ namespace BelreMex.Tests
             return MainLoop.Invoke(() => (PuzzleListPage)tab.CurrentPage);
         }
 
-        static PuzzleButton Listed(PuzzleListPage list, string name)
-        {
-            PuzzleButton button = null;
-            Device.WaitFor(() => (button = Device.Find<PuzzleButton>(list, b => b.Text == name)) != null, name + " is not listed");
-            return button;
-        }
-
         /// <summary>The puzzle's bronze, silver and gold stars as the list shows them ("" while it is not listed).</summary>
         static string Stars(PuzzleListPage list, string name) => Device.Find<PuzzleButton>(list, b => b.Text == name) is PuzzleButton button
             ? string.Concat(Device.Find<Grid>(button).Children.OfType<StackLayout>().First().Children.Select(s => s.IsVisible ? "*" : "-")) : "";
@@ -40,7 +33,10 @@ namespace BelreMex.Tests
         static PuzzlePage Play(App app, string name, int parts)
         {
             var tab = HomeTab(app);
-            Device.TapView(Listed(OpenList(app), name));
+            var list = OpenList(app);
+            PuzzleButton button = null;
+            Device.WaitFor(() => (button = Device.Find<PuzzleButton>(list, b => b.Text == name)) != null, name + " is not listed");
+            Device.TapView(button);
             Device.WaitFor(() => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
             var level = MainLoop.Invoke(() => Device.Find<CornerRoundButton>(tab.CurrentPage, b => b.ClassId == parts.ToString()));
             Device.Tap(level, () => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is PuzzlePage);
