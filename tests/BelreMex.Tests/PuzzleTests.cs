@@ -17,11 +17,18 @@ namespace BelreMex.Tests
     {
         static NavigationPage HomeTab(App app) => MainLoop.Invoke(() => (NavigationPage)((TabbedPage)((MasterDetailPage)app.MainPage).Detail).CurrentPage);
 
+        /// <summary>Taps until it happens (App.Processing refuses taps within 0.3 s of the last).</summary>
+        static void TapUntil(View view, System.Func<bool> happened, string what)
+        {
+            for (int i = 0; i < 10 && !MainLoop.WaitFor(happened, System.TimeSpan.FromSeconds(0.4)); i++) Device.TapView(view);
+            Device.WaitFor(happened, what);
+        }
+
         static PuzzleListPage OpenList(App app)
         {
             var tab = HomeTab(app);
-            Device.TapView(MainLoop.Invoke(() => Device.Find<HomeButton>(tab.RootPage, b => b.TriggerParam == typeof(PuzzleListPage).FullName)));
-            Device.WaitFor(() => tab.CurrentPage is PuzzleListPage, "the puzzle list did not open");
+            TapUntil(MainLoop.Invoke(() => Device.Find<HomeButton>(tab.RootPage, b => b.TriggerParam == typeof(PuzzleListPage).FullName)),
+                () => tab.CurrentPage is PuzzleListPage, "the puzzle list did not open");
             return MainLoop.Invoke(() => (PuzzleListPage)tab.CurrentPage);
         }
 
@@ -36,8 +43,7 @@ namespace BelreMex.Tests
             var list = OpenList(app);
             PuzzleButton button = null;
             Device.WaitFor(() => (button = Device.Find<PuzzleButton>(list, b => b.Text == name)) != null, name + " is not listed");
-            Device.TapView(button);
-            Device.WaitFor(() => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
+            TapUntil(button, () => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
             var level = MainLoop.Invoke(() => Device.Find<CornerRoundButton>(tab.CurrentPage, b => b.ClassId == parts.ToString()));
             Device.Tap(level, () => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is PuzzlePage);
             var page = MainLoop.Invoke(() => (PuzzlePage)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).RootPage);
@@ -154,9 +160,9 @@ namespace BelreMex.Tests
             Device.WaitFor(() => app.MainPage.Navigation.ModalStack.LastOrDefault() is PuzzleFinishPage, "the finish page did not open");
             var time = MainLoop.Invoke(() => Device.Find<Label>(app.MainPage.Navigation.ModalStack.Last(), l => l.StyleId == "TimeTitle").Text);
             Assert.Matches(string.Format(Localization.Translate.Get("PuzzleComplete"), "00:0\\d"), time);
-            Device.WaitFor(() => DependencyService.Get<IDataStore>().GetInt("Points.Puzzle", 0) == 1, "no points");
             using (var db = new DbPuzzle())
-                Assert.Equal("True False False", string.Join(" ", db.GetItems().Where(i => i.Id == 1).Select(i => $"{i.Clear04} {i.Clear16} {i.Clear64}")));
+                Device.WaitFor(() => db.GetItems().Count(i => i.Id == 1 && i.Clear04 && !i.Clear16 && !i.Clear64) == 1, "the bronze star is not saved");
+            Assert.Equal(1, DependencyService.Get<IDataStore>().GetInt("Points.Puzzle", 0));
             var list = MainLoop.Invoke(() => (PuzzleListPage)HomeTab(app).Navigation.NavigationStack[1]);
             Device.WaitFor(() => Stars(list, "Sunset over Belre Bay") == "*--", "the list shows no bronze star");
 
