@@ -33,8 +33,8 @@ sealed class Shell
             ["drag"] = Drag,
             ["push"] = Push,
             // The app goes to the background, and comes back to the foreground.
-            ["home"] = _ => { Touch(activity.PerformPause); return true; },
-            ["open"] = _ => { Touch(activity.PerformResume); return true; },
+            ["sleep"] = _ => { Touch(activity.PerformPause); return true; },
+            ["resume"] = _ => { Touch(activity.PerformResume); return true; },
             ["map"] = MoveMap,
             ["area"] = Area,
             ["quit"] = _ => Quit(),
