@@ -16,7 +16,9 @@ namespace BelreMex.Tests
             using var server = new Server();
             var folder = Device.NewFolder();
             StartUpTests.FirstLaunch(folder);
-            var token = File.ReadAllText(Path.Combine(folder, "firebase_token")).Trim();
+            var file = Path.Combine(folder, "firebase_token");
+            Device.WaitFor(() => File.Exists(file), "no token was fetched");
+            var token = File.ReadAllText(file).Trim();
             Device.WaitFor(() => File.ReadAllText(server.Store).Contains($"\"DeviceToken\": \"{token}\""), "the token did not reach the server");
 
             new FirebaseMessagingServiceImpl().OnNewToken("new-token");
