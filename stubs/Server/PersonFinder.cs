@@ -50,7 +50,8 @@ class PersonFinder(string file)
                 noteCount++;
             }
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            doc.Save(file);
+            doc.Save(file + ".new");
+            File.Move(file + ".new", file, true);
             var status = new XElement(Status + "status", new XAttribute(XNamespace.Xmlns + "status", Status),
                 Result("pfif:person", posted.Elements(Pfif + "person").Count(), personCount, personsSkipped),
                 Result("pfif:note", notes.Count, noteCount, notesSkipped));

@@ -22,7 +22,9 @@ class Users(string file)
             if (i < 0) { d.UserId = Guid.NewGuid().ToString("N"); list.Add(d); } else list[i] = d;
             if (string.IsNullOrEmpty(d.PersonId)) d.PersonId = Guid.NewGuid().ToString("N");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, JsonSerializer.Serialize(list, Write));
+            // Written whole and then moved into place, so a reader never sees half a file.
+            File.WriteAllText(file + ".new", JsonSerializer.Serialize(list, Write));
+            File.Move(file + ".new", file, true);
             return d;
         }
     }

@@ -61,22 +61,23 @@ namespace BelreMex.Tests
         }
 
         /// <summary>
-        /// Taps the button until what it does has happened (App.Processing refuses a tap within
-        /// 0.3 s of the one before, as it would a user's).
+        /// Touches until what it does has happened (App.Processing refuses a touch within 0.3 s of
+        /// the one before, as it would a user's).
         /// </summary>
-        public static void Tap(Button button, Func<bool> happened)
+        public static void Touch(Action touch, Func<bool> happened, string what)
         {
             var end = DateTime.UtcNow + Timeout;
-            do MainLoop.Invoke(() => ((IButtonController)button).SendClicked());
+            do MainLoop.Invoke(touch);
             while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
+            WaitFor(happened, what);
         }
 
-        /// <summary>Taps a view that has a tap gesture (App.Processing's 0.3 s is waited out first).</summary>
-        public static void TapView(View view)
-        {
-            System.Threading.Thread.Sleep(350);
-            MainLoop.Invoke(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
-        }
+        public static void Tap(Button button, Func<bool> happened) =>
+            Touch(() => ((IButtonController)button).SendClicked(), happened, "the tap did nothing");
+
+        /// <summary>Taps a view that has a tap gesture until what it does has happened.</summary>
+        public static void TapView(View view, Func<bool> happened, string what) =>
+            Touch(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view), happened, what);
 
         /// <summary>Taps the list's row whose item matches, as a touch on it does.</summary>
         public static void TapRow(ListView list, Func<object, bool> match)

@@ -43,8 +43,8 @@ namespace BelreMex.Tests
             using var server = new Server();
             var app = StartUpTests.FirstLaunch(Device.NewFolder());
             var home = Home(app);
-            Device.TapView(MainLoop.Invoke(() => Device.Find<ClickableLabel>(home, l => l.StyleId == "ShelterStatusLabel")));
-            Device.WaitFor(() => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is ShelterPage, "the shelter page did not open");
+            Device.TapView(MainLoop.Invoke(() => Device.Find<ClickableLabel>(home, l => l.StyleId == "ShelterStatusLabel")),
+                () => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is ShelterPage, "the shelter page did not open");
             var list = MainLoop.Invoke(() => Device.Find<ShelterView>(app.MainPage.Navigation.ModalStack.Last()));
             string Shown() => string.Join(" | ", ((System.Collections.Generic.IEnumerable<ObservableGroupCollection<string, Items.ShelterSoltetiaNetItems>>)list.ItemsSource)
                 .Select(g => g.Key + ": " + string.Join(", ", g.Select(s => s.ShelterName))));
@@ -60,8 +60,7 @@ namespace BelreMex.Tests
             using var server = new Server();
             var home = Home(StartUpTests.FirstLaunch(Device.NewFolder()));
             var tile = MainLoop.Invoke(() => Device.Find<HomeButton>(home, b => b.TriggerParam == typeof(SocialNetworkPage).FullName));
-            Device.TapView(tile);
-            Device.WaitFor(() => home.Navigation.NavigationStack.LastOrDefault() is SocialNetworkPage, "the tile's page did not open");
+            Device.TapView(tile, () => home.Navigation.NavigationStack.LastOrDefault() is SocialNetworkPage, "the tile's page did not open");
         }
     }
 }

@@ -162,9 +162,8 @@ namespace BelreMex.Tests
                 var list = MainLoop.Invoke(() => (ListView)page.Content);
                 Assert.Equal("When an earthquake strikes", Rows<GuideItems>(list)[0].Name);
 
-                System.Threading.Thread.Sleep(350);
-                MainLoop.Invoke(() => list.NotifyRowTapped(1, null));
-                Device.WaitFor(() => nav.CurrentPage is WebViewPage p && WebViews.Text(Device.Find<WebView>(p)) != null, "the article did not open");
+                Device.Touch(() => list.NotifyRowTapped(1, null), () => nav.CurrentPage is WebViewPage, "the article did not open");
+                Device.WaitFor(() => WebViews.Text(Device.Find<WebView>(nav.CurrentPage)) != null, "the article did not load");
                 TapSpeaker(nav.CurrentPage);
                 Device.WaitFor(() => Reported("speak: Preparing for heavy rain and floods Check the risks at your home on the hazard map and evacuate early."), "the article was not spoken");
                 TapSpeaker(nav.CurrentPage);

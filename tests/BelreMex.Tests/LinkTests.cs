@@ -51,8 +51,8 @@ namespace BelreMex.Tests
             var page = Open<LinkPage>(app);
             Device.WaitFor(() => page.Content is LoadingErrorView, "no error view");
             using var server = new Server();
-            Device.TapView(MainLoop.Invoke(() => Device.Find<ClickableLabel>(page)));
-            Device.WaitFor(() => page.Content is LinkView view && Shown(view).StartsWith("Disaster information"), "retry did not list the links");
+            Device.TapView(MainLoop.Invoke(() => Device.Find<ClickableLabel>(page)),
+                () => page.Content is LinkView view && Shown(view).StartsWith("Disaster information"), "retry did not list the links");
         }
     }
 }

@@ -18,18 +18,6 @@ namespace BelreMex.Tests
 {
     public class MapTests
     {
-        // Touches until it has happened (App.Processing refuses quick repeats).
-        internal static void Touch(Action touch, Func<bool> happened, string what)
-        {
-            var end = DateTime.UtcNow + Device.Timeout;
-            do MainLoop.Invoke(touch);
-            while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
-            Device.WaitFor(happened, what);
-        }
-
-        internal static void TapView(View view, Func<bool> happened, string what) =>
-            Touch(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view), happened, what);
-
         internal static T Shown<T>() where T : Page => MainLoop.Invoke(() => Screen.Shown.OfType<T>().LastOrDefault());
 
         // A registered app with the disaster map opened from its Home tile.
@@ -37,7 +25,7 @@ namespace BelreMex.Tests
         {
             var app = StartUpTests.FirstLaunch(Device.NewFolder());
             var tile = MainLoop.Invoke(() => Device.Find<HomeButton>(app.MainPage, b => b.TriggerParam == typeof(BousaiMapPage).FullName));
-            TapView(tile, () => Shown<BousaiMapPage>() != null, "the map did not open");
+            Device.TapView(tile, () => Shown<BousaiMapPage>() != null, "the map did not open");
             var page = Shown<BousaiMapPage>();
             Device.WaitFor(() => MapOf(page).CameraPosition != null, "the map has no camera");
             return page;
@@ -104,9 +92,8 @@ namespace BelreMex.Tests
             var map = MapOf(page);
             var alert = MainLoop.Invoke(() => Device.Find<Frame>(page, f => f.StyleId == "Alert"));
             Move(map, 35.447, 139.644, 13);
-            Device.WaitFor(() => alert.IsVisible && map.CameraPosition.Zoom == 13, "no zoom hint at 13");
+            Device.WaitFor(() => alert.IsVisible && map.CameraPosition.Zoom == 13 && map.Polygons.Count == 2, "no zoom hint and areas at 13");
             Assert.Empty(map.Pins);
-            Assert.Equal(2, map.Polygons.Count);
 
             Move(map, 35.447, 139.644, 15);
             Device.WaitFor(() => !alert.IsVisible && map.Pins.Count == 1, "no pin at 15");
@@ -114,7 +101,7 @@ namespace BelreMex.Tests
             Assert.Single(map.Polygons);
 
             var legend = MainLoop.Invoke(() => Device.Find<MapViewButton>(page, b => b.StyleId == "Legend"));
-            TapView(legend, () => Shown<MapLegendPage>() != null, "no legend");
+            Device.TapView(legend, () => Shown<MapLegendPage>() != null, "no legend");
             var rows = MainLoop.Invoke(() => ((ITemplatedItemsView<Cell>)Device.Find<ListView>(Shown<MapLegendPage>())).TemplatedItems.ToList());
             var toggle = MainLoop.Invoke(() => rows.Select(r => Device.Find<Switch>(((ViewCell)r).View)).First(t => t.ClassId == "1"));
             MainLoop.Invoke(() => toggle.IsToggled = false);
@@ -132,19 +119,19 @@ namespace BelreMex.Tests
             var map = MapOf(page);
             Move(map, 35.447, 139.644, 17);
             var hazard = MainLoop.Invoke(() => Device.Find<MapViewButton>(page, b => b.StyleId == "Hazard"));
-            TapView(hazard, () => Shown<MapLayerPage>() != null, "no layer list");
+            Device.TapView(hazard, () => Shown<MapLayerPage>() != null, "no layer list");
             var list = MainLoop.Invoke(() => Device.Find<ListView>(Shown<MapLayerPage>()));
-            Touch(() => list.NotifyRowTapped(0, null), () => map.TileLayers.Count == 1, "no hazard layer");
+            Device.Touch(() => list.NotifyRowTapped(0, null), () => map.TileLayers.Count == 1, "no hazard layer");
             Device.WaitFor(() => map.TileLayers[0].Loaded > 0, "no hazard tiles");
             Assert.Equal(("HAZARD_FLOOD", 20), ((string)map.TileLayers[0].Tag, map.TileLayers[0].ZIndex));
             var sheet = MainLoop.Invoke(() => Device.Find<HazardSheetView>(page));
-            TapView(MainLoop.Invoke(() => Device.Find<ClickableView>(sheet)), () => Device.Find<HazardSheetView>(page) == null, "the sheet stayed");
+            Device.TapView(MainLoop.Invoke(() => Device.Find<ClickableView>(sheet)), () => Device.Find<HazardSheetView>(page) == null, "the sheet stayed");
             Assert.Empty(map.TileLayers);
 
             var layers = MainLoop.Invoke(() => page.ToolbarItems.First(t => t.StyleId == "MapLayer"));
-            Touch(((IMenuItemController)layers).Activate, () => Shown<MapTypePage>() != null, "no map types");
+            Device.Touch(((IMenuItemController)layers).Activate, () => Shown<MapTypePage>() != null, "no map types");
             var aerial = MainLoop.Invoke(() => Device.Find<MapTypeButton>(Shown<MapTypePage>(), b => b.ClassId == "Satellite"));
-            TapView(aerial, () => map.MapType == MapType.Satellite, "the type did not change");
+            Device.TapView(aerial, () => map.MapType == MapType.Satellite, "the type did not change");
             Assert.Equal((int)MapType.Satellite, App.User.MapTypeBousai);
 
             var segments = MainLoop.Invoke(() => Device.Find<SegmentedControl>(page));
@@ -164,7 +151,7 @@ namespace BelreMex.Tests
             var page = OpenMap();
             var map = MapOf(page);
             var search = MainLoop.Invoke(() => page.ToolbarItems.First(t => t.StyleId == "Search"));
-            Touch(((IMenuItemController)search).Activate, () => Shown<MapSearchPage>() != null, "no search");
+            Device.Touch(((IMenuItemController)search).Activate, () => Shown<MapSearchPage>() != null, "no search");
             var searchPage = Shown<MapSearchPage>();
             var text = MainLoop.Invoke(() => Device.Find<MapSearchView>(searchPage, v => v.StyleId == "TextSearchView"));
             var bar = MainLoop.Invoke(() => (SearchBar)NavigationPage.GetTitleView(searchPage));

@@ -107,9 +107,7 @@ namespace BelreMex.Tests
             // The check a tutorial shows with a name (the index shows none): "don't show again"
             var named = MainLoop.Invoke(() => new TutorialPage("Tutorial03", ((UrlWebViewSource)web.Source).Url));
             MainLoop.Invoke(() => Device.Find<CustomCheckbox>(named).IsChecked = true);
-            System.Threading.Thread.Sleep(350);
-            MainLoop.Invoke(() => ((IButtonController)Device.Find<Button>(named)).SendClicked());
-            Assert.True(new Droid.Services.DataStoreService().GetBool("MessageChecker.Tutorial03", false));
+            Device.Tap(MainLoop.Invoke(() => Device.Find<Button>(named)), () => new Droid.Services.DataStoreService().GetBool("MessageChecker.Tutorial03", false));
         }
 
         [Fact]

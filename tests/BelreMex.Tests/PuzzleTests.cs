@@ -17,17 +17,10 @@ namespace BelreMex.Tests
     {
         static NavigationPage HomeTab(App app) => MainLoop.Invoke(() => (NavigationPage)((TabbedPage)((MasterDetailPage)app.MainPage).Detail).CurrentPage);
 
-        /// <summary>Taps until it happens (App.Processing refuses taps within 0.3 s of the last).</summary>
-        static void TapUntil(View view, System.Func<bool> happened, string what)
-        {
-            for (int i = 0; i < 10 && !MainLoop.WaitFor(happened, System.TimeSpan.FromSeconds(0.4)); i++) Device.TapView(view);
-            Device.WaitFor(happened, what);
-        }
-
         static PuzzleListPage OpenList(App app)
         {
             var tab = HomeTab(app);
-            TapUntil(MainLoop.Invoke(() => Device.Find<HomeButton>(tab.RootPage, b => b.TriggerParam == typeof(PuzzleListPage).FullName)),
+            Device.TapView(MainLoop.Invoke(() => Device.Find<HomeButton>(tab.RootPage, b => b.TriggerParam == typeof(PuzzleListPage).FullName)),
                 () => tab.CurrentPage is PuzzleListPage, "the puzzle list did not open");
             return MainLoop.Invoke(() => (PuzzleListPage)tab.CurrentPage);
         }
@@ -43,7 +36,7 @@ namespace BelreMex.Tests
             var list = OpenList(app);
             PuzzleButton button = null;
             Device.WaitFor(() => (button = Device.Find<PuzzleButton>(list, b => b.Text == name)) != null, name + " is not listed");
-            TapUntil(button, () => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
+            Device.TapView(button, () => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
             var level = MainLoop.Invoke(() => Device.Find<CornerRoundButton>(tab.CurrentPage, b => b.ClassId == parts.ToString()));
             Device.Tap(level, () => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is PuzzlePage);
             var page = MainLoop.Invoke(() => (PuzzlePage)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).RootPage);

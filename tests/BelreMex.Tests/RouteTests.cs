@@ -22,7 +22,7 @@ namespace BelreMex.Tests
             var map = MapOf(page);
             Move(map, 35.447, 139.644, 15);
             Device.WaitFor(() => map.Pins.Count == 1, "no pin");
-            Touch(() => map.SendPinClicked(map.Pins[0]), () => Shown<ShelterInformationPage>() != null, "no shelter page");
+            Device.Touch(() => map.SendPinClicked(map.Pins[0]), () => Shown<ShelterInformationPage>() != null, "no shelter page");
             return Shown<ShelterInformationPage>();
         }
 
@@ -60,10 +60,10 @@ namespace BelreMex.Tests
             Assert.Equal(new[] { "Designated shelter", "ic_shelter_ok", "ic_shelter_ok", "ic_shelter_ng", "Designated evacuation shelter" },
                 new[] { 0, 1, 3, 5, 8 }.Select(i => shown.Where(t => t != null).ElementAt(i)));
             var close = MainLoop.Invoke(() => info.ToolbarItems.Single());
-            Touch(((IMenuItemController)close).Activate, () => Shown<ShelterInformationPage>() == null, "the page stayed");
+            Device.Touch(((IMenuItemController)close).Activate, () => Shown<ShelterInformationPage>() == null, "the page stayed");
 
             var map = MapOf(page);
-            Touch(() => map.Polygons.Single().SendTap(), () => Shown<EvacuationSitePage>() != null, "no area page");
+            Device.Touch(() => map.Polygons.Single().SendTap(), () => Shown<EvacuationSitePage>() != null, "no area page");
             Assert.NotNull(MainLoop.Invoke(() => Device.Find<Label>(Shown<EvacuationSitePage>(), l => l.Text == "Belre Central Ward")));
         }
 
@@ -100,7 +100,7 @@ namespace BelreMex.Tests
 
             DeviceHost.Location = null;
             var refresh = MainLoop.Invoke(() => route.ToolbarItems.Last());
-            Touch(((IMenuItemController)refresh).Activate, () => Device.Find<Label>(route, l => l.Text == Translate.Get("RouteFailed")) != null, "no failure toast");
+            Device.Touch(((IMenuItemController)refresh).Activate, () => Device.Find<Label>(route, l => l.Text == Translate.Get("RouteFailed")) != null, "no failure toast");
         }
 
         [Fact]

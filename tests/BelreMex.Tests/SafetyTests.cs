@@ -24,14 +24,6 @@ namespace BelreMex.Tests
 
         static T Find<T>(Element root, Func<T, bool> match = null) where T : Element => MainLoop.Invoke(() => Device.Find(root, match));
 
-        // Taps a view until what it does has happened (as Device.Tap does for buttons).
-        static void Touch(View view, Func<bool> happened)
-        {
-            var end = DateTime.UtcNow + Device.Timeout;
-            do MainLoop.Invoke(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
-            while (!MainLoop.WaitFor(happened, TimeSpan.FromSeconds(0.4)) && DateTime.UtcNow < end);
-        }
-
         // Taps the button with the key's text and answers the alert that opens; gives its message.
         static string Press(Page page, string key)
         {
@@ -44,7 +36,7 @@ namespace BelreMex.Tests
         // Home → Safety check, on the segment with the key's text.
         static SafetyPage OpenSafety(App app, string segment)
         {
-            Touch(Find<Pages.Home.HomeButton>(Current(app), b => b.TriggerParam == typeof(SafetyPage).FullName), () => Current(app) is SafetyPage);
+            Device.TapView(Find<Pages.Home.HomeButton>(Current(app), b => b.TriggerParam == typeof(SafetyPage).FullName), () => Current(app) is SafetyPage, "the tap did nothing");
             var page = (SafetyPage)Current(app);
             MainLoop.Invoke(() => Device.Find<Button>(page, b => b.Text == Get(segment)).SendClicked());
             return page;
@@ -52,7 +44,7 @@ namespace BelreMex.Tests
 
         static SettingSafetyPage OpenSettings(App app, Page safety)
         {
-            Touch(Find<ClickableAbsoluteLayout>(safety), () => Current(app) is SettingSafetyPage);
+            Device.TapView(Find<ClickableAbsoluteLayout>(safety), () => Current(app) is SettingSafetyPage, "the tap did nothing");
             return (SettingSafetyPage)Current(app);
         }
 
@@ -96,14 +88,14 @@ namespace BelreMex.Tests
             var app = StartUpTests.FirstLaunch(Device.NewFolder());
             App.User.ChangeInfo("Hanako Belre", 2, "090-1111", false, "Safe at home");
             var safety = OpenSafety(app, "SafetyPageNotify");
-            Touch(Send(safety, "SafetyViewGoogle"), () => PopupNavigation.Instance.PopupStack.Count > 0);
+            Device.TapView(Send(safety, "SafetyViewGoogle"), () => PopupNavigation.Instance.PopupStack.Count > 0, "the tap did nothing");
             Assert.Equal(Get("PersonRegistrered"), Press(PopupNavigation.Instance.PopupStack[0], "Register"));
             Device.WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "a popup stayed open");
             Assert.Contains($"person.{App.User.PersonId}.1</pfif:note_record_id>", File.ReadAllText(Path.ChangeExtension(server.Store, ".pfif.xml")));
 
             MainLoop.Invoke(() => Device.Find<Button>(safety, b => b.Text == Get("SafetyPageFind")).SendClicked());
             MainLoop.Invoke(() => Device.Find<CornerRoundEntry>(safety).Text = "hanako");
-            Touch(Find<ClickableLabel>(safety), () => Current(app) is FinderSearchListPage);
+            Device.TapView(Find<ClickableLabel>(safety), () => Current(app) is FinderSearchListPage, "the tap did nothing");
             var list = Find<ListView>(Current(app));
             Assert.Equal("Hanako Belre (" + Get("Female") + ")", MainLoop.Invoke(() => Assert.Single(list.ItemsSource.Cast<PersonFinder.Person>()).NameAndSexString));
             MainLoop.Invoke(() => list.NotifyRowTapped(0, null));
@@ -123,7 +115,7 @@ namespace BelreMex.Tests
             DeviceEffects.Take();
             var lines = new List<string>();
             foreach (var (key, n) in new[] { ("SafetyViewyMail", 1), ("SafetyViewyLine", 2), ("SafetyViewyTwitter", 3) })
-                Touch(Send(safety, key), () => { lines.AddRange(DeviceEffects.Take()); return lines.Count >= n; });
+                Device.TapView(Send(safety, key), () => { lines.AddRange(DeviceEffects.Take()); return lines.Count >= n; }, "no intent");
             var text = string.Format(Get("SafetySend"), "Taro") + "\n\n\n" + string.Format(Get("FormatSafetyNotification"), 34.7, 135.5) + "\n";
             Assert.Equal(new[]
             {
@@ -173,7 +165,7 @@ namespace BelreMex.Tests
             foreach (var url in new[] { Common.Constants.ApiUrl + "data/html/guide/en/1.html?", "http://127.0.0.1:9/" })
             {
                 Common.Constants.PersonFinderUrl = url;
-                Touch(Find<ClickableLabel>(safety), () => Screen.Dialogs.Count > 0);
+                Device.TapView(Find<ClickableLabel>(safety), () => Screen.Dialogs.Count > 0, "the tap did nothing");
                 Assert.Equal(Get("DataNotFound"), Device.WaitDialog().Message);
                 Device.WaitDialog().Answer("OK");
                 Device.WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the loading popup stayed open");

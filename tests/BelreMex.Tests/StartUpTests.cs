@@ -58,7 +58,7 @@ namespace BelreMex.Tests
             var page = MainLoop.Invoke(() => ((NavigationPage)app.MainPage).CurrentPage);
             var start = MainLoop.Invoke(() => Device.Find<CornerRoundButton>(page, b => b.StyleId == "NextButton"));
             Common.Constants.ApiUrl = "http://127.0.0.1:9/";
-            Device.Tap(start, () => app.MainPage.Navigation.ModalStack.Count > 0);
+            Device.Tap(start, () => app.MainPage.Navigation.ModalStack.Count > 0 || Screen.Dialogs.Count > 0);
             var alert = Device.WaitDialog();
             Assert.Equal(Localization.Translate.Get("LoadingSignError"), alert.Message);
             alert.Answer("OK");
