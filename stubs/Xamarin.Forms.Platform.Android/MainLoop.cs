@@ -68,8 +68,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Invoke(Action action) => Invoke(() => { action(); return true; });
 
-        /// <summary>Starts the asynchronous function on the main thread; its awaits resume there.</summary>
-        public static Task RunAsync(Func<Task> function) => Invoke(function);
 
         /// <summary>Checks the condition on the main thread until it holds or the time is up.</summary>
         public static bool WaitFor(Func<bool> condition, TimeSpan timeout)
