@@ -254,7 +254,10 @@ sealed class ScreenText
             {
                 var cell = group[i];
                 int from = Lines.Count, gi = g, ii = i;
-                Target(RowRank, Texts(cell).ToArray(), cell.IsEnabled && list.IsEnabled
+                // The texts of what can be touched inside the row (a tappable area, a button, a switch's label) touch that, not the row.
+                var inner = Descendants(cell).Where(d => d is not ListView && Touchable(d))
+                    .SelectMany(d => Texts(d).Concat(controlOf.Where(p => p.Value == d).SelectMany(p => Texts(p.Key))));
+                Target(RowRank, Texts(cell).Except(inner).ToArray(), cell.IsEnabled && list.IsEnabled
                     ? () => { if (list.IsGroupingEnabled) list.NotifyRowTapped(gi, ii, cell); else list.NotifyRowTapped(ii, cell); }
                     : null);
                 indent += "  ";

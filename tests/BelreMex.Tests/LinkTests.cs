@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.Runtime;
 using BelreMex.Items;
 using BelreMex.Pages;
 using BelreMex.Pages.Foreigners;
 using BelreMex.Pages.Link;
+using BelreMex.Pages.Shelter;
 using BelreMex.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -34,6 +36,24 @@ namespace BelreMex.Tests
             var foreigners = Open<ForeignersPage>(app);
             Device.WaitFor(() => foreigners.Content is ForeignersView view && Shown(view) ==
                 "Multilingual information: Multilingual disaster guide | Consultation: Foreign residents' consultation center", "foreigners' links not in order");
+        }
+
+        [Fact]
+        public void ALinkRowAndAShelterRouteOpenTheirUrls()
+        {
+            using var server = new Server();
+            var app = StartUpTests.FirstLaunch(Device.NewFolder());
+            var links = Open<LinkPage>(app);
+            Device.WaitFor(() => links.Content is LinkView view && Shown(view) != "", "no links");
+            DeviceEffects.Take();
+            Device.TapRow(MainLoop.Invoke(() => (ListView)links.Content), item => ((LinkItems)item).Name == "Japan Meteorological Agency");
+            Assert.Contains("intent: android.intent.action.VIEW https://www.jma.go.jp/bosai/", DeviceEffects.Take());
+
+            var shelters = Open<ShelterPage>(app);
+            ClickableStackLayout route = null;
+            Device.WaitFor(() => (route = Device.Find<ClickableStackLayout>(shelters, r => r.BindingContext is Items.ShelterSoltetiaNetItems s && s.ShelterName == "North Elementary School")) != null, "no shelter row");
+            MainLoop.Invoke(() => route.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(route));
+            Assert.Contains("intent: android.intent.action.VIEW https://www.google.com/maps/dir/?api=1&destination=1-2-3+North+Ward%2c+Belre+City", DeviceEffects.Take());
         }
 
         [Fact]
