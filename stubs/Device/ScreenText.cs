@@ -25,6 +25,8 @@ sealed class ScreenText
     public readonly List<string> Lines = new();
     public readonly List<Target> Targets = new();
     public readonly List<Field> Fields = new();
+    // The layers from this one on are in front of the pages (popups, then dialogs); taps reach them first.
+    public int FrontLayers;
     // The maps on screen (the front one last) and the areas shown on them, numbered as printed.
     public readonly List<GMap> Maps = new();
     public readonly List<Polygon> Areas = new();
@@ -45,10 +47,12 @@ sealed class ScreenText
         {
             s.layer = i;
             var page = Screen.Shown[i];
-            if (i > 0 && modals.Contains(page)) s.Line("────");
+            if (page is Rg.Plugins.Popup.Pages.PopupPage && s.FrontLayers == 0) s.FrontLayers = i;
+            if (i > 0 && (modals.Contains(page) || s.FrontLayers > 0)) s.Line("────");
             if (page.Parent is MasterDetailPage md && md.Master == page) s.Line("── side menu ──");
             s.Page(page);
         }
+        if (s.FrontLayers == 0) s.FrontLayers = Screen.Shown.Count;
         foreach (var dialog in Screen.Dialogs)
         {
             s.layer++;

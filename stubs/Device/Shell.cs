@@ -131,7 +131,9 @@ sealed class Shell
         Target target = null;
         Touch(() =>
         {
-            target = Find(ScreenText.Read().Targets.OrderBy(t => t.Touch == null).ThenBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
+            var screen = ScreenText.Read();
+            target = Find(screen.Targets.OrderBy(t => t.Touch == null).ThenByDescending(t => t.Layer >= screen.FrontLayers ? t.Layer : -1)
+                .ThenBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
             target?.Touch?.Invoke();
         });
         if (target == null) Console.WriteLine($"no \"{text}\" on screen");

@@ -1,7 +1,7 @@
-// Stand-in for the Rg.Plugins.Popup package (not served here): popup pages shown through the
-// application's modal stack, with only the members the app calls.
+// Stand-in for the Rg.Plugins.Popup package (not served here): popup pages kept in a layer of
+// their own, which the headless platform shows in front of every page, with only the members the
+// app and the platform call.
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -9,7 +9,7 @@ namespace Rg.Plugins.Popup
 {
     public static class Popup
     {
-        /// <summary>Nothing to set up: popups are modal pages here.</summary>
+        /// <summary>Nothing to set up: the headless platform shows the popup stack.</summary>
         public static void Init(object context)
         {
         }
@@ -40,23 +40,33 @@ namespace Rg.Plugins.Popup.Services
     {
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
-        static INavigation Navigation => Application.Current.MainPage.Navigation;
+        readonly List<PopupPage> stack = new List<PopupPage>();
 
         /// <summary>The popups shown, the front one last.</summary>
-        public IReadOnlyList<PopupPage> PopupStack => Navigation.ModalStack.OfType<PopupPage>().ToList();
+        public IReadOnlyList<PopupPage> PopupStack => stack;
 
+        /// <summary>Shows the popup in front of everything, modal pages pushed later included.</summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Navigation.PushModalAsync(page, animate);
+            stack.Add(page);
+            return Task.CompletedTask;
         }
 
         /// <summary>Closes the front popup.</summary>
-        public async Task PopAsync(bool animate = true)
+        public Task PopAsync(bool animate = true)
         {
-            if (Navigation.ModalStack.LastOrDefault() is PopupPage)
+            if (stack.Count > 0)
             {
-                await Navigation.PopModalAsync(animate);
+                stack.RemoveAt(stack.Count - 1);
             }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Closes every popup.</summary>
+        public Task PopAllAsync(bool animate = true)
+        {
+            stack.Clear();
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' FormsAppCompatActivity: hands the activity's life cycle and the back
 // button to the application, as the real one does through its renderers.
 using System.Linq;
+using Rg.Plugins.Popup.Services;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -29,13 +30,22 @@ namespace Xamarin.Forms.Platform.Android
             base.OnPause();
         }
 
-        /// <summary>The page in front handles Back first; a modal page is closed, otherwise the activity is.</summary>
+        /// <summary>
+        /// The front popup is closed unless it handles Back itself (as Rg.Plugins.Popup does); else the page
+        /// in front handles Back first; a modal page is closed, otherwise the activity is.
+        /// </summary>
         public override void OnBackPressed()
         {
             var main = application?.MainPage;
             if (main == null)
             {
                 base.OnBackPressed();
+                return;
+            }
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup != null)
+            {
+                if (!popup.SendBackButtonPressed()) PopupNavigation.Instance.PopAsync();
                 return;
             }
             var modal = main.Navigation.ModalStack.LastOrDefault();

@@ -1,9 +1,10 @@
 // The headless platform's screen: which pages are shown (they get Appearing and Disappearing as
-// the renderers would send them, and are laid out at the screen's size), and the alerts and
-// action sheets that are open, for the device to show and answer.
+// the renderers would send them, and are laid out at the screen's size), the popups in front of
+// them, and the alerts and action sheets that are open, for the device to show and answer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -17,7 +18,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static Application lastApp;
 
-        /// <summary>The pages on screen, the one in front last.</summary>
+        /// <summary>The pages on screen, then the popups, the one in front last.</summary>
         public static IReadOnlyList<Page> Shown => shown;
 
         /// <summary>The open alerts and action sheets, the newest last.</summary>
@@ -59,6 +60,7 @@ namespace Xamarin.Forms.Platform.Android
                 // A new start of the app: what the one before had open is gone.
                 lastApp = Application.Current;
                 dialogs.Clear();
+                PopupNavigation.Instance.PopAllAsync(false);
                 if (lastApp != null) lastApp.PropertyChanged += (sender, e) =>
                 {
                     // A new main page replaces everything on screen, the modal pages too.
@@ -76,6 +78,8 @@ namespace Xamarin.Forms.Platform.Android
                 int first = layers.Count - 1;
                 while (first > 0 && !layers[first].BackgroundColor.IsDefault && layers[first].BackgroundColor.A < 1) first--;
                 foreach (var layer in layers.Skip(first)) AddChain(layer, now);
+                // Popups are a layer of their own, in front of every page.
+                now.AddRange(PopupNavigation.Instance.PopupStack);
             }
             var gone = shown.Where(p => !now.Contains(p)).Reverse().ToList();
             var added = now.Where(p => !shown.Contains(p)).ToList();

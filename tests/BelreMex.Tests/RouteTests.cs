@@ -5,6 +5,7 @@ using BelreMex.Localization;
 using BelreMex.Pages.Components;
 using BelreMex.Pages.Maps;
 using BelreMex.Pages.Maps.Layers;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -73,6 +74,7 @@ namespace BelreMex.Tests
             using var server = new Server();
             var route = Goto(OpenShelter(OpenMap()));
             Assert.Equal(Translate.Get("RouteAlert"), Device.WaitDialog().Message);
+            Device.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the loading popup stayed");
             Assert.Equal(("313 m", "4 min"), MainLoop.Invoke(() => (Text(route, "DistanceRoute").Text, Text(route, "ArrivalTime").Text)));
             var map = MapOf(route);
             Assert.Equal(new[] { 9, 3 }, map.Polylines.Select(l => l.Positions.Count));

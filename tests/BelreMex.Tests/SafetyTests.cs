@@ -90,7 +90,7 @@ namespace BelreMex.Tests
             var safety = OpenSafety(app, "SafetyPageNotify");
             Device.TapView(Send(safety, "SafetyViewGoogle"), () => PopupNavigation.Instance.PopupStack.Count > 0, "the tap did nothing");
             Assert.Equal(Get("PersonRegistrered"), Press(PopupNavigation.Instance.PopupStack[0], "Register"));
-            Device.WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "a popup stayed open");
+            Device.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "a popup stayed open");
             Assert.Contains($"person.{App.User.PersonId}.1</pfif:note_record_id>", File.ReadAllText(Path.ChangeExtension(server.Store, ".pfif.xml")));
 
             MainLoop.Invoke(() => Device.Find<Button>(safety, b => b.Text == Get("SafetyPageFind")).SendClicked());
@@ -168,7 +168,7 @@ namespace BelreMex.Tests
                 Device.TapView(Find<ClickableLabel>(safety), () => Screen.Dialogs.Count > 0, "the tap did nothing");
                 Assert.Equal(Get("DataNotFound"), Device.WaitDialog().Message);
                 Device.WaitDialog().Answer("OK");
-                Device.WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the loading popup stayed open");
+                Device.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the loading popup stayed open");
             }
             Assert.IsType<SafetyPage>(Current(app));
         }
