@@ -25,8 +25,9 @@ sealed class ScreenText
     public readonly List<string> Lines = new();
     public readonly List<Target> Targets = new();
     public readonly List<Field> Fields = new();
-    // The layers from this one on are in front of the pages (popups, then dialogs); taps reach them first.
+    // The layers from this one on are in front of the pages (popups, then dialogs); taps reach only the top one.
     public int FrontLayers;
+    public int TopLayer;
     // The maps on screen (the front one last) and the areas shown on them, numbered as printed.
     public readonly List<GMap> Maps = new();
     public readonly List<Polygon> Areas = new();
@@ -37,7 +38,7 @@ sealed class ScreenText
     // A switch or checkbox is shown on the line of the label nearest to it.
     readonly Dictionary<Element, Element> controlOf = new();
     string indent = "";
-    int layer;
+    int layer = -1;
 
     public static ScreenText Read()
     {
@@ -58,6 +59,7 @@ sealed class ScreenText
             s.layer++;
             s.Dialog(dialog);
         }
+        s.TopLayer = s.layer;
         return s;
     }
 

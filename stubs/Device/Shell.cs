@@ -129,16 +129,24 @@ sealed class Shell
     {
         text = Unquote(text);
         Target target = null;
+        bool covered = false, closed = false;
         Touch(() =>
         {
             var screen = ScreenText.Read();
-            target = Find(screen.Targets.OrderBy(t => t.Touch == null).ThenByDescending(t => t.Layer >= screen.FrontLayers ? t.Layer : -1)
+            // With a popup or dialog open, only the front one can be touched: the rest is behind its background.
+            covered = screen.TopLayer >= screen.FrontLayers;
+            target = Find(screen.Targets.Where(t => !covered || t.Layer == screen.TopLayer).OrderBy(t => t.Touch == null)
                 .ThenBy(t => t.Rank).ThenByDescending(t => t.Layer), t => t.Texts, text);
             target?.Touch?.Invoke();
+            // A touch on a popup's background closes it when the popup says so, as Rg.Plugins.Popup does.
+            closed = target == null && covered && Screen.Dialogs.Count == 0
+                && Screen.Shown.Last() is Rg.Plugins.Popup.Pages.PopupPage { CloseWhenBackgroundIsClicked: true };
+            if (closed) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
         });
-        if (target == null) Console.WriteLine($"no \"{text}\" on screen");
+        if (closed) Console.WriteLine($"no \"{text}\" on the popup in front: the touch on its background closed it");
+        else if (target == null) Console.WriteLine(covered ? $"no \"{text}\" on the popup or dialog in front" : $"no \"{text}\" on screen");
         else if (target.Touch == null) Console.WriteLine($"\"{text}\" is disabled");
-        return target?.Touch != null;
+        return target?.Touch != null || closed;
     }
 
     bool Type(string args)
@@ -204,7 +212,12 @@ sealed class Shell
 
     bool Back(string _)
     {
-        Touch(activity.OnBackPressed);
+        // An open alert or action sheet takes the back button first, and closes as its cancel button would.
+        Touch(() =>
+        {
+            if (Screen.Dialogs.Count > 0) Screen.Dialogs.Last().Answer(null);
+            else activity.OnBackPressed();
+        });
         Show();
         if (finished || MainLoop.Invoke(() => Xamarin.Forms.Application.Current?.MainPage == null))
         {
