@@ -42,19 +42,19 @@ namespace BelreMex
             }
 
             // The URL is built here, before Task.Run, so it holds the user and values as they were
-            // at call time. For example, user "u1", name "Open" and parameters "a","b" give
+            // at call time; the name and values are escaped as path segments. For example, user "u1", name "Open" and parameters "a","b" give
             // LOG_URL/u1/Open/a/b.
             StringBuilder url = new StringBuilder(256);
 
             url.Append(LOG_URL);
             url.AppendFormat(APPEND_FORMAT, App.User.UserId);
-            url.AppendFormat(APPEND_FORMAT, funcName);
+            url.AppendFormat(APPEND_FORMAT, Uri.EscapeDataString(funcName));
 
             if (parameters != null)
             {
                 foreach (var value in parameters)
                 {
-                    url.AppendFormat(APPEND_FORMAT, value);
+                    url.AppendFormat(APPEND_FORMAT, Uri.EscapeDataString(value));
                 }
             }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -32,6 +34,14 @@ namespace BelreMex.Tests
         /// <summary>Home → the list → the puzzle's info page → the level: the puzzle page once its pieces are in the tray.</summary>
         static PuzzlePage Play(App app, string name, int parts)
         {
+            var page = Open(app, name, parts);
+            Device.WaitFor(() => Tray(page).Count == parts * parts && Tray(page).All(t => t.Width > 0), "the pieces are not in the tray");
+            return page;
+        }
+
+        /// <summary>Home → the list → the puzzle's info page → the level: the puzzle page as it opens.</summary>
+        static PuzzlePage Open(App app, string name, int parts)
+        {
             var tab = HomeTab(app);
             var list = OpenList(app);
             PuzzleButton button = null;
@@ -39,9 +49,7 @@ namespace BelreMex.Tests
             Device.TapView(button, () => tab.CurrentPage is PuzzleInfoPage, "the info page did not open");
             var level = MainLoop.Invoke(() => Device.Find<CornerRoundButton>(tab.CurrentPage, b => b.ClassId == parts.ToString()));
             Device.Tap(level, () => app.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage n && n.RootPage is PuzzlePage);
-            var page = MainLoop.Invoke(() => (PuzzlePage)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).RootPage);
-            Device.WaitFor(() => Tray(page).Count == parts * parts && Tray(page).All(t => t.Width > 0), "the pieces are not in the tray");
-            return page;
+            return MainLoop.Invoke(() => (PuzzlePage)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).RootPage);
         }
 
         static System.Collections.Generic.IList<View> Tray(PuzzlePage page) => Device.Find<StackLayout>(page, s => s.StyleId == "PuzzleParts").Children;
@@ -138,6 +146,34 @@ namespace BelreMex.Tests
             // The group follows the dragged piece and snaps with it.
             DragTo(page, 15, Cell(page, P(15), 4, 3, 3));
             Device.WaitFor(() => P(15).isFixed && P(16).isFixed && Near(Centre(P(16).image), Cell(page, P(16), 4, -1, -0.5)), "the group did not snap");
+        }
+
+        [Fact]
+        public void AClosedPuzzleStopsItsTimerAndAMissingPictureMakesNoPuzzle()
+        {
+            using var server = new Server(Server.FixtureWith("json/puzzle/en.json", json => json.Replace("puzzle/2.png", "puzzle/none.png")));
+            var app = StartUpTests.FirstLaunch(Device.NewFolder());
+            var page = Play(app, "Sunset over Belre Bay", 2);
+            var close = MainLoop.Invoke(() => ((NavigationPage)page.Parent).ToolbarItems[0]);
+            Device.Touch(((IMenuItemController)close).Activate, () => page.Parent.Parent == null, "the puzzle did not close");
+            var timer = MainLoop.Invoke(() => Device.Find<Label>(page, l => l.StyleId == "timerLabel"));
+            Thread.Sleep(600);
+            var shown = MainLoop.Invoke(() => timer.Text);
+            Thread.Sleep(1200);
+            Assert.Equal(shown, MainLoop.Invoke(() => timer.Text));
+
+            var crashes = new List<Exception>();
+            MainLoop.Unhandled += crashes.Add;
+            try
+            {
+                page = Open(app, "Midori Park", 2);
+                Assert.False(MainLoop.WaitFor(() => crashes.Count > 0, TimeSpan.FromSeconds(2)), string.Concat(crashes));
+                Assert.Empty(MainLoop.Invoke(() => Tray(page)));
+            }
+            finally
+            {
+                MainLoop.Unhandled -= crashes.Add;
+            }
         }
 
         [Fact]

@@ -223,7 +223,17 @@ namespace BelreMex.FormsPuzzle
         public async void GeneratePuzzle(string url)
         {
             movedParts = 0;
-            var originalIS = await FFImageLoading.ImageService.Instance.LoadUrl(url).AsPNGStreamAsync();
+            Stream originalIS;
+            try
+            {
+                originalIS = await FFImageLoading.ImageService.Instance.LoadUrl(url).AsPNGStreamAsync();
+            }
+            catch (Exception)
+            {
+                // The picture could not be downloaded (no network, an unreachable address), so no
+                // puzzle is made.
+                return;
+            }
             Stream image = originalIS;
             // The background gets its own copy because the original stream is handed to
             // DivideImage on another thread. A shared position would corrupt one of the reads.
@@ -590,14 +600,14 @@ namespace BelreMex.FormsPuzzle
                                 }
 
                                 UpdateParts(param, actualX, actualY);
+                            }
 
-                                // collisionChecked is the recursion guard of CheckPartCollisions.
-                                // It is cleared here so the next drop checks everything again.
-                                // When fixedBg is true it is not cleared here.
-                                foreach (ImagePart puzzPart in imageParts)
-                                {
-                                    puzzPart.collisionChecked = false;
-                                }
+                            // collisionChecked is the recursion guard of CheckPartCollisions.
+                            // It is cleared here, whether or not the part was fixed, so the next
+                            // drop checks everything again.
+                            foreach (ImagePart puzzPart in imageParts)
+                            {
+                                puzzPart.collisionChecked = false;
                             }
 
                             // If part is fixed to background, others parts will fixed as well if attached

@@ -85,6 +85,7 @@ namespace BelreMex.LocalStorage
 
         public void Dispose()
         {
+            _db.Dispose();
             GC.SuppressFinalize(this);
         }
 

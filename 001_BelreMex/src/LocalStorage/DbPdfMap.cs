@@ -63,7 +63,7 @@ namespace BelreMex.LocalStorage
 
         public void Dispose()
         {
-            // No connection is closed here.
+            _db.Dispose();
             GC.SuppressFinalize(this);
         }
     }

@@ -158,11 +158,11 @@ namespace BelreMex.Pages
             Uri uri = new Uri(e.Url);
 
             // メールが含まれているものは、本体で開くのをやめる
-            if (uri.ToString().Contains("@") || (IsNavigate && !LoadedUrl.Equals(e.Url)))
+            if ((uri.ToString().Contains("@") && !IsNavigate) || (IsNavigate && !LoadedUrl.Equals(e.Url)))
             {
                 // When IsNavigate is set, every navigation but the load of the current page is
-                // cancelled here, including the page's own later link clicks, so each one opens as
-                // a new modal page instead.
+                // cancelled here, including the page's own later link clicks and mail links, so each
+                // one opens as a new modal page instead, whose own load is then left to run.
                 e.Cancel = true;
                 Navigate(new Uri(e.Url));
             }
@@ -219,9 +219,9 @@ namespace BelreMex.Pages
                     LoadedUrl = e.Url;
                     if (string.IsNullOrEmpty(Title))
                     {
-                        // document.title is read off the main thread and then assigned to Title,
-                        // so the title appears only after the script call returns.
-                        Task.Run(async () =>
+                        // document.title is read and assigned to Title on the main thread, so the
+                        // title appears only after the script call returns.
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
                             string title = await Web.GetJsRequested("document.title;");
                             Title = title;

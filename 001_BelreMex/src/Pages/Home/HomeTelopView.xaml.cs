@@ -49,10 +49,11 @@ namespace BelreMex.Pages.Home
                        .OrderByDescending(x => x.PublishStart)
                        .ToList();
 
-      TelopIndex = 0;
+      // The loop steps the index before showing, so -1 shows the newest first.
+      TelopIndex = -1;
       IsVisible = TelopNews.Count > 0;
 
-      // The scroll loop starts only once; later calls only replace the list it reads.
+      // The scroll loop starts only once while it runs; later calls only replace the list it reads.
       if (!TelopStarted)
       {
         RunTelopAsync();
@@ -93,7 +94,8 @@ namespace BelreMex.Pages.Home
     {
       await Task.Delay(10);
       
-      // With an empty list the loop ends and no further animation is scheduled.
+      // With an empty list the loop ends and no further animation is scheduled; the next fetch
+      // starts it again.
       if (TelopNews.Count > 0)
       {
         Device.BeginInvokeOnMainThread(() =>
@@ -117,6 +119,10 @@ namespace BelreMex.Pages.Home
             RunTelopAsync();
           });
         });
+      }
+      else
+      {
+        TelopStarted = false;
       }
     }
   }

@@ -50,7 +50,7 @@ namespace BelreMex.Pages.Puzzle
 
 			if (!DesignMode.IsDesignModeEnabled)
 			{
-				MainContent.WidthRequest = Application.Current.MainPage.WidthRequest;
+				MainContent.WidthRequest = Application.Current.MainPage.Width;
 				PuzzleParts.WidthRequest = Application.Current.MainPage.Width;
 				PuzzleSandbox.WidthRequest = Application.Current.MainPage.Width;
 				// Three quarters of the page height, e.g. 800 → 600.
@@ -80,8 +80,12 @@ namespace BelreMex.Pages.Puzzle
 			Title = PuzzleName;
 			puzzleService.GeneratePuzzle(Url);
 			
-			// Returning false stops the timer; isFinish keeps Finish from running twice.
+			// Returning false stops the timer; isFinish keeps Finish from running twice. A closed
+			// page (its modal frame no longer shown) stops it too.
 			Device.StartTimer (TimeSpan.FromMilliseconds (500.0), () => {
+				if(Parent?.Parent == null) {
+					return false;
+				}
 				if(puzzleService.IsCompleted) {
 					if(!isFinish) {
 						Quta.Source = "ic_puzzle_status1";

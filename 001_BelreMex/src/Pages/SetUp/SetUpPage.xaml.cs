@@ -19,7 +19,7 @@ namespace BelreMex.Pages.SetUp
         public event EventHandler<EventArgs> LoadEnd = (b, c) => { };
 
         /// <summary>
-        /// Nothing on this page assigns this, so it stays null unless set elsewhere.
+        /// Set by OnRefresh and handed to the download, so OnDestroy can cancel it.
         /// </summary>
         CancellationTokenSource Cts;
 
@@ -31,6 +31,7 @@ namespace BelreMex.Pages.SetUp
         public void OnRefresh(int sex, UserSettingItems param, UserProfiles profiles, AppItems appItems = null)
         {
             base.OnAppearing();
+            Cts = new CancellationTokenSource();
             // Runs off the UI thread, so LoadEnd handlers are not on the main thread.
             Task.Run(async () =>
             {

@@ -27,7 +27,7 @@ namespace BelreMex.Pages.SetUp
                                                  Items.AppItems paramAppinfo = null)
         {
             try {
-                cts = new CancellationTokenSource();
+                cts = cts ?? new CancellationTokenSource();
 
                 string     result  = "";
                 UpdateIndicator(0);

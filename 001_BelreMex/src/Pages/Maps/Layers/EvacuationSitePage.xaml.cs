@@ -77,11 +77,12 @@ namespace BelreMex.Pages.Maps.Layers
         }
 
         /// <summary>
-        /// Whenever the route modal appears, this page's navigation stack is popped without
-        /// animation.
+        /// When the route modal first appears, this page's navigation stack is popped without
+        /// animation; the handler is then detached, so later appearances pop nothing.
         /// </summary>
         private void Page_Appearing(object sender, EventArgs e)
         {
+            ((Page)sender).Appearing -= Page_Appearing;
             this.Navigation.PopAsync(false);
         }
     }
