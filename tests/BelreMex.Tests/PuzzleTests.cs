@@ -102,10 +102,11 @@ namespace BelreMex.Tests
         {
             Device.Start();
             var cutter = DependencyService.Get<IImageService>();
-            foreach (var (parts, width) in new[] { (2, 210), (4, 105), (8, 55) })
+            // 300 is no multiple of 8: the remainder is left off.
+            foreach (var (parts, size, width) in new[] { (2, 280, 210), (4, 280, 105), (8, 280, 55), (8, 300, 57) })
             {
                 using var picture = File.OpenRead(Path.Combine(Server.Fixture, "cdn", "puzzle", "1.png"));
-                var pieces = cutter.DivideImage(picture, parts, 280);
+                var pieces = cutter.DivideImage(picture, parts, size);
                 Assert.Equal(Enumerable.Range(1, parts * parts), pieces.Select(p => p.id));
                 foreach (var p in pieces)
                 {

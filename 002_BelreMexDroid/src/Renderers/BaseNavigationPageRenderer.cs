@@ -28,6 +28,11 @@ namespace BelreMex.Droid.Renderers
 
         private NavigationPage FormePage => Element as NavigationPage;
 
+        /// <summary>
+        /// ロゴに登録したクリックイベント (次のPushで外す)
+        /// </summary>
+        private EventHandler LogoClick;
+
         public BaseNavigationPageRenderer(Context context) : base(context)
         {
         }
@@ -75,8 +80,12 @@ namespace BelreMex.Droid.Renderers
 
                 // The logo view is taken to be the toolbar's second child.
                 var logo = ((ViewGroup)actionBarView).GetChildAt(1);
-                //クリックイベントを登録
-                logo.Click += (sender, e) =>
+                //クリックイベントを登録 (前のページのイベントは外す)
+                if (LogoClick != null)
+                {
+                    logo.Click -= LogoClick;
+                }
+                LogoClick = (sender, e) =>
                 {
                     //遷移：遷移方向はツールバー判定
                     _ = page.Navigation.PopModalAsync(App.Animation);
@@ -87,10 +96,11 @@ namespace BelreMex.Droid.Renderers
                     originParams.SetMargins(originParams.LeftMargin, originParams.TopMargin, 0, originParams.BottomMargin);
 
                 };
+                logo.Click += LogoClick;
 
                 var orginParams = (ViewGroup.MarginLayoutParams)logo.LayoutParameters;
-                // The 64 is in pixels, not dp, and is added to the current right margin.
-                orginParams.SetMargins(orginParams.LeftMargin, orginParams.TopMargin, orginParams.RightMargin + 64, orginParams.BottomMargin);
+                // The right margin is set to 64 pixels, not dp, so a later push does not add to it.
+                orginParams.SetMargins(orginParams.LeftMargin, orginParams.TopMargin, 64, orginParams.BottomMargin);
                 logo.LayoutParameters = orginParams;
 
                 //画像獲得後は不要なのでNavigationAtemから削除する

@@ -52,6 +52,10 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
 
         base.SetNativeControl(mTextureView);
         mCameraId = GetCameraId();
+        // Without the camera permission, or with no camera facing the requested way, the preview
+        // is skipped.
+        if (!CameraPermissionsGranted || mCameraId == null)
+            return;
         // The two start paths race each other. Opening the camera and the surface texture becoming
         // available can finish in either order, so both call CreateCameraPreviewSession, and that
         // method returns early until both are ready.
@@ -76,7 +80,10 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
 
     public bool OnSurfaceTextureDestroyed(SurfaceTexture surface)
     {
-        // Returning true lets the TextureView release the SurfaceTexture itself.
+        // The session streaming to this surface is closed; the device stays open until Dispose,
+        // so OnSurfaceTextureAvailable starts a new session on it. Returning true lets the
+        // TextureView release the SurfaceTexture itself.
+        this.CloseDevice(null);
         return true;
     }
 
@@ -89,12 +96,16 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
     }
 
     /// <summary>
-    /// The device passed in is closed, and any capture session is dropped. With null, only the
-    /// session is closed.
+    /// The device passed in is closed (and forgotten when it is the open one), and any capture
+    /// session is dropped. With null, only the session is closed.
     /// </summary>
     private void CloseDevice(CameraDevice inputDevice)
     {
         inputDevice?.Close();
+        if (inputDevice == this.mCameraDevice)
+        {
+            this.mCameraDevice = null;
+        }
         if (this.mCaptureSession != null)
         {
             this.mCaptureSession.Close();

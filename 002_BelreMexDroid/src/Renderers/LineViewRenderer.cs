@@ -12,8 +12,8 @@ using Xamarin.Forms.Platform.Android;
 namespace BelreMex.Droid.Renderers
 {
     /// <summary>
-    /// LineColor and Dot are copied into the native view once, when it is created; property changes
-    /// only request a redraw.
+    /// LineColor and Dot are copied into the native view when it is created, and again with a
+    /// redraw whenever a property changes.
     /// </summary>
     public class LineViewRenderer : ViewRenderer<LineView, DroidLineView>
     {
@@ -25,6 +25,12 @@ namespace BelreMex.Droid.Renderers
         protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
+            if (Control != null)
+            {
+                Control.FillColr = Element.LineColor;
+                Control.Dot = Element.Dot;
+                Control.Invalidate();
+            }
             Invalidate();
         }
 

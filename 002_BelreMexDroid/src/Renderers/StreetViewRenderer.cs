@@ -113,6 +113,8 @@ namespace BelreMex.Droid.Renderers
             {
                 Control.Dispose();
             }
+
+            base.Dispose(disposing);
         }
 
         /// <summary>

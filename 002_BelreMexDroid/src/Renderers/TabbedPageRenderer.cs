@@ -110,6 +110,8 @@ namespace BelreMex.Droid.Renderers
             {
                 ClearElement(Element);
             }
+
+            base.Dispose(disposing);
         }
 
         protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

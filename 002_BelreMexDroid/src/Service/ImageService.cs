@@ -21,7 +21,7 @@ namespace BelreMex.Droid.Service
         /// </summary>
         Bitmap Edima(Bitmap original, int partN, int width)
         {
-            var stream = Android.App.Application.Context.Assets.Open(partsList[partN].MaskPath);
+            using var stream = Android.App.Application.Context.Assets.Open(partsList[partN].MaskPath);
             Bitmap maskBmp = BitmapFactory.DecodeStream(stream);
             // The mask asset is stretched to the piece size, so one mask set serves any
             // downsamplingSize.
@@ -62,8 +62,10 @@ namespace BelreMex.Droid.Service
             int totalPieces = parts * parts;
             var random = new Random();
             List<ImagePart> images = new List<ImagePart>();
-            int actual_width = base_width;
-            int actual_height = base_height;
+            // Only whole pieces are cut: a remainder of the size (300 / 8 leaves 4) is left off, so
+            // there are exactly parts columns and rows.
+            int actual_width = width_part * parts;
+            int actual_height = height_part * parts;
             // In these tables each side holds the 1-based id of the neighbour on that side, and 0
             // marks a puzzle edge.
             List<PuzzleElement> partsb4 = new List<PuzzleElement>()

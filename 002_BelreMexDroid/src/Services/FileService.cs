@@ -133,7 +133,10 @@ public class FileService : IFile
                         using (var ms = new MemoryStream())
                         {
                             tempData.CopyTo(ms);
-                            SaveToDisk(ms.ToArray(), dirName, fileName, false);
+                            if (!SaveToDisk(ms.ToArray(), dirName, fileName, false))
+                            {
+                                return false;
+                            }
                         }
 
                         return true;
@@ -303,9 +306,9 @@ public class FileService : IFile
     public static byte[] ResizeImageAndroid(byte[] imageData, float width, float height)
     {
         // Load the bitmap
-        var originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
+        using var originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
         // Conversion to int truncates the size, so 99.9 becomes 99.
-        var resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int) width, (int) height, false);
+        using var resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int) width, (int) height, false);
 
         using (var ms = new MemoryStream())
         {

@@ -13,7 +13,8 @@ public class OpenSettingsService : IOpenSettings
 {
     public void OpenUrl(string url = "")
     {
-        // Always opens the location source settings. The url argument is ignored.
-        Android.App.Application.Context.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));
+        // Always opens the location source settings. The url argument is ignored. Started from the
+        // application context, the activity needs a new task.
+        Android.App.Application.Context.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings).AddFlags(ActivityFlags.NewTask));
     }
 }

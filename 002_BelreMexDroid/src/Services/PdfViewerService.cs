@@ -66,51 +66,53 @@ public class PdfViewerService : IPdfViewer
             // ファイルを外部ストレージにコピー
             Device.BeginInvokeOnMainThread(() =>
             {
-                Intent intent = null;
-                if ((int)Android.OS.Build.VERSION.SdkInt > 19)
-                {
-                    // An existing file with the same name in Download is overwritten.
-                    path = Android.OS.Environment.ExternalStorageDirectory.Path + "/Download/" + name + extension;
-                    System.IO.File.WriteAllBytes(path, bytes);
-                    File file = new File(path);
-                    file.SetReadable(true);
- 
-                    var apkURI = FileProvider.GetUriForFile(
-                    context,
-                    context.PackageName + ".fileprovider",
-                    file);
- 
-                    if (application == null) { application = "*/*"; }
-                    intent = new Intent(Intent.ActionView);
-                    intent.SetDataAndType(apkURI, application);
-                    intent.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
-                    intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.NoHistory);
- 
-                    // Permission is granted to every app that can handle the intent, so whichever
-                    // one the user picks can read the URI.
-                    var resInfoList = context.PackageManager.QueryIntentActivities(intent, Android.Content.PM.PackageInfoFlags.MatchDefaultOnly);
-                    foreach (var resolveInfo in resInfoList)
-                    {
-                        var packageName = resolveInfo.ActivityInfo.PackageName;
-                        context.GrantUriPermission(packageName, apkURI, ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission | ActivityFlags.GrantPrefixUriPermission);
-                    }
-                }
-                else
-                {
-                    path = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + name + extension;
-                    System.IO.File.WriteAllBytes(path, bytes);
-                    var files = new File(path);
-                    files.SetReadable(true);
-                    var uri = Android.Net.Uri.Parse("file://" + path);
-                    intent = new Intent(Intent.ActionView);
-                    intent.SetDataAndType(uri, application);
-                    intent.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
-                }
                 try
                 {
+                    Intent intent = null;
+                    if ((int)Android.OS.Build.VERSION.SdkInt > 19)
+                    {
+                        // An existing file with the same name in Download is overwritten.
+                        path = Android.OS.Environment.ExternalStorageDirectory.Path + "/Download/" + name + extension;
+                        System.IO.File.WriteAllBytes(path, bytes);
+                        File file = new File(path);
+                        file.SetReadable(true);
+ 
+                        var apkURI = FileProvider.GetUriForFile(
+                        context,
+                        context.PackageName + ".fileprovider",
+                        file);
+ 
+                        if (application == null) { application = "*/*"; }
+                        intent = new Intent(Intent.ActionView);
+                        intent.SetDataAndType(apkURI, application);
+                        intent.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
+                        intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.NoHistory);
+ 
+                        // Permission is granted to every app that can handle the intent, so whichever
+                        // one the user picks can read the URI.
+                        var resInfoList = context.PackageManager.QueryIntentActivities(intent, Android.Content.PM.PackageInfoFlags.MatchDefaultOnly);
+                        foreach (var resolveInfo in resInfoList)
+                        {
+                            var packageName = resolveInfo.ActivityInfo.PackageName;
+                            context.GrantUriPermission(packageName, apkURI, ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission | ActivityFlags.GrantPrefixUriPermission);
+                        }
+                    }
+                    else
+                    {
+                        path = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + name + extension;
+                        System.IO.File.WriteAllBytes(path, bytes);
+                        var files = new File(path);
+                        files.SetReadable(true);
+                        var uri = Android.Net.Uri.Parse("file://" + path);
+                        intent = new Intent(Intent.ActionView);
+                        intent.SetDataAndType(uri, application);
+                        intent.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
+                    }
                     context.StartActivity(intent);
                 }
-                catch (ActivityNotFoundException)
+                // A failed copy (e.g. no storage permission) is reported as no viewer app, as the
+                // outer catch does for a failed read.
+                catch (Exception)
                 {
                     Toast.MakeText(context, "NoApplication", ToastLength.Short).Show();
                 }

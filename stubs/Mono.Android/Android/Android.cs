@@ -58,6 +58,11 @@ namespace Android.Util
     }
 
     public interface IAttributeSet { }
+
+    public class AndroidRuntimeException : System.Exception
+    {
+        public AndroidRuntimeException(string message) : base(message) { }
+    }
 }
 
 namespace Android.Animation

@@ -34,7 +34,13 @@ namespace Android.Content
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Get(name);
 
-        public void StartActivity(Intent intent) => DeviceEffects.Report("intent: " + intent.Describe(true));
+        public void StartActivity(Intent intent)
+        {
+            // As on Android: from outside an activity the intent must start a new task.
+            if (!(this is Activity) && (intent.Flags & ActivityFlags.NewTask) == 0)
+                throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
+            DeviceEffects.Report("intent: " + intent.Describe(true));
+        }
 
         public void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) =>
             DeviceEffects.Report($"grant: {toPackage} {uri}");
