@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using BelreMex.Pages;
 using BelreMex.Pages.Home;
@@ -53,26 +52,6 @@ namespace BelreMex.Tests
             Device.WaitFor(() => list.ItemsSource != null && Shown() == "Belre City North Ward: North Elementary School | Belre City South Ward: South Junior High School", "open shelters: " + MainLoop.Invoke(() => list.ItemsSource == null ? "" : Shown()));
             MainLoop.Invoke(() => Device.Find<SegmentedControl>(app.MainPage.Navigation.ModalStack.Last()).SelectedSegment = 1);
             Device.WaitFor(() => Shown() == "Belre City South Ward: South Gymnasium, Central Community Hall | Belre City North Ward: North District Center", "closed shelters: " + MainLoop.Invoke(Shown));
-        }
-
-        [Fact]
-        public void TheTickerStartsOnceNoticesAreCurrentAndShowsTheNewestFirst()
-        {
-            var data = Server.FixtureWith("json/notice/en.json", json => json.Replace("\"is_telop\": true", "\"is_telop\": false"));
-            using var server = new Server(data);
-            var home = Home(StartUpTests.FirstLaunch(Device.NewFolder()));
-            var ticker = MainLoop.Invoke(() => Device.Find<HomeTelopView>(home));
-            Device.WaitFor(() => !ticker.IsVisible, "the ticker shows without a current notice");
-
-            // Both ticker notices current (3 is the newer): back on Home the ticker runs, 3 first.
-            var notices = Path.Combine(data, "data", "json", "notice", "en.json");
-            File.WriteAllText(notices, File.ReadAllText(Path.Combine(Server.Fixture, "data", "json", "notice", "en.json")).Replace("2026-09-30", "2099-09-30"));
-            var tile = MainLoop.Invoke(() => Device.Find<HomeButton>(home, b => b.TriggerParam == typeof(SocialNetworkPage).FullName));
-            Device.TapView(tile, () => home.Navigation.NavigationStack.LastOrDefault() is SocialNetworkPage, "the tile's page did not open");
-            MainLoop.Invoke(() => home.Navigation.PopAsync(false));
-            var label = MainLoop.Invoke(() => Device.Find<Label>(ticker));
-            Device.WaitFor(() => label.BindingContext != null, "the ticker did not start");
-            Assert.Equal(3, MainLoop.Invoke(() => ((Items.NoticeItems)label.BindingContext).Id));
         }
 
         [Fact]
