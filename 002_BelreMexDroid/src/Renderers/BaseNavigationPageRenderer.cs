@@ -81,10 +81,7 @@ namespace BelreMex.Droid.Renderers
                 // The logo view is taken to be the toolbar's second child.
                 var logo = ((ViewGroup)actionBarView).GetChildAt(1);
                 //クリックイベントを登録 (前のページのイベントは外す)
-                if (LogoClick != null)
-                {
-                    logo.Click -= LogoClick;
-                }
+                logo.Click -= LogoClick;
                 LogoClick = (sender, e) =>
                 {
                     //遷移：遷移方向はツールバー判定
