@@ -87,6 +87,16 @@ namespace BelreMex.Tests
                 var web = MainLoop.Invoke(() => Device.Find<WebViewer>(page));
                 Device.WaitFor(() => (web.Source as UrlWebViewSource)?.Url.EndsWith("Contents/" + file) == true
                     && !string.IsNullOrEmpty(WebViews.Title(web)), "the page was not loaded");
+                if (id == 41)
+                {
+                    // Help opens its links as pages of their own: one with "@" opens one page, which loads.
+                    MainLoop.Invoke(() => web.Source = BelreMex.Common.Constants.ApiUrl + "data/html/guide/en/1.html?from=help@belre.example");
+                    Device.WaitFor(() => app.MainPage.Navigation.ModalStack.Count > 1, "the link's page did not open");
+                    var linked = MainLoop.Invoke(() => (WebViewPage)((NavigationPage)app.MainPage.Navigation.ModalStack[1]).RootPage);
+                    Device.WaitFor(() => !string.IsNullOrEmpty(WebViews.Title(Device.Find<WebViewer>(linked))), "the link's page did not load");
+                    Assert.Equal(2, MainLoop.Invoke(() => app.MainPage.Navigation.ModalStack.Count));
+                    MainLoop.Invoke(() => app.MainPage.Navigation.PopModalAsync(false));
+                }
                 MainLoop.Invoke(() => app.MainPage.Navigation.PopModalAsync(false));
                 System.Threading.Thread.Sleep(350);
             }
