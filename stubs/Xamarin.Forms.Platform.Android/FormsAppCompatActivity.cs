@@ -31,8 +31,9 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// The front popup is closed unless it handles Back itself (as Rg.Plugins.Popup does); else the page
-        /// in front handles Back first; a modal page is closed, otherwise the activity is.
+        /// The front popup is closed unless it handles Back itself (as Rg.Plugins.Popup does); else an open
+        /// side menu is closed (as Android's drawer does); else the page in front handles Back first; a
+        /// modal page is closed, otherwise the activity is.
         /// </summary>
         public override void OnBackPressed()
         {
@@ -49,6 +50,11 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             var modal = main.Navigation.ModalStack.LastOrDefault();
+            if ((modal ?? main) is MasterDetailPage menu && menu.IsPresented)
+            {
+                menu.IsPresented = false;
+                return;
+            }
             if ((modal ?? main).SendBackButtonPressed()) return;
             if (modal != null) main.Navigation.PopModalAsync();
             else base.OnBackPressed();
