@@ -50,15 +50,15 @@ namespace Android.Runtime
         /// <summary>Where the device is (latitude, longitude; null: no fix); Boot puts it in the fixture's city.</summary>
         public static (double Latitude, double Longitude)? Location
         {
-            get => Dawn.Geolocator.CrossLocator.Fix is { } p ? (p.Latitude, p.Longitude) : null;
-            set => Dawn.Geolocator.CrossLocator.Fix = value is { } v ? new Dawn.Geolocator.Position(v.Latitude, v.Longitude) : null;
+            get => Plugin.Geolocator.CrossGeolocator.Fix is { } p ? (p.Latitude, p.Longitude) : null;
+            set => Plugin.Geolocator.CrossGeolocator.Fix = value is { } v ? new Plugin.Geolocator.Abstractions.Position(v.Latitude, v.Longitude) : null;
         }
 
         /// <summary>Whether the device's location service is on (Boot turns it on).</summary>
         public static bool LocationEnabled
         {
-            get => Dawn.Geolocator.CrossLocator.Enabled;
-            set => Dawn.Geolocator.CrossLocator.Enabled = value;
+            get => Plugin.Geolocator.CrossGeolocator.Enabled;
+            set => Plugin.Geolocator.CrossGeolocator.Enabled = value;
         }
 
         /// <summary>The compass heading in degrees; null (after Boot): the device has no compass.</summary>

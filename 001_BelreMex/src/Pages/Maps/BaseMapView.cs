@@ -1,4 +1,4 @@
-using CrossLocator = Dawn.Geolocator.CrossLocator;
+using Plugin.Geolocator;
 using BelreMex.Common;
 using BelreMex.Items;
 using System;
@@ -39,7 +39,7 @@ namespace BelreMex.Pages.Maps
             UiSettings.CompassEnabled = true;
 
             // 現在位置ボタン
-            var useMyLocation = CrossLocator.Core.IsGeolocationEnabled && CrossLocator.Core.IsGeolocationAvailable;
+            var useMyLocation = CrossGeolocator.Current.IsGeolocationEnabled && CrossGeolocator.Current.IsGeolocationAvailable;
             // Location display and the my-location button are on only when geolocation is both
             // enabled and available.
             IsShowingUser = useMyLocation;

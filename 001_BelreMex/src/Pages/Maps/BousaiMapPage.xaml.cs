@@ -13,7 +13,7 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using System.IO.Compression;
 using System.Linq;
-using Dawn.Geolocator;
+using Plugin.Geolocator;
 using Xamarin.Essentials;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -76,9 +76,9 @@ namespace BelreMex.Pages.Maps
             // value.
             Map.MapType = (MapType)Enum.ToObject(typeof(MapType),App.User.MapTypeBousai);
 
-            if (CrossLocator.Core.IsGeolocationAvailable && CrossLocator.Core.IsGeolocationEnabled) {
-                Dawn.Geolocator.Position position;
-                position = CrossLocator.Core.GetLastKnownLocationAsync ().Result;
+            if (CrossGeolocator.Current.IsGeolocationAvailable && CrossGeolocator.Current.IsGeolocationEnabled) {
+                Plugin.Geolocator.Abstractions.Position position;
+                position = CrossGeolocator.Current.GetLastKnownLocationAsync ().Result;
                 if (position != null) {
                     Map.InitialCameraUpdate = CameraUpdateFactory.NewCameraPosition (new CameraPosition 
                         (new Xamarin.Forms.GoogleMaps.Position (position.Latitude, position.Longitude), Constants.Zoom));
@@ -141,9 +141,9 @@ namespace BelreMex.Pages.Maps
             var searchItems = new ObservableCollection<MapSearchItems> ();
             //現在地から近いリスト
             var searchItems2 = new ObservableCollection<MapSearchItems> ();
-            Dawn.Geolocator.Position position = null;
-            if (CrossLocator.Core.IsGeolocationEnabled && CrossLocator.Core.IsGeolocationAvailable) {
-                position = CrossLocator.Core.GetLastKnownLocationAsync ().Result;
+            Plugin.Geolocator.Abstractions.Position position = null;
+            if (CrossGeolocator.Current.IsGeolocationEnabled && CrossGeolocator.Current.IsGeolocationAvailable) {
+                position = CrossGeolocator.Current.GetLastKnownLocationAsync ().Result;
             }
             double distance;
             //表示中の避難所 絞り込み

@@ -5,8 +5,8 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
 
-using Dawn;
-using Dawn.Geolocator;
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
 
 using BelreMex;
 

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using Dawn.Geolocator;
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
 using BelreMex.Common;
 using BelreMex.Localization;
 using BelreMex.Pages.Settings;
@@ -119,11 +120,11 @@ namespace BelreMex.Pages.Safety
 			// Coordinates are read only when the user enabled location and geolocation is both
 			// enabled and available. Otherwise null makes the message use the text without
 			// coordinates.
-			if (SafetySetting.IsLocation && CrossLocator.Core.IsGeolocationEnabled &&
-				CrossLocator.Core.IsGeolocationAvailable)
+			if (SafetySetting.IsLocation && CrossGeolocator.Current.IsGeolocationEnabled &&
+				CrossGeolocator.Current.IsGeolocationAvailable)
 			{
 				// Waits at most 3000 ms for a fix.
-				return await CrossLocator.Core.GetPositionAsync(TimeSpan.FromMilliseconds(3000));
+				return await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(3000));
 			}
 			return null;
 		}

@@ -14,7 +14,7 @@ using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using CrossLocator = Dawn.Geolocator.CrossLocator;
+using Plugin.Geolocator;
 
 namespace BelreMex.Pages.Maps.Layers
 {
@@ -118,7 +118,7 @@ namespace BelreMex.Pages.Maps.Layers
             try
             {
                 //GPSチェック
-                if (!CrossLocator.Core.IsGeolocationAvailable || !CrossLocator.Core.IsGeolocationEnabled)
+                if (!CrossGeolocator.Current.IsGeolocationAvailable || !CrossGeolocator.Current.IsGeolocationEnabled)
                 {
                     Functions.ModalErrorMessage(this,
                         Translate.Get("AppName"),
@@ -176,9 +176,9 @@ namespace BelreMex.Pages.Maps.Layers
         private async Task<DirectionItems> Reroute(int mode)
         {
             RouteNavigationItems item = BindingContext as RouteNavigationItems;
-            if (!CrossLocator.Core.IsGeolocationAvailable || !CrossLocator.Core.IsGeolocationEnabled) { return null; }
+            if (!CrossGeolocator.Current.IsGeolocationAvailable || !CrossGeolocator.Current.IsGeolocationEnabled) { return null; }
             // The position request is given three seconds.
-            Dawn.Geolocator.Position current = await CrossLocator.Core.GetPositionAsync(TimeSpan.FromMilliseconds(3000));
+            Plugin.Geolocator.Abstractions.Position current = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(3000));
             if (current == null) { return null; }
 
             DirectionItems route = await Directions.Core.Route(mode, current.Latitude, current.Longitude, item.Latitude, item.Longitude);

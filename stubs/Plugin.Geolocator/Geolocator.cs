@@ -1,13 +1,10 @@
-// Stand-in for the geolocator plugin (Dawn.Geolocator, not served here): the device's location service as the device host sets it.
+// Stand-in for the geolocator plugin (Xam.Plugin.Geolocator, not served here): the device's location service as the device host sets it.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Plugin.Geolocator.Abstractions;
 
-namespace Dawn
-{
-}
-
-namespace Dawn.Geolocator
+namespace Plugin.Geolocator.Abstractions
 {
     public class Position
     {
@@ -24,10 +21,13 @@ namespace Dawn.Geolocator
         Task<Position> GetLastKnownLocationAsync();
         Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false);
     }
+}
 
-    public static class CrossLocator
+namespace Plugin.Geolocator
+{
+    public static class CrossGeolocator
     {
-        public static IGeolocator Core { get; } = new Locator();
+        public static IGeolocator Current { get; } = new Locator();
 
         /// <summary>The device's location service: on or off, and its fix (null: none). The device host sets them.</summary>
         public static bool Enabled { get; set; } = true;
