@@ -165,25 +165,24 @@ namespace BelreMex.FormsPuzzle
         /// <summary>
         /// Create the puzzle with num_parts number
         /// </summary>
-        /// <param name="playout">The scroll to parts</param>
+        /// <param name="partsLayout">The scroll to parts</param>
         /// <param name="puzzleSandbox">The layout where the puzzle parts are added as a children</param>
         /// <param name="puzzleBackground">The background of the puzzle where the user are going to make the puzzle</param>
         /// <param name="puzzleBackgroundImage">The image background that it appears as a shadown</param>
         /// <param name="mainLayout">The main layout of the game</param>
         /// <param name="parts">The number of parts</param>
-        public PuzzleService(StackLayout playout, AbsoluteLayout puzzleSandbox, BoxView puzzleBackground, Image puzzleBackgroundImage, StackLayout mainLayout, int parts = 4)
+        public PuzzleService(StackLayout partsLayout, AbsoluteLayout puzzleSandbox, BoxView puzzleBackground, Image puzzleBackgroundImage, StackLayout mainLayout, int parts = 4)
         {
             this.parts = parts;
             stopWatch = new Stopwatch();
             this.puzzleBackground = puzzleBackground;
             this.puzzleBackgroundImage = puzzleBackgroundImage;
-            double currentSize = downsamplingSize;
             touchedParts = new List<ImagePart>();
 
             // On iOS with 4 parts the board is one unit smaller (279 instead of 280). The
             // background box and the shadow image must get the same size so the pieces line up
             // over both.
-            double currentDownsamplingSize = currentSize - ((this.parts == 4 && Device.RuntimePlatform == Device.iOS) ? 1 : 0);
+            double currentDownsamplingSize = downsamplingSize - ((this.parts == 4 && Device.RuntimePlatform == Device.iOS) ? 1 : 0);
             this.puzzleBackground.HeightRequest = currentDownsamplingSize;
             this.puzzleBackground.WidthRequest = currentDownsamplingSize;
             // Centres the board horizontally. With a page 400 wide and a size of 280, TranslationX
@@ -195,7 +194,7 @@ namespace BelreMex.FormsPuzzle
             this.puzzleBackgroundImage.TranslationX = Application.Current.MainPage.Width / 2 - currentDownsamplingSize / 2;
 
 
-            this.partsLayout = playout;
+            this.partsLayout = partsLayout;
             this.puzzleSandbox = puzzleSandbox;
 
             // Startup values in order to avoid NullException on everytime user starts touching part
@@ -223,10 +222,10 @@ namespace BelreMex.FormsPuzzle
         public async void GeneratePuzzle(string url)
         {
             movedParts = 0;
-            Stream originalIS;
+            Stream image;
             try
             {
-                originalIS = await FFImageLoading.ImageService.Instance.LoadUrl(url).AsPNGStreamAsync();
+                image = await FFImageLoading.ImageService.Instance.LoadUrl(url).AsPNGStreamAsync();
             }
             catch (Exception)
             {
@@ -234,7 +233,6 @@ namespace BelreMex.FormsPuzzle
                 // puzzle is made.
                 return;
             }
-            Stream image = originalIS;
             // The background gets its own copy because the original stream is handed to
             // DivideImage on another thread. A shared position would corrupt one of the reads.
             Stream imageCopy = DeepCopy(image);
@@ -251,24 +249,24 @@ namespace BelreMex.FormsPuzzle
             // Returning false makes the timer fire only once.
             Device.StartTimer(TimeSpan.FromMilliseconds(600), () => { partsLayout.FadeTo(1, 1000); return false; });
 
-            MakeMovablePartsAsync();
+            MakeMovableParts();
             timerService.StartTimer();
         }
 
         /// <summary>
         /// This method makes puzzle parts move and generates the parts arround layout
         /// </summary>
-        private void MakeMovablePartsAsync()
+        private void MakeMovableParts()
         {
             // Order images based on random coordinates to have a mix result every time the user plays
-            var aux = imageParts.OrderBy(i => i.randomPosition);
+            var shuffledParts = imageParts.OrderBy(i => i.randomPosition);
             // All pieces are assumed to be square and equal in size, so the first piece stands for
             // every thumbnail.
             partSize = imageParts[0].width;
             // The tray thumbnails are halved when the tray plus one piece would reach past five
             // sixths of the page height. With 8 parts this check is skipped, so their thumbnails
             // keep full size.
-            overScreen = parts == 8 ? false : (partsLayout.TranslationY + partsLayout.Height + partSize) >= (Application.Current.MainPage.Height - Application.Current.MainPage.Height / 6);
+            overScreen = parts != 8 && (partsLayout.TranslationY + partsLayout.Height + partSize) >= (Application.Current.MainPage.Height - Application.Current.MainPage.Height / 6);
             if(overScreen)
             {
                 if(parts == 2)
@@ -279,7 +277,7 @@ namespace BelreMex.FormsPuzzle
             }
 
             StackLayout container = new StackLayout { Orientation = StackOrientation.Horizontal };
-            foreach (ImagePart p in aux)
+            foreach (ImagePart p in shuffledParts)
             {
 
                 // Each Image needs its own stream. ImageSource.FromStream may call the factory
@@ -299,11 +297,11 @@ namespace BelreMex.FormsPuzzle
 
                 // Order matters. The pan recognizer must sit at index 0 and the tap at index 1,
                 // because the pan handler reads GestureRecognizers[1] to find the ImagePart.
-                PanGestureRecognizer gest = MovablePartTapGesture(p, false);
-                TapGestureRecognizer cmdParam = AddCommandParam(p);
+                PanGestureRecognizer pan = MovablePartPanGesture(p, false);
+                TapGestureRecognizer tap = AddCommandParam(p);
 
-                im.GestureRecognizers.Add(gest);
-                im.GestureRecognizers.Add(cmdParam);
+                im.GestureRecognizers.Add(pan);
+                im.GestureRecognizers.Add(tap);
                 puzzleSandbox.Children.Add(im);
 
                 Stream streamCopy = DeepCopy(p.stream);
@@ -319,11 +317,11 @@ namespace BelreMex.FormsPuzzle
 
                 // The value true marks this handler as a tray thumbnail. On drag it hides itself
                 // and moves the hidden board copy instead.
-                PanGestureRecognizer gestSmall = MovablePartTapGesture(p, true);
-                TapGestureRecognizer cmdParamSmall = AddCommandParam(p);
+                PanGestureRecognizer panSmall = MovablePartPanGesture(p, true);
+                TapGestureRecognizer tapSmall = AddCommandParam(p);
 
-                imSmall.GestureRecognizers.Add(gestSmall);
-                imSmall.GestureRecognizers.Add(cmdParamSmall);
+                imSmall.GestureRecognizers.Add(panSmall);
+                imSmall.GestureRecognizers.Add(tapSmall);
 
                 partsLayout.Children.Add(imSmall);
             }
@@ -434,8 +432,7 @@ namespace BelreMex.FormsPuzzle
         /// <returns></returns>
         private TapGestureRecognizer AddCommandParam(ImagePart part)
         {
-            TapGestureRecognizer tap = new TapGestureRecognizer { CommandParameter = part };
-            return tap;
+            return new TapGestureRecognizer { CommandParameter = part };
         }
 
         /// <summary>
@@ -444,7 +441,7 @@ namespace BelreMex.FormsPuzzle
         /// <param name="part">The part to attach</param>
         /// <param name="visiblePart">Boolean to know if part is the small piece part</param>
         /// <returns>The element PanGestureRecognizer with properties complete</returns>
-        private PanGestureRecognizer MovablePartTapGesture(ImagePart part, bool visiblePart = false)
+        private PanGestureRecognizer MovablePartPanGesture(ImagePart part, bool visiblePart = false)
         {
             PanGestureRecognizer panGesture = new PanGestureRecognizer();
             panGesture.PanUpdated += async (s, e) =>
@@ -470,13 +467,12 @@ namespace BelreMex.FormsPuzzle
                     // images.
                     var ini = GetScreenCoordinates(actualView);
                     var imagepart = imageParts.Find(x => x.id == param.id);
-                    View previousView = actualView;
-                    previousView.IsVisible = false;
+                    actualView.IsVisible = false;
                     actualView = puzzleSandbox.Children[puzzleSandbox.Children.IndexOf(imagepart.image)];
                     // Take the position where the user press
                     var partHandicap = (actualView.Height - partSize)/2;
                     actualView.TranslationY = ini.Item2 + partsLayout.TranslationY - partHandicap - 15;
-                    actualView.TranslationX = ini.Item1 + partsLayout.TranslationX - partHandicap - 0;
+                    actualView.TranslationX = ini.Item1 + partsLayout.TranslationX - partHandicap;
 
                     // Delay while positions of part and image are updating
                     Device.StartTimer(TimeSpan.FromMilliseconds(50), () => { actualView.IsVisible = true; return false; });
@@ -556,9 +552,7 @@ namespace BelreMex.FormsPuzzle
                         }
                         else
                         {
-                            // The single & evaluates both sides. The effect is the same as &&
-                            // here, because both operands are plain bools.
-                            if (visiblePart & moved)
+                            if (visiblePart && moved)
                             {
                                 partsLayout.HeightRequest = scrollHeight;
                                 movedParts++;
@@ -578,8 +572,7 @@ namespace BelreMex.FormsPuzzle
                             // rect is in screen coordinates: the layout position of the view plus
                             // its translation. All collision and snapping tests compare these
                             // rectangles.
-                            Rectangle rect = new Rectangle(imageCoords.Item1 + actualView.TranslationX, imageCoords.Item2 + actualView.TranslationY, actualView.Width, actualView.Height);
-                            param.rect = rect;
+                            param.rect = new Rectangle(imageCoords.Item1 + actualView.TranslationX, imageCoords.Item2 + actualView.TranslationY, actualView.Width, actualView.Height);
 
                             // Checks if part is fixed to background first time
                             bool fixedBg = FixPartToBackground(param);
@@ -618,8 +611,7 @@ namespace BelreMex.FormsPuzzle
                             // Snaps every piece that touches a fixed neighbour. This can fix a
                             // whole group at once, so completion is checked only after it.
                             FixPartsToBackground();
-                            bool finished = HasFinished();
-                            if (finished)
+                            if (HasFinished())
                             {
                                 timerService.StopTimer();
                                 IsCompleted = true;
@@ -637,7 +629,7 @@ namespace BelreMex.FormsPuzzle
                             }
 
                             // This change the way that the parts are drawn
-                            if (IsAttached(param) | fixedBg)
+                            if (IsAttached(param) || fixedBg)
                                 RaiseParts();
 
 
@@ -783,10 +775,9 @@ namespace BelreMex.FormsPuzzle
         {
             var puzzleBackgroundImageCoords = GetScreenCoordinates(puzzleBackground);
             // The board rectangle in the same screen coordinates as the piece rects.
-            Rectangle backgroundRect = new Rectangle(puzzleBackgroundImageCoords.Item1 + puzzleBackground.TranslationX,
+            return new Rectangle(puzzleBackgroundImageCoords.Item1 + puzzleBackground.TranslationX,
                 puzzleBackgroundImageCoords.Item2 + puzzleBackground.TranslationY,
                 puzzleBackground.Width, puzzleBackground.Height);
-            return backgroundRect;
         }
 
         /// <summary>
@@ -1084,7 +1075,7 @@ namespace BelreMex.FormsPuzzle
         {
             // With fix set, the part moves even if it is fixed, and the recursive spread is
             // skipped. Note that the attachUpdated mark is set on part, not on aPart.
-            if (!aPart.isFixed | fix)
+            if (!aPart.isFixed || fix)
             {
                 part.attachUpdated = true;
                 aPart.posX = nextX;
@@ -1128,7 +1119,7 @@ namespace BelreMex.FormsPuzzle
                 ImagePart p = right;
                 UpdatePart(p, part, p.posX - p.separation.Left, p.posY, true);
             }
-            if (left != null && part.leftAttached & !left.attachUpdated)
+            if (left != null && part.leftAttached && !left.attachUpdated)
             {
                 ImagePart p = left;
                 UpdatePart(p, part, p.posX + p.separation.Right, p.posY, true);
@@ -1169,7 +1160,7 @@ namespace BelreMex.FormsPuzzle
                 p.attachUpdated = true;
                 RaiseAttachedParts(p);
             }
-            if (left != null && part.leftAttached & !left.attachUpdated)
+            if (left != null && part.leftAttached && !left.attachUpdated)
             {
                 ImagePart p = left;
                 puzzleSandbox.RaiseChild(p.image);
@@ -1277,13 +1268,12 @@ namespace BelreMex.FormsPuzzle
         private bool HasFinished()
         {
             // An empty list counts as finished.
-            bool hasFinished = true;
             foreach (ImagePart p in imageParts)
             {
                 if (!p.isFixed)
                     return false;
             }
-            return hasFinished;
+            return true;
         }
 
         /// <summary>
@@ -1299,8 +1289,7 @@ namespace BelreMex.FormsPuzzle
             }
             else
             {
-                var timeFormat = "00:00";
-                return timeFormat;
+                return "00:00";
             }
         }
 
