@@ -16,7 +16,7 @@ namespace BelreMex.LocalStorage
     /// </summary>
     public class DbGuide : IDisposable
     {
-        private const string TableName = "guide.db3";
+        private const string DbName = "guide.db3";
         /// <summary>
         /// Static, so one lock is shared by every DbGuide instance.
         /// </summary>
@@ -25,7 +25,7 @@ namespace BelreMex.LocalStorage
 
         public DbGuide()
         {
-            _db = DependencyService.Get<ISQLite>().GetConnection(TableName);
+            _db = DependencyService.Get<ISQLite>().GetConnection(DbName);
             _db.CreateTable<GuideItems>();
         }
 

@@ -17,7 +17,7 @@ namespace BelreMex.LocalStorage
     /// </summary>
     public class DbNotice : IDisposable
     {
-        private const string TableName = "notice.db3";
+        private const string DbName = "notice.db3";
         /// <summary>
         /// Static, so one lock is shared by every DbNotice instance.
         /// </summary>
@@ -26,7 +26,7 @@ namespace BelreMex.LocalStorage
 
         public DbNotice()
         {
-            _db = DependencyService.Get<ISQLite>().GetConnection(TableName);
+            _db = DependencyService.Get<ISQLite>().GetConnection(DbName);
             _db.CreateTable<NoticeItems>();
         }
 

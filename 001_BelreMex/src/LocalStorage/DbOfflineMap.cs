@@ -17,7 +17,7 @@ namespace BelreMex.LocalStorage
     /// </summary>
     public class DbOfflineMap : IDisposable
     {
-        private const string TableName = "offlineMap.db3";
+        private const string DbName = "offlineMap.db3";
         /// <summary>
         /// Static, so one lock is shared by every DbOfflineMap instance.
         /// </summary>
@@ -26,7 +26,7 @@ namespace BelreMex.LocalStorage
 
         public DbOfflineMap()
         {
-            _db = DependencyService.Get<ISQLite>().GetConnection(TableName);
+            _db = DependencyService.Get<ISQLite>().GetConnection(DbName);
             _db.CreateTable<OfflineMapItems>();
         }
 

@@ -13,13 +13,13 @@ namespace BelreMex.LocalStorage
     /// </summary>
     public class DbPdfMap : IDisposable
     {
-        private const string TableName = "pdfmap.db3";
+        private const string DbName = "pdfmap.db3";
         static readonly object Locker = new object();
         readonly SQLiteConnection _db;
 
         public DbPdfMap()
         {
-            _db = DependencyService.Get<ISQLite>().GetConnection(TableName);
+            _db = DependencyService.Get<ISQLite>().GetConnection(DbName);
             // CreateTable leaves an existing table and its rows in place, so constructing this
             // repeatedly keeps stored maps.
             _db.CreateTable<PdfMapItems>();

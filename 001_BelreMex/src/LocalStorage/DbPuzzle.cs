@@ -13,13 +13,13 @@ namespace BelreMex.LocalStorage
     /// </summary>
     public class DbPuzzle : IDisposable
     {
-        private const string TableName = "puzzle.db3";
+        private const string DbName = "puzzle.db3";
         static readonly object Locker = new object();
         readonly SQLiteConnection _db;
 
         public DbPuzzle()
         {
-            _db = DependencyService.Get<ISQLite>().GetConnection(TableName);
+            _db = DependencyService.Get<ISQLite>().GetConnection(DbName);
             _db.CreateTable<PuzzleItems>();
         }
 
