@@ -105,7 +105,7 @@ namespace BelreMex.Pages.Maps
         {
             if (Functions.DeserializeObject(Functions.GetResourceFile("BelreMex.Resources.CityLine.geojson"), out GeometryLine cityGeometory))
             {
-                foreach (var polyline in cityGeometory.Features)
+                foreach (var feature in cityGeometory.Features)
                 {
                     var lineEntity = new Polyline()
                     {
@@ -118,7 +118,7 @@ namespace BelreMex.Pages.Maps
 
                     // GeoJSON stores each point as [longitude, latitude], so index 1 becomes
                     // latitude.
-                    foreach (var point in polyline.Geometry.Coordinates)
+                    foreach (var point in feature.Geometry.Coordinates)
                     {
                         // 経度が先なので注意
                         lineEntity.Positions.Add(new Position(point[1], point[0]));

@@ -140,7 +140,7 @@ namespace BelreMex.Pages.Maps
             //避難所検索リスト
             var searchItems = new ObservableCollection<MapSearchItems> ();
             //現在地から近いリスト
-            var searchItems2 = new ObservableCollection<MapSearchItems> ();
+            var locationItems = new ObservableCollection<MapSearchItems> ();
             Plugin.Geolocator.Abstractions.Position position = null;
             if (CrossGeolocator.Current.IsGeolocationEnabled && CrossGeolocator.Current.IsGeolocationAvailable) {
                 position = CrossGeolocator.Current.GetLastKnownLocationAsync ().Result;
@@ -170,7 +170,7 @@ namespace BelreMex.Pages.Maps
                 });
                 // The same shelter goes into a second list whose OrderId is the distance in
                 // meters, so that tab sorts by nearness instead of by classification.
-                searchItems2.Add (new MapSearchItems {
+                locationItems.Add (new MapSearchItems {
                     Id = shelter.ShelterId.ToString (),
                     Text = shelter.ShelterName,
                     OrderId = distance,
@@ -203,7 +203,7 @@ namespace BelreMex.Pages.Maps
                     Longitude = evacuationSite.Longitude,
                     Tag = evacuationSite
                 });
-                searchItems2.Add (new MapSearchItems {
+                locationItems.Add (new MapSearchItems {
                     Id = evacuationSite.Code.ToString (),
                     Text = evacuationSite.Name,
                     OrderId = distance,
@@ -219,8 +219,8 @@ namespace BelreMex.Pages.Maps
             //検索ページ
             var search = new MapSearchView (Translate.Get ("ShelterType"), searchItems, true);
             //表示位置ページ
-            var search2 = new MapSearchView (Translate.Get ("MapSearchLocation"), searchItems2, true);
-            var searchPage = new MapSearchPage (new MapSearchView[] { search, search2 });
+            var locationSearch = new MapSearchView (Translate.Get ("MapSearchLocation"), locationItems, true);
+            var searchPage = new MapSearchPage (new MapSearchView[] { search, locationSearch });
             searchPage.ListItemTapped += SearchPage_ListItemTapped;
 
             Navigation.PushModalAsync (new Xamarin.Forms.NavigationPage (searchPage) { BarBackgroundColor = Constants.ThemeColor, BarTextColor = Constants.ThemeTitleColor }, App.Animation);
@@ -405,7 +405,7 @@ namespace BelreMex.Pages.Maps
                 // The 26 matches the -26 height offset in the XAML, plus any map padding. For
                 // example, with the hazard sheet open this gives 26 + 60 = 86.
                 var bottomMargin = 26 + paddingBottom;
-                if (Device.RuntimePlatform.Equals("iOS"))
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     Thickness area = this.On<iOS>().SafeAreaInsets();
                     // On iOS the home-indicator inset is added so the label is not hidden under

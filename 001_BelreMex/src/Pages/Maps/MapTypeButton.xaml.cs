@@ -39,7 +39,7 @@ namespace BelreMex.Pages.Maps
 			set
 			{
 				iconPath = value;
-				IconImage.Source = (ImageSource)ImageResourceConverter.Convert(value, null, null);
+				IconImage.Source = ImageResourceConverter.Convert(value, null, null);
 			}
 		}
 

@@ -53,9 +53,9 @@ namespace BelreMex.Pages.Maps
 
             ChangeMap?.Invoke(mapTypeButton.ClassId, null);
 
-            foreach (MapTypeButton mapTypeButton1 in MapTypes.Children)
+            foreach (MapTypeButton button in MapTypes.Children)
             {
-                mapTypeButton1.IsActivate = mapTypeButton == mapTypeButton1;
+                button.IsActivate = mapTypeButton == button;
             }
         }
     }

@@ -29,7 +29,7 @@ namespace BelreMex.Pages.Maps
             set
             {
                 imageName = value;
-                IconImage.Source = (ImageSource)ImageResourceConverter.Convert(value, null, null);
+                IconImage.Source = ImageResourceConverter.Convert(value, null, null);
             }
         }
     }

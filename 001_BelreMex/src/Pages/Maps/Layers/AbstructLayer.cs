@@ -150,40 +150,40 @@ namespace BelreMex.Pages.Maps.Layers
             var position = e == null ? Map.CameraPosition : e.Position;
 
             // Pins show only at zoom >= PointLimitZoomLevel, which is 13 by default.
-            var panelHukaShown = position.Zoom >= PointLimitZoomLevel;//ピン表示
+            var pinsShown = position.Zoom >= PointLimitZoomLevel;//ピン表示
 
             //パネルの四つ角座標
-            var NW_min = Math.Min(Math.Min(Map.Region.NearLeft.Longitude, Map.Region.FarRight.Longitude), Math.Min(Map.Region.NearRight.Longitude, Map.Region.FarLeft.Longitude));
-            var NT_min = Math.Min(Math.Min(Map.Region.NearLeft.Latitude, Map.Region.FarRight.Latitude), Math.Min(Map.Region.NearRight.Latitude, Map.Region.FarLeft.Latitude));
-            var ES_max = Math.Max(Math.Max(Map.Region.NearLeft.Longitude, Map.Region.FarRight.Longitude), Math.Max(Map.Region.NearRight.Longitude, Map.Region.FarLeft.Longitude));
-            var WN_max = Math.Max(Math.Max(Map.Region.NearLeft.Latitude, Map.Region.FarRight.Latitude), Math.Max(Map.Region.NearRight.Latitude, Map.Region.FarLeft.Latitude));
+            var minLongitude = Math.Min(Math.Min(Map.Region.NearLeft.Longitude, Map.Region.FarRight.Longitude), Math.Min(Map.Region.NearRight.Longitude, Map.Region.FarLeft.Longitude));
+            var minLatitude = Math.Min(Math.Min(Map.Region.NearLeft.Latitude, Map.Region.FarRight.Latitude), Math.Min(Map.Region.NearRight.Latitude, Map.Region.FarLeft.Latitude));
+            var maxLongitude = Math.Max(Math.Max(Map.Region.NearLeft.Longitude, Map.Region.FarRight.Longitude), Math.Max(Map.Region.NearRight.Longitude, Map.Region.FarLeft.Longitude));
+            var maxLatitude = Math.Max(Math.Max(Map.Region.NearLeft.Latitude, Map.Region.FarRight.Latitude), Math.Max(Map.Region.NearRight.Latitude, Map.Region.FarLeft.Latitude));
 
             // Must run before the pin loop, which reads GeometryHidden.
             CheckZoomVisible(position);
 
-            foreach (var point in MapPins)//Pins
+            foreach (var pin in MapPins)//Pins
             {
                 //必要座標だけを残す設定変更
-                if (!GeometryHidden && point.IsToggled && panelHukaShown)
+                if (!GeometryHidden && pin.IsToggled && pinsShown)
                 {
                     // The box is the min/max over all four corners, so it still covers a rotated
                     // or tilted view. Its bounds are inclusive.
-                    point.IsVisible = point.Position.Longitude >= NW_min && point.Position.Latitude >= NT_min && point.Position.Longitude <= ES_max && point.Position.Latitude <= WN_max;
+                    pin.IsVisible = pin.Position.Longitude >= minLongitude && pin.Position.Latitude >= minLatitude && pin.Position.Longitude <= maxLongitude && pin.Position.Latitude <= maxLatitude;
 
                     // Contains keeps a pin from being added twice, and IsDisposed stops changes to
                     // a map the page has left.
-                    if (!IsDisposed && point.IsVisible && !Map.Pins.Contains(point))
+                    if (!IsDisposed && pin.IsVisible && !Map.Pins.Contains(pin))
                     {
-                        Map.Pins.Add(point);
+                        Map.Pins.Add(pin);
                     }
                 }
                 else
                 {
-                    point.IsVisible = false;
+                    pin.IsVisible = false;
 
-                    if (!IsDisposed && Map.Pins.Contains(point))
+                    if (!IsDisposed && Map.Pins.Contains(pin))
                     {
-                        Map.Pins.Remove(point);
+                        Map.Pins.Remove(pin);
                     }
                 }
 
@@ -201,35 +201,35 @@ namespace BelreMex.Pages.Maps.Layers
             }
 
             //ポリゴン
-            var isVisible = MapPolygons.Where(q => q.IsToggled && q.Positions.Select(p => p.Longitude).Any(lon => lon >= Map.Region.NearLeft.Longitude && lon <= Map.Region.FarRight.Longitude)).ToArray();
+            var inLongitudeRange = MapPolygons.Where(q => q.IsToggled && q.Positions.Select(p => p.Longitude).Any(lon => lon >= Map.Region.NearLeft.Longitude && lon <= Map.Region.FarRight.Longitude)).ToArray();
             // A polygon counts as visible when some vertex longitude and some vertex latitude fall
             // between NearLeft and FarRight, tested separately. For example, vertices (lon in
             // range, lat out) and (lon out, lat in) qualify. No zoom level or GeometryHidden is
             // checked for polygons.
-            var isVisibleArea = isVisible.Where(q => q.IsToggled && q.Positions.Select(p => p.Latitude).Any(lat => lat >= Map.Region.NearLeft.Latitude && lat <= Map.Region.FarRight.Latitude)).ToArray();
+            var visiblePolygons = inLongitudeRange.Where(q => q.IsToggled && q.Positions.Select(p => p.Latitude).Any(lat => lat >= Map.Region.NearLeft.Latitude && lat <= Map.Region.FarRight.Latitude)).ToArray();
 
             // Polygons are matched by Key. Visible ones missing from the map are added, and any
             // map polygon whose Key is not visible is removed, whatever added it.
-            var stationId = isVisibleArea.Select(t => t.Key).ToList();
-            var currentId = Map.Polygons.Select(t => t.Key).ToList();
+            var visibleKeys = visiblePolygons.Select(t => t.Key).ToList();
+            var shownKeys = Map.Polygons.Select(t => t.Key).ToList();
 
-            var closer = isVisibleArea.Where(t => !currentId.Contains(t.Key)).ToList();
+            var polygonsToAdd = visiblePolygons.Where(t => !shownKeys.Contains(t.Key)).ToList();
             // Both lists are built before Map.Polygons changes, so the loops never alter the
             // collection they enumerate.
-            var move = Map.Polygons.Where(t => !stationId.Contains(t.Key)).ToList();
+            var polygonsToRemove = Map.Polygons.Where(t => !visibleKeys.Contains(t.Key)).ToList();
 
-            foreach (var it in closer)
+            foreach (var polygon in polygonsToAdd)
             {
                 if (!IsDisposed)
                 {
-                    Map.Polygons.Add(it);
+                    Map.Polygons.Add(polygon);
                 }
             }
-            foreach (var rt in move)
+            foreach (var polygon in polygonsToRemove)
             {
                 if (!IsDisposed)
                 {
-                    Map.Polygons.Remove(rt);
+                    Map.Polygons.Remove(polygon);
                 }
             }
 

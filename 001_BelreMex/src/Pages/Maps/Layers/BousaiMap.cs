@@ -37,25 +37,25 @@ namespace BelreMex.Pages.Maps.Layers
 
 			// When the shelter file is missing or fails to parse, DrawItems stays null and no pins
 			// are queued.
-			if (Functions.DeserializeObject(Functions.GetDownloadFile("EvacuationShelters", $"{App.User.Lang}.json"), out List<ShelterItems> val))
+			if (Functions.DeserializeObject(Functions.GetDownloadFile("EvacuationShelters", $"{App.User.Lang}.json"), out List<ShelterItems> shelters))
 			{
-				DrawItems = val;
+				DrawItems = shelters;
 
-				foreach (var x in DrawItems)
+				foreach (var shelter in DrawItems)
 				{
 					// ZIndex is 10 minus the class, so class 1 draws above class 4 (9 versus 6)
 					// where pins overlap.
 					var pin = new Pin
 					{
 						Type = PinType.Place,
-						Label = x.ShelterName,
-						Address = x.Address,
-						Position = new Position(x.Latitude, x.Longitude),
-						Icon = BitmapDescriptorFactory.FromPath(ImageResourceConverter.Convert(string.Format("ic_map_shelter{0}", x.Classification), null, null)),
+						Label = shelter.ShelterName,
+						Address = shelter.Address,
+						Position = new Position(shelter.Latitude, shelter.Longitude),
+						Icon = BitmapDescriptorFactory.FromPath(ImageResourceConverter.Convert(string.Format("ic_map_shelter{0}", shelter.Classification), null, null)),
 						Anchor = new Point(0.5, 0.5),
-						ZIndex = 10 - x.Classification,
-						Group = x.Classification.ToString(),
-						Tag = x,
+						ZIndex = 10 - shelter.Classification,
+						Group = shelter.Classification.ToString(),
+						Tag = shelter,
 						IsVisible = true
 					};
 
@@ -88,9 +88,9 @@ namespace BelreMex.Pages.Maps.Layers
 			e.Handled = true;
 			Map.SelectedPin = null;
 
-			if (e.Pin.Tag is ShelterItems obj)
+			if (e.Pin.Tag is ShelterItems shelter)
 			{
-				Page.Navigation.PushModalAsync(new NavigationPage(new ShelterInformationPage {BindingContext = obj})
+				Page.Navigation.PushModalAsync(new NavigationPage(new ShelterInformationPage {BindingContext = shelter})
 				{
 					BarBackgroundColor = Constants.ThemeColor,
 					BarTextColor = Constants.ThemeTitleColor

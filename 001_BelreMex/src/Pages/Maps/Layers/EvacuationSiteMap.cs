@@ -32,14 +32,14 @@ namespace BelreMex.Pages.Maps.Layers
 				return;
 			}
 			
-			if (!Functions.DeserializeObject(Functions.GetDownloadFile("EvacuationSite", $"{App.User.Lang}.json"), out List<EvacuationSiteItems> val))
+			if (!Functions.DeserializeObject(Functions.GetDownloadFile("EvacuationSite", $"{App.User.Lang}.json"), out List<EvacuationSiteItems> sites))
 			{
 				return;
 			}
 
 			AreaFeatures = areas.Features;
 
-			EvacuationSites = val;
+			EvacuationSites = sites;
 		}
 
 		protected override void Initialize(CancellationToken token)

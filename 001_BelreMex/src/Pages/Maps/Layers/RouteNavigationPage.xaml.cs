@@ -167,7 +167,7 @@ namespace BelreMex.Pages.Maps.Layers
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        Task task = Navigation.PopPopupAsync(false);
+                        Navigation.PopPopupAsync(false);
                     });
                 }
             }
@@ -206,10 +206,10 @@ namespace BelreMex.Pages.Maps.Layers
             {
                 // Only the first route and its first leg feed the distance, time and step list;
                 // the walking or driving mode is the index passed to Directions.Core.Route.
-                Leg e = route.Routes[0].Legs.FirstOrDefault();
-                DistanceRoute.Text = e.Distance.Text;
-                ArrivalTime.Text = e.Duration.Text;
-                List.ItemsSource = e.Steps;
+                Leg leg = route.Routes[0].Legs.FirstOrDefault();
+                DistanceRoute.Text = leg.Distance.Text;
+                ArrivalTime.Text = leg.Duration.Text;
+                List.ItemsSource = leg.Steps;
                 DrawRoute(route, new Xamarin.Forms.GoogleMaps.Position(current.Latitude, current.Longitude), "e.ToName", new Xamarin.Forms.GoogleMaps.Position(item.Latitude, item.Longitude), "0");
             });
             return route;

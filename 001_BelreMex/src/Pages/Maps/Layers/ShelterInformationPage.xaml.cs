@@ -26,7 +26,7 @@ namespace BelreMex.Pages.Maps.Layers
         propertyName: nameof(IsVisibleStatus),
             returnType: typeof(bool),
             declaringType: typeof(ShelterInformationPage),
-            defaultValue: default(bool), defaultBindingMode: BindingMode.TwoWay);
+            defaultValue: false, defaultBindingMode: BindingMode.TwoWay);
 
         public bool IsVisibleStatus
         {
@@ -87,7 +87,7 @@ namespace BelreMex.Pages.Maps.Layers
                         // ハイフン除去
                         var number = shelterItem.Tel.Replace("-", "").Replace("ー", "");
                         // iOS端末の場合
-                        if (Device.RuntimePlatform.Equals("iOS"))
+                        if (Device.RuntimePlatform == Device.iOS)
                         {
                             // iOS端末から電話
                             CallPhoneiOS(number);
