@@ -54,7 +54,7 @@ namespace BelreMex.Pages.Tool
             SoundFile = soundFile;
             Title = title;
             TitleLabel.Text = message;
-            Power.Source = (Xamarin.Forms.ImageSource)ImageResourceConverter.Convert(image, null, null);
+            Power.Source = ImageResourceConverter.Convert(image, null, null);
             BackgroundColor = backgroundColor;
             Circle.FillColor = circleColor;
             Circle.StrokeColor = circleColor;
@@ -110,7 +110,7 @@ namespace BelreMex.Pages.Tool
             {
                 // Shifting left by half its own width centres the view on the X constraint at half
                 // the parent's width. Example: width 200 gives TranslationX -100.
-                element.TranslationX = -((sender as View).Width / 2);
+                element.TranslationX = -(element.Width / 2);
             }
         }
 
@@ -118,42 +118,39 @@ namespace BelreMex.Pages.Tool
         {
             if (!App.Processing.RunPossible()) return;
             var button = sender as Components.CornerRoundButton;
-            var str = button.ClassId.ToString();
             // ClassId must name a FlashType member, ignoring case; any other text makes Enum.Parse
             // throw.
-            FlashType type = (FlashType)System.Enum.Parse(typeof(FlashType), str, true);
+            FlashType type = (FlashType)System.Enum.Parse(typeof(FlashType), button.ClassId, true);
 
             string message = "";
             string image;
-            Color backgroundColor;
+            Color imageColor;
             Color circleColor = Color.White;
             switch (type)
             {
                 case FlashType.Torch:
                     message = Localization.Translate.Get("TourchPlay");
                     image = "ic_tool_flashlight";
-                    backgroundColor = Color.Black;
+                    imageColor = Color.Black;
                     circleColor = Color.FromHex("#FFEE26");
                     break;
                 case FlashType.FlashLight:
                     message = Localization.Translate.Get("FlashlightPlay");
                     image = "ic_tool_flash";
-                    backgroundColor = Color.Black;
+                    imageColor = Color.Black;
                     circleColor = Color.FromHex("#FFEE26");
                     break;
                 case FlashType.SosFlash:
                     message = Localization.Translate.Get("SosPlay");
                     image = "ic_tool_alarm";
-                    backgroundColor = Color.White;
+                    imageColor = Color.White;
                     circleColor = Color.FromHex("#E74424");
                     break;
                 // An enum value without a case opens no page.
                 default: return;
             }
 
-            // backgroundColor is passed before circleColor, the reverse of this page's constructor
-            // order.
-            var page = new TorchPlayPage(type, button.Text, message, image, backgroundColor, circleColor, Color.White);
+            var page = new TorchPlayPage(type, button.Text, message, image, imageColor, circleColor, Color.White);
             Application.Current.MainPage.Navigation.PushModalAsync(page, false);
         }
 

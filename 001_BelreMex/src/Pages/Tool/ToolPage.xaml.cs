@@ -26,17 +26,16 @@ namespace BelreMex.Pages.Tool
         {
             if (!App.Processing.RunPossible()) return;
             // Wire these handlers only to CornerRoundButton; any other sender gives null here and
-            // fails on sendData.Text.
-            var sendData = sender as CornerRoundButton;
+            // fails on button.Text.
+            var button = sender as CornerRoundButton;
             string fileName, label, iconName;
-            bool useBuzzerSound = false;
-            Color labelColor = Color.White;
+            Color circleColor = Color.White;
             fileName = "buzzer.mp3";
             label = Localization.Translate.Get("OnToolBuzzerPlay");
             iconName = "ic_tool_whistle";
-            Color buttonColor = Color.FromHex("#FFEE26");
-            useBuzzerSound = true;
-            var page = new SoundPlayPage(fileName, sendData.Text, label, iconName, labelColor, buttonColor, useBuzzerSound);
+            Color backgroundColor = Color.FromHex("#FFEE26");
+            bool isSendMail = true;
+            var page = new SoundPlayPage(fileName, button.Text, label, iconName, circleColor, backgroundColor, isSendMail);
             // The push is not awaited and not animated, so this handler returns before the page
             // appears.
             Application.Current.MainPage.Navigation.PushModalAsync(page, false);
@@ -45,8 +44,8 @@ namespace BelreMex.Pages.Tool
         void Handle_Clicked_Light(object sender, EventArgs e)
         {
             if (!App.Processing.RunPossible()) return;
-            var sendData = sender as CornerRoundButton;
-            var flashTypeId = ((Element)sendData).ClassId.ToString();
+            var button = sender as CornerRoundButton;
+            var flashTypeId = button.ClassId;
             // ClassId must be a FlashType name, matched ignoring case. The XAML uses "Torch",
             // "FlashLight" and "SosFlash". Any other name makes Enum.Parse throw.
             var mode = (FlashType)Enum.Parse(typeof(FlashType), flashTypeId, true);
@@ -54,30 +53,30 @@ namespace BelreMex.Pages.Tool
             // is shown; for example, a mode of value 2 reads "OnToolLightPlay2".
             var label = Localization.Translate.Get($"OnToolLightPlay{(int)mode}");
             string iconName;
-            Color labelColor, buttonColor;
-            Color backColor = Color.White;
+            Color imageColor, circleColor;
+            Color backgroundColor = Color.White;
             switch (mode)
             {
                 case FlashType.Torch:
                     iconName = "ic_tool_flashlight";
-                    labelColor = Color.Black;
-                    buttonColor = Color.FromHex("#FFEE26");
+                    imageColor = Color.Black;
+                    circleColor = Color.FromHex("#FFEE26");
                     break;
                 case FlashType.FlashLight:
                     iconName = "ic_tool_flash";
-                    labelColor = Color.Black;
-                    buttonColor = Color.FromHex("#FFEE26");
+                    imageColor = Color.Black;
+                    circleColor = Color.FromHex("#FFEE26");
                     break;
                 case FlashType.SosFlash:
                     iconName = "ic_tool_alarm";
-                    labelColor = Color.White;
-                    buttonColor = Color.FromHex("#E74424");
+                    imageColor = Color.White;
+                    circleColor = Color.FromHex("#E74424");
                     break;
                 // Any other mode opens no page.
                 default:
                     return;
             }
-            var page = new TorchPlayPage(mode, sendData.Text, label, iconName, labelColor, buttonColor, backColor);
+            var page = new TorchPlayPage(mode, button.Text, label, iconName, imageColor, circleColor, backgroundColor);
             Application.Current.MainPage.Navigation.PushModalAsync(page, false);
         }
 

@@ -55,9 +55,9 @@ namespace BelreMex.Pages.Tool
 
                 // Returning false ends the Device.StartTimer loop, so a one-shot timer, or one
                 // stopped with Stop, lets its tick lapse and clears the pending flag.
-                bool async = _repeat && _running;
-                _timerCallbackPending = async;
-                return async;
+                bool keepTicking = _repeat && _running;
+                _timerCallbackPending = keepTicking;
+                return keepTicking;
             }
         }
 
@@ -79,7 +79,7 @@ namespace BelreMex.Pages.Tool
         {
             Title = title;
             TitleLabel.Text = message;
-            Power.Source = (ImageSource)Converter.ImageResourceConverter.Convert(image, null, null);
+            Power.Source = Converter.ImageResourceConverter.Convert(image, null, null);
             Power.ImageColor = imageColor;
             BackgroundColor = backgroundColor;
             Circle.FillColor = circleColor;
@@ -116,7 +116,7 @@ namespace BelreMex.Pages.Tool
             var view = sender as View;
             // The X constraint puts the left edge at mid-width, so shifting left by half the width
             // centres the view.
-            if (view != null) view.TranslationX = -(((View)sender).Width / 2);
+            if (view != null) view.TranslationX = -(view.Width / 2);
         }
 
         void StartLight(object sender, EventArgs e)
