@@ -88,7 +88,7 @@ namespace BelreMex.Pages.Puzzle
 				}
 				if(puzzleService.IsCompleted) {
 					if(!isFinish) {
-						Quta.Source = "ic_puzzle_status1";
+						StatusImage.Source = "ic_puzzle_status1";
 						Finish ();
 					}
 					return false;
@@ -117,15 +117,15 @@ namespace BelreMex.Pages.Puzzle
 			Task.Run (() => {
 				switch(Parts)
 				{
-					case 2:
+					case (int)PartsType.Div04:
 					App.Points.UpPuzzle (1);
 					PuzzleItems.Clear04 = true;
 					break;
-					case 4:
+					case (int)PartsType.Div16:
 					App.Points.UpPuzzle (4);
 					PuzzleItems.Clear16 = true;
 					break;
-					case 8:
+					case (int)PartsType.Div64:
 					App.Points.UpPuzzle (16);
 					PuzzleItems.Clear64 = true;
 					break;
