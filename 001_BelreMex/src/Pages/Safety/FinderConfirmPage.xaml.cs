@@ -57,7 +57,7 @@ namespace BelreMex.Pages.Safety
                 if (PopupNavigation.Instance.PopupStack.Count > 0) { Device.BeginInvokeOnMainThread(async () => await Navigation.PopPopupAsync(false)); }
 
                 // ローディング表示
-                Device.BeginInvokeOnMainThread(async () => { await Navigation.PushPopupAsync(new LoadingPage(BelreMex.Localization.Translate.Get("DataRegistrering")), false); });
+                Device.BeginInvokeOnMainThread(async () => { await Navigation.PushPopupAsync(new LoadingPage(Translate.Get("DataRegistrering")), false); });
 
                 // 接続クラスの設定
                 BelreMex.PersonFinder.PersonFinder pf = new BelreMex.PersonFinder.PersonFinder();
@@ -68,8 +68,8 @@ namespace BelreMex.Pages.Safety
                 // 書き込み
                 string result = await App.WebRequest.PostStringContentAsync(BelreMex.PersonFinder.PersonFinder.WRITE_URL, xml, 60);
 
-                if(App.WebRequest.CheckResponse(result)) { Common.Functions.ModalErrorMessage(Application.Current.MainPage, BelreMex.Localization.Translate.Get("AppName"), BelreMex.Localization.Translate.Get("PersonRegistrered"), false); }
-                else { Common.Functions.ModalErrorMessage(Application.Current.MainPage, BelreMex.Localization.Translate.Get("AppName"), BelreMex.Localization.Translate.Get("PersonNotRegistrered"), false); }
+                if(App.WebRequest.CheckResponse(result)) { Common.Functions.ModalErrorMessage(Application.Current.MainPage, Translate.Get("AppName"), Translate.Get("PersonRegistrered"), false); }
+                else { Common.Functions.ModalErrorMessage(Application.Current.MainPage, Translate.Get("AppName"), Translate.Get("PersonNotRegistrered"), false); }
             }
             finally
             {

@@ -25,7 +25,7 @@ namespace BelreMex.Pages.Safety
 
 		void Handle_Clicked_Link(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			var view = sender as View;
@@ -36,7 +36,7 @@ namespace BelreMex.Pages.Safety
 
 		void Handle_Clicked_Setting(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			var page = new SettingSafetyPage();
@@ -48,7 +48,7 @@ namespace BelreMex.Pages.Safety
 
 		async void Handle_Clicked_PersonFinder(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			// 名前が空だったらエラー
@@ -69,7 +69,7 @@ namespace BelreMex.Pages.Safety
 
 		async void Handle_Clicked_Mail(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			// 現在の緯度経度取得
@@ -90,7 +90,7 @@ namespace BelreMex.Pages.Safety
 
 		async void Handle_Clicked_Line(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			// 現在の緯度経度取得
@@ -103,7 +103,7 @@ namespace BelreMex.Pages.Safety
 
 		async void Handle_Clicked_Twitter(object sender, EventArgs e)
 		{
-			// 実行終わりを確インタ巜©
+			// 実行可能かチェック
 			if (!App.Processing.RunPossible()) return;
 
 			// 現在の緯度経度取得
