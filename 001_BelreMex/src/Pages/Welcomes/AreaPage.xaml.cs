@@ -59,16 +59,16 @@ namespace BelreMex.Pages.Welcomes
                 p.Name = p.Name.Replace(Environment.NewLine, "");
             }
 
-            var Data = AreaItems.OrderBy(p => p.GroupCode).ThenBy(p => p.Code).GroupBy(p => p.GroupName).Select(p => new ObservableGroupCollection<string, AreaItems>(p)).ToList();
+            var groups = AreaItems.OrderBy(p => p.GroupCode).ThenBy(p => p.Code).GroupBy(p => p.GroupName).Select(p => new ObservableGroupCollection<string, AreaItems>(p)).ToList();
             var items = new ObservableCollection<AreaGroupItems>();
-            foreach (var _item in Data)
+            foreach (var group in groups)
             {
-                var item = new AreaGroupItems(_item.Key, false);
-                for (int index = 0; index < _item.Count; index++)
+                var groupItems = new AreaGroupItems(group.Key, false);
+                for (int index = 0; index < group.Count; index++)
                 {
-                    item.Add(_item[index]);
+                    groupItems.Add(group[index]);
                 }
-                items.Add(item);
+                items.Add(groupItems);
             }
             AreaGroupItems = items;
             Device.BeginInvokeOnMainThread(() =>
@@ -80,7 +80,7 @@ namespace BelreMex.Pages.Welcomes
             return true;
         }
 
-        void ChannelCell_Clicked(object sender, EventArgs e)
+        void AreaCell_Clicked(object sender, EventArgs e)
         {
             if (!App.Processing.RunPossible()) return;
             var cell = sender as AreaCell;

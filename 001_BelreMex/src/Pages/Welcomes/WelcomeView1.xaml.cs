@@ -60,8 +60,7 @@ namespace BelreMex.Pages.Welcomes
 			// The language whose name the button currently shows is left out of the sheet, so
 			// picking the same language again is not offered.
 			var choices = dicSelector.Where(t=>t.Value != button.Text).Select(t=>t.Value).ToArray();
-			var result = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(selectMessage, Translate.Get("Close"), null, choices);
-			String selected = result;
+			String selected = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(selectMessage, Translate.Get("Close"), null, choices);
 			// Dismissing the sheet returns null or the Close label; both count as no choice and
 			// leave the button text unchanged.
 			if (String.IsNullOrEmpty(selected) || selected.Equals(Translate.Get("Close")))
