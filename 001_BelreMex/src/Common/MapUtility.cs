@@ -16,8 +16,8 @@ namespace BelreMex.Common
         /// GeoJSON の各ポリゴンをタップできる地図ポリゴンにして追加する (Tag は Feature、表示はオン)
         /// </summary>
         /// <param name="clicked">タップ</param>
-        /// <param name="clicked2">長押し (地図ポリゴンには無いので使わない)</param>
-        public static void Builder(ConcurrentQueue<Polygon> target, GeometryArea.Feature[] features, EventHandler clicked, EventHandler clicked2)
+        /// <param name="longClicked">長押し (地図ポリゴンには無いので使わない)</param>
+        public static void Builder(ConcurrentQueue<Polygon> target, GeometryArea.Feature[] features, EventHandler clicked, EventHandler longClicked)
         {
             for (int i = 0; i < features.Length; i++)
             {

@@ -82,15 +82,15 @@ namespace BelreMex.Pages
                 case 41:
                     // The help page is read from a per-language file, such as "en.html" for "en";
                     // the other pages use one shared index.html.
-                    var helpNavigation = App.FileService.CreatePathToFile("Contents/help", App.User.Lang + ".html");
-                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Help"), helpNavigation, true, true, true));
+                    var helpPath = App.FileService.CreatePathToFile("Contents/help", App.User.Lang + ".html");
+                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Help"), helpPath, true, true, true));
                     break;
                 case 42:
                     navigationPage = new NavigationPage(new TutorialIndexPage());
                     break;
                 case 43:
-                    var contactNavigation = App.FileService.CreatePathToFile("Contents/contact", "index.html");
-                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Contact"), contactNavigation, true, true, false));
+                    var contactPath = App.FileService.CreatePathToFile("Contents/contact", "index.html");
+                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Contact"), contactPath, true, true, false));
                     break;
                 // The language row opens an action sheet instead of a page, so it returns before
                 // the menu is closed.
@@ -98,12 +98,12 @@ namespace BelreMex.Pages
                     SetLanguage();
                     return;
                 case 51:
-                    var policyNavigation = App.FileService.CreatePathToFile("Contents/policy", "index.html");
-                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Policy"), policyNavigation, true, true, false));
+                    var policyPath = App.FileService.CreatePathToFile("Contents/policy", "index.html");
+                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Policy"), policyPath, true, true, false));
                     break;
                 case 52:
-                    var creditNavigation = App.FileService.CreatePathToFile("Contents/credit", "index.html");
-                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Credit"), creditNavigation, true, true, false));
+                    var creditPath = App.FileService.CreatePathToFile("Contents/credit", "index.html");
+                    navigationPage = new NavigationPage(new LocalWebPage(Translate.Get("Credit"), creditPath, true, true, false));
                     break;
                 case 53:
                 case 44:

@@ -24,10 +24,10 @@ namespace BelreMex.Pages
         protected override void OnCurrentPageChanged()
         {
             // 新しく選択されたタブのルートページに表示開始を通知
-            if ((this.CurrentPage as NavigationPage)?.RootPage is BaseContentPage previousTab)
+            if ((this.CurrentPage as NavigationPage)?.RootPage is BaseContentPage currentTab)
             {
-                previousTab.Enter();
-                previousTab.SendAppearing();
+                currentTab.Enter();
+                currentTab.SendAppearing();
             }
 			// SelectedItem still holds the tab being left here. It is updated only at the end, so
 			// this order must hold.

@@ -223,8 +223,7 @@ namespace BelreMex.Pages
                         // title appears only after the script call returns.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            string title = await Web.GetJsRequested("document.title;");
-                            Title = title;
+                            Title = await Web.GetJsRequested("document.title;");
                         });
                     }
 

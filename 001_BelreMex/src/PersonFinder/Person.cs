@@ -29,7 +29,7 @@ namespace BelreMex.PersonFinder
         public Note Note => Notes.OrderBy(n => n.EntryDate, StringComparer.Ordinal).LastOrDefault() ?? new Note();
 
         [XmlIgnore]
-        public string ImagePhotoUrl => string.IsNullOrEmpty(PhotoUrl) ? (string)ImageResourceConverter.Convert("ic_pf_person", null, null) : PhotoUrl;
+        public string ImagePhotoUrl => string.IsNullOrEmpty(PhotoUrl) ? ImageResourceConverter.Convert("ic_pf_person", null, null) : PhotoUrl;
 
         [XmlIgnore]
         public string EntryDateString => DateTime.TryParse(Note.EntryDate ?? EntryDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)

@@ -22,21 +22,21 @@ namespace BelreMex.Views
             propertyName: nameof(Latitude),
             returnType: typeof(double),
             declaringType: typeof(StreetView),
-            defaultValue: (double)0.0,
+            defaultValue: 0.0,
             defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty LongitudeProperty = BindableProperty.Create(
             propertyName: nameof(Longitude),
             returnType: typeof(double),
             declaringType: typeof(StreetView),
-            defaultValue: (double)0.0,
+            defaultValue: 0.0,
             defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty IsErrorProperty = BindableProperty.Create(
             propertyName: nameof(IsError),
             returnType: typeof(bool),
             declaringType: typeof(StreetView),
-            defaultValue: (bool)false,
+            defaultValue: false,
             defaultBindingMode: BindingMode.TwoWay);
 
         public double Latitude

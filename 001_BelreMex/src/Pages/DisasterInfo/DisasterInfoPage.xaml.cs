@@ -52,9 +52,7 @@ namespace BelreMex.Pages.DisasterInfo {
 
 			Device.BeginInvokeOnMainThread(() => this.Content = Loading);
 
-			var b = await ListView.LoadingAsync();
-
-			var isSuccess = b;
+			var isSuccess = await ListView.LoadingAsync();
 
 			Device.BeginInvokeOnMainThread(() => {
 				this.Content = isSuccess ? this.ListView : this.LoadingError;

@@ -54,12 +54,12 @@ namespace BelreMex.Pages.Shelter
             string urlPath = App.WebRequest.GetUrl("data/json/shelter/" + App.User.Lang + ".json", null);
             // The trailing 5 is passed to GetAsync alongside the URL built from the user's
             // language.
-            string EventJson = await App.WebRequest.GetAsync(urlPath, null, 5);
+            string shelterJson = await App.WebRequest.GetAsync(urlPath, null, 5);
 
             List<ShelterSoltetiaNetItems> statusList;
             // On a failed fetch or parse, StatusList keeps the previous data and the footer shows
             // the network error instead.
-            if (!Common.Functions.DeserializeObject<List<ShelterSoltetiaNetItems>>(EventJson, out statusList)) {
+            if (!Common.Functions.DeserializeObject<List<ShelterSoltetiaNetItems>>(shelterJson, out statusList)) {
                 Device.BeginInvokeOnMainThread(() => {
                     Shelter.ListFooter.Message = Localization.Translate.Get("LoadingNetworkError");
                     Shelter.ListFooter.IsVisible = true;

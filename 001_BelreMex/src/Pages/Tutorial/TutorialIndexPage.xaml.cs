@@ -65,7 +65,7 @@ namespace BelreMex.Pages.Tutorial
 
         protected async override System.Threading.Tasks.Task<bool> LoadingAsync()
         {
-            return await Task.FromResult(true);
+            return true;
         }
 
         private void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -73,10 +73,10 @@ namespace BelreMex.Pages.Tutorial
             // Clearing the selection right away keeps the row from staying highlighted and lets
             // the same topic fire ItemTapped again on the next tap.
             List.SelectedItem = null;
-            var mode = e.Item as ViewModel;
+            var topic = e.Item as ViewModel;
             // The topic's Url is a bare file name; it is resolved under the bundled
             // "Contents/tutorial" folder, so each listed name must exist there.
-            var path = App.FileService.CreatePathToFile("Contents/tutorial", mode.Url);
+            var path = App.FileService.CreatePathToFile("Contents/tutorial", topic.Url);
             var tutorial = new TutorialPage("", path, false);
             // The guide is pushed modally with no back button, so this toolbar item is its only
             // way out; it pops the modal the guide was wrapped in.

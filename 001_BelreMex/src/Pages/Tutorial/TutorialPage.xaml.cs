@@ -37,7 +37,7 @@ namespace BelreMex.Pages.Tutorial
         protected override async System.Threading.Tasks.Task<bool> LoadingAsync()
         {
             var uri = new System.Uri(FileName);
-            if (Device.RuntimePlatform.Equals("iOS"))
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Device.BeginInvokeOnMainThread(() => Web.Uri = uri.AbsoluteUri);
             }
