@@ -13,8 +13,7 @@ public class DataStoreService : IDataStore
 {
     public string GetString(string key, string defValue)
     {
-        string value;
-        value = Application.Context.GetSharedPreferences("pref", FileCreationMode.Private).GetString(key, defValue);
+        var value = Application.Context.GetSharedPreferences("pref", FileCreationMode.Private).GetString(key, defValue);
         // Null and empty values both come back as an empty string, even when defValue was null.
         if (!string.IsNullOrEmpty(value))
         {

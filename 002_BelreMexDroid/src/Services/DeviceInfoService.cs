@@ -35,7 +35,7 @@ public class DeviceInfoService : IDeviceInfo
         var appBuildNo = "";
         // LongVersionCode exists only from API 28 onward. Older versions fall back to the int
         // VersionCode.
-        if ((int) Build.VERSION.SdkInt >= 28)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
         {
             appBuildNo = context.PackageManager.GetPackageInfo(context.PackageName, 0).LongVersionCode.ToString();
         }

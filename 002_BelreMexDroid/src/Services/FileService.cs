@@ -113,16 +113,16 @@ public class FileService : IFile
             using (var httpClient = new HttpClient())
             {
                 httpClient.Timeout = TimeSpan.FromSeconds(10);
-                var client = await httpClient.GetAsync(url);
+                var response = await httpClient.GetAsync(url);
 
-                if (client != null)
+                if (response != null)
                 {
                     // A non-success status throws here, and the catch below turns it into false.
-                    client.EnsureSuccessStatusCode();
+                    response.EnsureSuccessStatusCode();
 
-                    if (client.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
-                        var tempData = await client.Content.ReadAsStreamAsync();
+                        var tempData = await response.Content.ReadAsStreamAsync();
 
                         var directory = CreatePathToFile(dirName);
                         if (!Directory.Exists(directory))
@@ -167,8 +167,7 @@ public class FileService : IFile
     public Stream GetSteam(string path)
     {
         // Despite the name, this opens the path for writing and truncates any existing file.
-        Stream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true);
-        return stream;
+        return new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true);
     }
     
     public byte[] GetBytes(string path)
@@ -221,8 +220,8 @@ public class FileService : IFile
 
     public void ClearDirectoryInFiles(string dirName)
     {
-        var dir = GetDirectoryInFiles(dirName);
-        foreach (var path in dir)
+        var files = GetDirectoryInFiles(dirName);
+        foreach (var path in files)
         {
             System.IO.File.Delete(path);
         }
@@ -356,8 +355,8 @@ public class FileService : IFile
             System.IO.File.Delete(file);
         }
 
-        var directory = Directory.GetDirectories(targetDirectoryPath);
-        foreach (var folder in directory)
+        var subDirectories = Directory.GetDirectories(targetDirectoryPath);
+        foreach (var folder in subDirectories)
         {
             Delete(folder);
         }

@@ -22,7 +22,7 @@ public class PdfViewerService : IPdfViewer
     public View Get(string name, string url)
     {
         byte[] bytes;
-        string application = "";
+        string mimeType = "";
         string path;
 
         string extension = Path.GetExtension(url);
@@ -31,23 +31,23 @@ public class PdfViewerService : IPdfViewer
         {
             case ".doc":
             case ".docx":
-                application = "application/msword";
+                mimeType = "application/msword";
                 break;
             case ".pdf":
-                application = "application/pdf";
+                mimeType = "application/pdf";
                 break;
             case ".xls":
             case ".xlsx":
-                application = "application/vnd.ms-excel";
+                mimeType = "application/vnd.ms-excel";
                 break;
             case ".jpg":
             case ".jpeg":
             case ".png":
                 // All three image extensions are sent with the JPEG type.
-                application = "image/jpeg";
+                mimeType = "image/jpeg";
                 break;
             default:
-                application = "*/*";
+                mimeType = "*/*";
                 break;
         }
  
@@ -69,7 +69,7 @@ public class PdfViewerService : IPdfViewer
                 try
                 {
                     Intent intent = null;
-                    if ((int)Android.OS.Build.VERSION.SdkInt > 19)
+                    if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.Kitkat)
                     {
                         // An existing file with the same name in Download is overwritten.
                         path = Android.OS.Environment.ExternalStorageDirectory.Path + "/Download/" + name + extension;
@@ -77,14 +77,14 @@ public class PdfViewerService : IPdfViewer
                         File file = new File(path);
                         file.SetReadable(true);
  
-                        var apkURI = FileProvider.GetUriForFile(
+                        var fileUri = FileProvider.GetUriForFile(
                         context,
                         context.PackageName + ".fileprovider",
                         file);
  
-                        if (application == null) { application = "*/*"; }
+                        if (mimeType == null) { mimeType = "*/*"; }
                         intent = new Intent(Intent.ActionView);
-                        intent.SetDataAndType(apkURI, application);
+                        intent.SetDataAndType(fileUri, mimeType);
                         intent.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
                         intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.NoHistory);
  
@@ -94,18 +94,18 @@ public class PdfViewerService : IPdfViewer
                         foreach (var resolveInfo in resInfoList)
                         {
                             var packageName = resolveInfo.ActivityInfo.PackageName;
-                            context.GrantUriPermission(packageName, apkURI, ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission | ActivityFlags.GrantPrefixUriPermission);
+                            context.GrantUriPermission(packageName, fileUri, ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission | ActivityFlags.GrantPrefixUriPermission);
                         }
                     }
                     else
                     {
                         path = Android.OS.Environment.ExternalStorageDirectory.Path + "/" + name + extension;
                         System.IO.File.WriteAllBytes(path, bytes);
-                        var files = new File(path);
-                        files.SetReadable(true);
+                        var file = new File(path);
+                        file.SetReadable(true);
                         var uri = Android.Net.Uri.Parse("file://" + path);
                         intent = new Intent(Intent.ActionView);
-                        intent.SetDataAndType(uri, application);
+                        intent.SetDataAndType(uri, mimeType);
                         intent.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
                     }
                     context.StartActivity(intent);
