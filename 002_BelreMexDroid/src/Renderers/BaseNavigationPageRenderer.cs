@@ -74,12 +74,12 @@ namespace BelreMex.Droid.Renderers
                 var source = toolbarItem.IconImageSource as FileImageSource;
 
                 // GetIdentifier returns 0 when no drawable has that name.
-                int Id = Resources.GetIdentifier(source.File, "drawable", Context.PackageName);
+                int logoResId = Resources.GetIdentifier(source.File, "drawable", Context.PackageName);
 
-                actionBarView.SetLogo(Id);
+                actionBarView.SetLogo(logoResId);
 
                 // The logo view is taken to be the toolbar's second child.
-                var logo = ((ViewGroup)actionBarView).GetChildAt(1);
+                var logo = actionBarView.GetChildAt(1);
                 //クリックイベントを登録 (前のページのイベントは外す)
                 logo.Click -= LogoClick;
                 LogoClick = (sender, e) =>

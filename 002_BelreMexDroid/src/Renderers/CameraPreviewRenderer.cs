@@ -27,12 +27,12 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
     private CameraDevice mCameraDevice;
 
     private CameraManager Manager =>
-        (Android.Hardware.Camera2.CameraManager)base.Context.GetSystemService(Android.Content.Context.CameraService);
+        (CameraManager)base.Context.GetSystemService(Android.Content.Context.CameraService);
 
     private Size PreviewSize;
     private bool CameraPermissionsGranted;
 
-    public CameraPreviewRenderer(Android.Content.Context context) : base(context)
+    public CameraPreviewRenderer(Context context) : base(context)
     {
     }
 
@@ -140,7 +140,7 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
             return null;
         }
 
-        if ((base.Element as BelreMex.Views.CameraPreview).Camera != BelreMex.Views.CameraPreview.CameraOptions.Front)
+        if ((base.Element as CameraPreview).Camera != CameraPreview.CameraOptions.Front)
         {
             return FilterCameraByLens(LensFacing.Back);
         }
@@ -173,7 +173,7 @@ public class CameraPreviewRenderer : ViewRenderer, TextureView.ISurfaceTextureLi
         var surface = new Surface(surfaceTexture);
         var previewRequestBuilder = mCameraDevice?.CreateCaptureRequest(CameraTemplate.Preview);
         previewRequestBuilder.AddTarget(surface);
-        var surfaceList = new List<Android.Views.Surface>
+        var surfaceList = new List<Surface>
         {
             surface
         };

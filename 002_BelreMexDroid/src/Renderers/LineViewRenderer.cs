@@ -82,10 +82,10 @@ namespace BelreMex.Droid.Renderers
         protected override void OnDraw(Canvas canvas)
         {
             base.OnDraw(canvas);
-            this.DrawDiagonal(canvas);
+            this.DrawDashedLine(canvas);
         }
 
-        private void DrawDiagonal(Canvas canvas)
+        private void DrawDashedLine(Canvas canvas)
         {
             int interval = Dot;
             Android.Graphics.Color color = FillColr.ToAndroid();

@@ -28,14 +28,14 @@ public class MaterialFrameRenderer : Xamarin.Forms.Platform.Android.AppCompat.Fr
 
     private void UpdateElevation()
     {
-        var g = (BelreMex.Views.MaterialFrame)Element;
+        var frame = (BelreMex.Views.MaterialFrame)Element;
         // An empty StateListAnimator removes the default press animation, which would otherwise
         // override the elevation.
         base.Control.StateListAnimator = new Android.Animation.StateListAnimator();
         // The elevation is set on both the renderer and the inner control so the shadow appears on
         // either view.
-        ViewCompat.SetElevation(this, g.Elevation);
-        ViewCompat.SetElevation(base.Control, g.Elevation);
+        ViewCompat.SetElevation(this, frame.Elevation);
+        ViewCompat.SetElevation(base.Control, frame.Elevation);
     }
 
     protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -53,7 +53,7 @@ namespace BelreMex.Droid.Renderers
                 // Radius is a percentage of half the width, and Width / 2 is integer division.
                 // Width 200 with Radius 25 gives 100 × 0.5 = 50. Radius 50 on a square view gives
                 // a circle.
-                var radius = (float)(Width / 2 * (element.Radius / 50f));//角丸の半径
+                var radius = Width / 2 * (element.Radius / 50f);//角丸の半径
 
                 //描画色（塗りつぶし）
                 paint.Color = element.FillColor.ToAndroid();

@@ -228,14 +228,14 @@ namespace BelreMex.Droid.Renderers
             }
         }
 
-        private BottomNavigationBar.BottomBar CreateBottomBar(System.Collections.Generic.IEnumerable<Page> pageIntents)
+        private BottomNavigationBar.BottomBar CreateBottomBar(System.Collections.Generic.IEnumerable<Page> pages)
         {
             var bar = new BottomNavigationBar.BottomBar(Context);
             bar.SetOnTabClickListener(this);
             bar.UseFixedMode();
             bar.SetFixedInactiveIconColor(InactiveIconColor);
 
-            PopulateBottomBarItems(bar, pageIntents);
+            PopulateBottomBarItems(bar, pages);
             bar.ItemContainer.SetBackgroundColor(BackgroundColor);
             // The bar starts on the third tab, index 2.
             bar.SelectTabAtPosition(2, false);
