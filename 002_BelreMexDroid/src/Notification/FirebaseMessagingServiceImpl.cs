@@ -11,18 +11,18 @@ namespace BelreMex.Droid.Notification
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FirebaseMessagingServiceImpl : FirebaseMessagingService
     {
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
             // The token upload is not awaited, so OnNewToken returns at once and any error is
             // never seen here.
             System.Threading.Tasks.Task.Run(async () =>
             {
-                await BelreMex.App.User.ChangeDeviceToken(p0);
+                await BelreMex.App.User.ChangeDeviceToken(token);
             });
         }
 
-        public override void OnMessageReceived(RemoteMessage p0)
+        public override void OnMessageReceived(RemoteMessage remoteMessage)
         {
             var context = Application.Context;
             var bundle = new Bundle();
@@ -31,13 +31,13 @@ namespace BelreMex.Droid.Notification
             Xamarin.Forms.Forms.Init(context, bundle);
             // A missing key becomes an empty string, and the numeric fields then fail to parse and
             // stay 0.
-            var id = p0.Data.ContainsKey("id") ? p0.Data["id"] : "";
-            var message = p0.Data.ContainsKey("message") ? p0.Data["message"] : "";
-            var type = p0.Data.ContainsKey("type") ? p0.Data["type"] : "";
-            var imageUrl = p0.Data.ContainsKey("image-url") ? p0.Data["image-url"] : "";
-            var city = p0.Data.ContainsKey("city_code") ? p0.Data["city_code"] : "";
-            var latitude = p0.Data.ContainsKey("latitude") ? p0.Data["latitude"] : "";
-            var longitude = p0.Data.ContainsKey("longitude") ? p0.Data["longitude"] : "";
+            var id = remoteMessage.Data.ContainsKey("id") ? remoteMessage.Data["id"] : "";
+            var message = remoteMessage.Data.ContainsKey("message") ? remoteMessage.Data["message"] : "";
+            var type = remoteMessage.Data.ContainsKey("type") ? remoteMessage.Data["type"] : "";
+            var imageUrl = remoteMessage.Data.ContainsKey("image-url") ? remoteMessage.Data["image-url"] : "";
+            var city = remoteMessage.Data.ContainsKey("city_code") ? remoteMessage.Data["city_code"] : "";
+            var latitude = remoteMessage.Data.ContainsKey("latitude") ? remoteMessage.Data["latitude"] : "";
+            var longitude = remoteMessage.Data.ContainsKey("longitude") ? remoteMessage.Data["longitude"] : "";
 
             int.TryParse(city, out int iCity);
             double.TryParse(latitude, out double dLatitude);
@@ -57,7 +57,7 @@ namespace BelreMex.Droid.Notification
             intent.PutExtras(bundle);
             // Each alert gets a random request code, so CancelCurrent does not replace a pending
             // intent from an earlier alert.
-            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, CreateRandomSeed(), intent, PendingIntentFlags.CancelCurrent);
+            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, CreateRandomRequestCode(), intent, PendingIntentFlags.CancelCurrent);
             var alarmManager = context.GetSystemService(Context.AlarmService) as AlarmManager;
             // A trigger time of 0 is already in the past, so the alarm fires at once and wakes the
             // device.
@@ -65,7 +65,7 @@ namespace BelreMex.Droid.Notification
         }
 
         // Returns a non-negative request code built from four random bytes.
-        private int CreateRandomSeed()
+        private int CreateRandomRequestCode()
         {
             var bytes = new byte[4];
             using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())

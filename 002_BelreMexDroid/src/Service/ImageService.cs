@@ -19,9 +19,9 @@ namespace BelreMex.Droid.Service
         /// Masks one square piece with its jigsaw outline. Reads partsList, so DivideImage must
         /// have set it before this is called.
         /// </summary>
-        Bitmap Edima(Bitmap original, int partN, int width)
+        Bitmap MaskPiece(Bitmap original, int pieceIndex, int width)
         {
-            using var stream = Android.App.Application.Context.Assets.Open(partsList[partN].MaskPath);
+            using var stream = Android.App.Application.Context.Assets.Open(partsList[pieceIndex].MaskPath);
             Bitmap maskBmp = BitmapFactory.DecodeStream(stream);
             // The mask asset is stretched to the piece size, so one mask set serves any
             // downsamplingSize.
@@ -101,7 +101,7 @@ namespace BelreMex.Droid.Service
             // Builds the 8×8 table. rr is the row, cr is the column, and the mask is picked by
             // whether the piece is on an edge or a corner and by row parity. It runs on every
             // call, even when parts is not 8.
-            int rr = 0, cr = 0, pr = 0;
+            int rr = 0, cr = 0;
             var elements = new List<PuzzleElement>();
             for (int i = 0; i < totalPieces; i++)
             {
@@ -232,7 +232,7 @@ namespace BelreMex.Droid.Service
                     // wide, so tabs reach into the neighbour cells. For the last 4×4 piece:
                     // 300+17+135 = 452, which fits within 470.
                     Bitmap b = Bitmap.CreateBitmap(newBitmap, x + increaseHalf, y + increaseHalf, iw, iw);
-                    b = Edima(b, pieceIndex, width_part + increase);
+                    b = MaskPiece(b, pieceIndex, width_part + increase);
 
                     ImagePart image = new ImagePart
                     {
