@@ -68,7 +68,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Invoke(Action action) => Invoke(() => { action(); return true; });
 
-
         /// <summary>Checks the condition on the main thread until it holds or the time is up.</summary>
         public static bool WaitFor(Func<bool> condition, TimeSpan timeout)
         {

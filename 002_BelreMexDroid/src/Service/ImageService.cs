@@ -26,7 +26,6 @@ namespace BelreMex.Droid.Service
             // The mask asset is stretched to the piece size, so one mask set serves any
             // downsamplingSize.
             maskBmp = Bitmap.CreateScaledBitmap(maskBmp, width, width, true);
-            Canvas c = new Canvas();
             Bitmap bmOverlay = Bitmap.CreateBitmap(width, width, Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(bmOverlay);
             Paint paint = new Paint();
@@ -36,7 +35,6 @@ namespace BelreMex.Droid.Service
             canvas.DrawBitmap(original, 0, 0, null);
             canvas.DrawBitmap(maskBmp, 0, 0, paint);
             paint.SetXfermode(null);
-            c.DrawBitmap(bmOverlay, 0.0f, 0.0f, new Paint());
 
             return bmOverlay;
         }
@@ -217,9 +215,7 @@ namespace BelreMex.Droid.Service
             // (35,35).
             Bitmap newBitmap = Bitmap.CreateBitmap(bmp.Width + increase_x2, bmp.Height + increase_x2, Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(newBitmap);
-            Canvas c = new Canvas();
             canvas.DrawBitmap(bmp, increase, increase, null);
-            c.DrawBitmap(newBitmap, 0.0f, 0.0f, new Paint());
             int iw = width_part + increase;
             int increaseHalf = increase / 2;
             int pieceIndex = 0;

@@ -119,9 +119,6 @@ namespace Android.Graphics
     {
         readonly SKCanvas sk;
 
-        /// <summary>A canvas with no bitmap: drawing on it does nothing.</summary>
-        public Canvas() { }
-
         public Canvas(Bitmap bitmap)
         {
             if (!bitmap.Mutable) throw new InvalidOperationException("Immutable bitmap passed to Canvas constructor");
@@ -139,7 +136,6 @@ namespace Android.Graphics
 
         void Draw(Action<SKPaint> draw, Paint paint)
         {
-            if (sk == null) return;
             using (var p = paint?.ToSk() ?? new SKPaint())
             {
                 draw(p);
@@ -147,7 +143,7 @@ namespace Android.Graphics
             sk.Flush();
         }
 
-        protected override void Dispose(bool disposing) => sk?.Dispose();
+        protected override void Dispose(bool disposing) => sk.Dispose();
     }
 
     public class Paint : Java.Lang.Object
